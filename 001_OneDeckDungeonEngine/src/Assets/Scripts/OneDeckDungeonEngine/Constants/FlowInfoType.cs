@@ -1,0 +1,11 @@
+namespace Handelabra.OneDeckDungeon.Engine
+{
+    public enum FlowInfoType
+    {
+        ChangeState,
+        RollDice,
+        UseSkill,
+        UsePotion,
+        UseHeroicFeat,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Handelabra.OneDeckDungeon.Engine
+{
+    public enum LootType
+    {
+        Item,
+        SkillOrPotion,
+        Experience,
+    }
+}

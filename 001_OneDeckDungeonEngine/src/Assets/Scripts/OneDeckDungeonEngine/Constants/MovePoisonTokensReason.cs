@@ -1,0 +1,11 @@
+namespace Handelabra.OneDeckDungeon.Engine
+{
+    public enum MovePoisonTokensReason
+    {
+        SufferingConsequences,
+        ResistingPoison,
+        Effect,
+        Debug,
+        InsteadOfHealingDamage,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Handelabra.OneDeckDungeon.Engine
+{
+    public enum SelectChallengeBoxReason
+    {
+        PlaceDie,
+        ChangeBoxColor,
+        ChangeDiceCapacity
+    }
+}

@@ -1,0 +1,7 @@
+namespace Handelabra.OneDeckDungeon.Engine
+{
+    public enum SelectSkillReason
+    {
+        UseSkillWithoutPaying,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Handelabra.OneDeckDungeon.Engine
+{
+    public enum SetChallengeBoxValueType
+    {
+        NumberOfOpenDoors,
+        DamageOnBoss,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Handelabra.OneDeckDungeon.Engine
+{
+    public enum TalentType
+    {
+        BasicSkill,
+        Skill,
+        ExtraPotion,
+        ExtraHealth,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Handelabra.OneDeckDungeon.Engine.Controller
+{
+    public interface IEffectControllerContainer
+    {
+        EffectController EffectController 
+            { get; }
+    }
+}

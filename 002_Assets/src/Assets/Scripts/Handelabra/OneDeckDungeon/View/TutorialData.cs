@@ -1,0 +1,270 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using Boomlagoon.JSON;
+using Handelabra.OneDeckDungeon.Engine;
+using Handelabra.OneDeckDungeon.Engine.Model;
+using Handelabra.OneDeckDungeon.Engine.Controller;
+
+namespace Handelabra.OneDeckDungeon.View
+{
+    public class TutorialManager : MonoBehaviour
+    {
+        public TutorialPanel TutorialPanel;
+
+        public bool AreHintsEnabled { get; private set; }
+        
+        public void EnableHints(bool enabled)
+        {
+            AreHintsEnabled = enabled;
+
+            if (enabled)
+            {
+                LoadHintState();
+            }
+
+            TutorialPanel.gameObject.SetActive(enabled);
+        }
+
+        public TextAsset TutorialData;
+
+        protected TutorialDataModel _dataModel;
+
+        public virtual void HandleActivation(Activation activation)
+        {
+            var gc = activation.GameController;
+            var game = gc.Game;
+            TutorialPopup popup = null;
+            string typeName = activation.GetType().Name;
+            List<string> replacements = new List<string> { };
+
+            if (activation is ChallengeBoxActivation)
+            {
+                var activ = (activation as ChallengeBoxActivation);
+                var box = activ.ChallengeBoxController;
+
+                if (box.IsArmor)
+                {
+                    replacements.Add("armor");
+                }
+                if (box.OwnerCardController is DungeonCardController)
+                {
+                    replacements.Add("dungeon");
+                }
+                if (box.IsMultiBox)
+                {
+                    replacements.Add("multi");
+                }
+            }
+            else if (activation is ClaimLootActivation)
+            {
+                var levelController = gc.CurrentLevelController;
+                var activ = (activation as ClaimLootActivation);
+                if (gc.HeroCardControllers.All(h => gc.HasMaximumNumberOfItems(h)))
+                {
+                    replacements.Add("itemLimit");
+                }
+                if (activ.HasSkillReward && gc.HeroCardControllers.All(h => gc.HasMaximumNumberOfSkills(h)))
+                {
+                    replacements.Add("skillLimit");
+                }
+            }
+            else if (activation is ConvertDiceToHeroicDieActivation)
+            {
+                if (gc.CurrentEncounterCardController != null)
+                {
+                    replacements.Add(gc.CurrentEncounterCardController.EncounterType.ToString());
+                }
+            }
+            else if (activation is HeroicFeatActivation)
+            {
+                var activ = (activation as HeroicFeatActivation);
+                replacements.Add(activ.HeroicFeatController.HeroCardController.Identifier);
+            }
+            else if (activation is SelectCardActivation)
+            {
+                var activ = (activation as SelectCardActivation);
+                replacements.Add(activ.SelectCardReason.ToString());
+            }
+            else if (activation is SkillActivation)
+            {
+                var activ = (activation as SkillActivation);
+                if (!activ.SkillController.IsInnateSkill)
+                {
+                    if (activ.SkillController.IsFree)
+                    {
+                        replacements.Add("free");
+                    }
+                    else if (activ.SkillController.IsCostMagic)
+                    {
+                        replacements.Add("magic");
+                    }
+                    else if (activ.SkillController.CostDieType != null)
+                    {
+                        replacements.Add("dice");
+                    }
+                }
+            }
+            else if (activation is RollDiceActivation)
+            {
+                var activ = (activation as RollDiceActivation);
+                if (activ.DiceToRoll.Any(die => die.DieType == DieType.Poison))
+                {
+                    replacements.Add("ForestOfShadowsPoison");
+                }
+            }
+            else if (activation is PerilOptionsActivation)
+            {
+                var activ = (activation as PerilOptionsActivation);
+                if (activ.PerilOptionChoices.Any(option => option.LootType != null))
+                {
+                    replacements.Add("SplitLoot");
+                }
+            }
+
+            if (gc.NumberOfHeroes == 2)
+            {
+                replacements.Add("2P");
+            }
+            else if (replacements.Count == 0)
+            {
+                replacements.Add(null);
+            }
+
+            foreach (string r in replacements)
+            {
+                popup = _dataModel.GetPopup(null, null, r, typeName);
+                if (popup != null)
+                {
+                    ShowPopupWithReplacements(popup, game);
+                }
+            }
+        }
+
+        public virtual void HandleWillPerformGameAction(GameAction action)
+        {
+        }
+
+        public virtual void HandleDidPerformGameAction(GameAction action)
+        {
+        }
+
+        public virtual void HandleFinishProcessingGameAction(GameAction action)
+        {
+            
+            GameController gc = action.GameController;
+            Game game = gc.Game;
+            string typeName = action.GetType().Name;
+            StateType? stateType = null;
+            List<string> replacements = new List<string> { };
+
+            if (action is ChangeStateAction)
+            {
+                var changeAction = (action as ChangeStateAction);
+                stateType = changeAction.ToStateController.StateType;
+                if (stateType == StateType.PerformEncounter)
+                {
+                    replacements.Add(gc.Game.DungeonCard.CurrentFloorNumber.ToString());
+                }
+                if (stateType == StateType.StartEncounter && gc.CurrentEncounterCardController != null)
+                {
+                    replacements.Add(gc.CurrentEncounterCardController.IsFoe ? "combat" : "peril");
+                }
+                if (stateType == StateType.UsingItemsAndSkills &&
+                    gc.HeroCardControllers.Any(h => h.GainedSkillControllers
+                        .Any(s => !s.IsPassive && !gc.CanBeActivatedNow(s))))
+                {
+                    replacements.Add("invalidSkill");
+                }
+                typeName = null;
+            }
+            else if (action is GameOverAction)
+            {
+                var goAction = (action as GameOverAction);
+                replacements.Add(goAction.EndingResult.ToString());
+            }
+            else if (action is GatherDiceAction)
+            {
+                var gatherAction = (action as GatherDiceAction);
+                if (gatherAction.DiceGathered.Any(d => d.DieType == DieType.Heroic))
+                {
+                    replacements.Add("heroic");
+                }
+            }
+            else if (action is TakeDamageAction)
+            {
+                var damageAction = (action as TakeDamageAction);
+                if (gc.NumberOfHeroes == 2 && damageAction.AmountOfDamage >= 2 && damageAction.TakeDamageReason != TakeDamageReason.Extra)
+                {
+                    replacements.Add("2PSplit");
+                }
+            }
+            else if (action is UsePotionAction)
+            {
+                var usePotionAction = (action as UsePotionAction);
+                if (usePotionAction.IsBeingUsedAutomatically)
+                {
+                    replacements.Add("automatic");
+                }
+            }
+            else if (action is OpenDoorAction)
+            {
+                var openDoorAction = (action as OpenDoorAction);
+                if (openDoorAction.DoorBeingOpened.ChallengeController.ChallengeBoxControllers.Any(box => box.ConsequencePoison > 0))
+                {
+                    replacements.Add("ForestOfShadowsPoison");
+                }
+            }
+            else if (action is MoveDieAction)
+            {
+                var moveDieAction = (action as MoveDieAction);
+                if (moveDieAction.MoveDieReason == MoveDieReason.Exile)
+                {
+                    replacements.Add("ExileDie");
+                }
+            }
+
+            if (gc.NumberOfHeroes == 2)
+            {
+                replacements.Add("2P");
+            }
+            else if (replacements.Count == 0)
+            {
+                replacements.Add(null);
+            }
+
+            foreach (string r in replacements)
+            {
+                TutorialPopup popup;
+                popup = _dataModel.GetPopup(stateType, typeName, r, null);
+                if (popup != null)
+                {
+                    ShowPopupWithReplacements(popup, game);
+                }
+            }
+        }
+
+        protected void ShowPopupWithReplacements(TutorialPopup popup, Game game)
+        {
+            var text = popup.Text;
+            TutorialPanel.EnqueuePopup(popup, text);
+        }
+
+        public void SaveHintState()
+        {
+            var saveState = _dataModel.GetSaveState();
+            PlayerPrefsX.SetString("HintState", saveState);
+        }
+
+        public void LoadHintState()
+        {
+            _dataModel = new TutorialDataModel(TutorialData.text);
+            var saveState = PlayerPrefsX.GetString("HintState");
+            if (!string.IsNullOrEmpty(saveState))
+            {
+                _dataModel.LoadSaveState(saveState);
+            }
+        }
+    }
+}

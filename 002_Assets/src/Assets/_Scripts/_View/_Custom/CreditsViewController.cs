@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+namespace Handelabra.OneDeckDungeon.View
+{
+	public class CreditsViewController : MonoBehaviour
+	{
+		public ScrollRect ScrollView;
+		public TextAsset[] Contents;
+		public TextMeshProUGUI ContentLabel;
+
+		public GameObject[] Gradients;
+
+		private int _contentIndex;
+		
+		private void Start()
+		{
+			_contentIndex = 0;
+			ContentLabel.text = Contents[0].text;
+		}
+
+		public void ToggleContents()
+		{
+			_contentIndex++;
+
+			if (_contentIndex >= Contents.Length)
+			{
+				_contentIndex = 0;
+			}
+
+			ContentLabel.text = Contents[_contentIndex].text;
+			ScrollView.verticalNormalizedPosition = 1f;
+
+			foreach (var gradient in Gradients)
+			{
+				gradient.SetActive(_contentIndex == 0);
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using Handelabra.OneDeckDungeon.Engine.Controller;
+
+namespace Handelabra.OneDeckDungeon.View
+{
+
+    public class AdjustSufferConsequencesValuesActionView : GameActionView
+    {
+    }
+
+}

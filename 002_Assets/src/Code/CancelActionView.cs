@@ -1,0 +1,8 @@
+namespace Handelabra.OneDeckDungeon.View
+{
+
+    public class CancelActionView : GameActionView
+    {
+    }
+
+}

@@ -1,0 +1,8 @@
+namespace Handelabra.OneDeckDungeon.View
+{
+	using UnityEngine;
+	
+    public class FeedbackSender
+    {
+	}
+}

@@ -1,0 +1,8 @@
+using Handelabra.OneDeckDungeon.Engine.Controller;
+
+namespace Handelabra.OneDeckDungeon.View
+{
+    public class SetDieLockedActionView : GameActionView
+    {
+    }
+}

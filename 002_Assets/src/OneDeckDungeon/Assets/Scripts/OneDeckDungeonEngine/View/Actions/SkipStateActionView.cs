@@ -1,0 +1,6 @@
+namespace Handelabra.OneDeckDungeon.View
+{
+    public class SkipStateActionView : GameActionView
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using DG.Tweening;
+using Handelabra.OneDeckDungeon.Engine;
+using Handelabra.OneDeckDungeon.Engine.Controller;
+
+namespace Handelabra.OneDeckDungeon.View
+{
+    public class GatherDiceActionView : GameActionView
+    {
+    }
+}
