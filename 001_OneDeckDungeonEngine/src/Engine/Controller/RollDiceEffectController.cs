@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Handelabra.OneDeckDungeon.Engine.Model;
-using Handelabra.OneDeckDungeon.Engine.View;
 
 namespace Handelabra.OneDeckDungeon.Engine.Controller
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EngineCommon;
 
 namespace Handelabra.OneDeckDungeon.Engine.Model
 {
