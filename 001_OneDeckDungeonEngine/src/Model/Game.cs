@@ -326,7 +326,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             Discard = new Location(LocationType.Discard, this);
             OutOfGame = new Location(LocationType.OutOfGame, this);
             IdentifiedPotions = new Location(LocationType.IdentifiedPotions, this);
-            DoorArea = new Location(LocationType.DoorArea, this, capacity: 4);
+            DoorArea = new Location(LocationType.DoorArea, this, numberOfCardSlots: 4);
 		}
 
         private void CreateDice()
@@ -453,7 +453,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
 			{
 				if ( !string.IsNullOrEmpty( identifier ) )
 				{
-                    var potion = new Potion(DefinitionCache.GetPotionDefinition(identifier));
+                    var potion = new Potion(DefinitionCache.GetPotionDefinition(identifier), null);
                     _potions.Add(potion);
                 }
             }

@@ -181,9 +181,9 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                         }
                     }
                 }
-                Checklist.SetChosenFocus(null);
+                Checklist.SetChosenFocus((Focus)null);
                 NotifyFocusChosen(null);
-                Checklist.SetChosenBasicSkill(null);
+                Checklist.SetChosenBasicSkill((BasicSkillCardDefinition)null);
                 NotifyBasicSkillChosen(null);
                 _recentlyMarkedBoxes.Clear();
             }

@@ -85,7 +85,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 switch (LocationType)
                 {
-                    case LocationType.OutsideGame:
+                    case LocationType.GeneralSupply:
                         return "General Supply";
                     case LocationType.Tokens:
                         return OwnerHeroCardController.Title + "'s Tokens";

@@ -85,13 +85,13 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
             if (DieCombosToGain.Count() == 0)
             {
-                this.Log.Warning("GainDiceEffectController.Count() was called, but it had no DieCombos to gain.");
+                Log.Warning("GainDiceEffectController.Count() was called, but it had no DieCombos to gain.");
             }
 
             // Do nothing if we are only gaining payment-valued dice and have no payment dice
             if (_dieCombosToGain.All(dc => dc.PaymentValue) && this.PaymentDice == null)
             {
-                this.Log.Debug("Did not have payment die to gain Die.");
+                Log.Debug("Did not have payment die to gain Die.");
                 return;
             }
 
@@ -110,7 +110,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             // Gain all DieCombos
             if (Quantity.IsAll)
             {
-                this.Log.Debug("Doing GainDice for all {0} DieCombos we can.", DieCombosToGain.ToOutputString());
+                Log.Debug("Doing GainDice for all {0} DieCombos we can.", DieCombosToGain.ToOutputString());
 
                 // Gain all DieCombos possible
                 GainDice(DieCombosToGain);
@@ -129,7 +129,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                     // If all DieType values are known
                     if (DieCombosToGain.All(dc => dc.DieType.HasValue))
                     {
-                        this.Log.Debug("GainDice: Had exactly one dice, and want to find first available DieType specified.");
+                        Log.Debug("GainDice: Had exactly one dice, and want to find first available DieType specified.");
 
                         // (Example: {DieRoll}{Dice}) For each DieCombo I want to gain
                         foreach (DieCombo dieCombo in this.DieCombosToGain)
@@ -142,7 +142,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                                 // If none are in GeneralSupply, find the Die in a Hero Dice Collection or the player DiePool
                                 if (foundDie == null)
                                 {
-                                    this.Log.Debug("No available die of type {0} in general supply, searching defending hero collections.", dieCombo.DieType.ToString());
+                                    Log.Debug("No available die of type {0} in general supply, searching defending hero collections.", dieCombo.DieType.ToString());
 
 
                                     if (dieCombo.DieType.HasValue && FindDiscardableDice(d => dieCombo.DieType.Value == d.DieType).Count() > 0)
@@ -153,7 +153,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                                 // If we found one in GeneralSupply, add that
                                 else
                                 {
-                                    this.Log.Debug("GainDice: Found available die, adding to DieCombos, where DieType is known.");
+                                    Log.Debug("GainDice: Found available die, adding to DieCombos, where DieType is known.");
 
                                     dieCombosDict.Add(dieCombo, foundDie);
                                 }
@@ -168,7 +168,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                         {
                             int newValue = DieCombosToGain.First().DieValue.Value;
 
-                            this.Log.Debug("GainDice: Had exactly one dice, and want to find first available DieType specified, where die value is known.");
+                            Log.Debug("GainDice: Had exactly one dice, and want to find first available DieType specified, where die value is known.");
 
                             // For each DieType
                             foreach(DieType dieType in Enum.GetValues(typeof(DieType)))
@@ -252,12 +252,12 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 // No other amounts of Exactly supported yet
                 else
                 {
-                    this.Log.Warning("GainDiceEffectController: Quantity type not yet supported: " + Quantity);
+                    Log.Warning("GainDiceEffectController: Quantity type not yet supported: " + Quantity);
                 }
             }
             else
             {
-                this.Log.Warning("GainDiceEffectController: Quantity type not yet supported: " + Quantity);
+                Log.Warning("GainDiceEffectController: Quantity type not yet supported: " + Quantity);
             }
         }
 
@@ -285,7 +285,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
         {
             // Gain the chosen DieType
             DieCombo[] diceToGain = new DieCombo[] { _gainableDieCombos.ElementAt(choiceIndex) };
-            this.Log.Debug("GainDiceEffectController: Chose DieType at index {0}: {1}", choiceIndex.ToString(), _gainableDieCombos.ElementAt(choiceIndex).ToOutputString());
+            Log.Debug("GainDiceEffectController: Chose DieType at index {0}: {1}", choiceIndex.ToString(), _gainableDieCombos.ElementAt(choiceIndex).ToOutputString());
 
             GainDice(diceToGain);
         }
@@ -306,7 +306,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             // List of all dice actually gained
             List<Die> diceGained = new List<Die>();
 
-            this.Log.Debug("Gaining DieCombo: {0}", diceToGain.ToOutputString());
+            Log.Debug("Gaining DieCombo: {0}", diceToGain.ToOutputString());
 
             // Gain designated die combos
             GainDice(beneficialHero, diceToGain, 0, diceGained, this.MustCoverArmorBox, (IEnumerable<Die> d) => this.EffectDice = diceGained);
@@ -323,7 +323,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 // Find all active choice boxes matching criteria
                 if (FindActiveChallengeBoxes(cbc => cbc.IsArmor).Count() < 1)
                 {
-                    this.Log.Debug("GainDiceEffect: No available armor challenge boxes, cannot use effect.");
+                    Log.Debug("GainDiceEffect: No available armor challenge boxes, cannot use effect.");
                     return false;
                 }
             }
@@ -340,7 +340,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 if (!DoAnyArmorBoxesHaveSpaceForMoreDice())
                 {
-                    this.Log.Debug("GainDiceEffect wants armor box die but no armor boxes have space anyway.");
+                    Log.Debug("GainDiceEffect wants armor box die but no armor boxes have space anyway.");
                     return false;
                 }
             }
@@ -348,13 +348,13 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             // If there are no DieCombos to gain, return false
             if (DieCombosToGain.Count() == 0)
             {
-                this.Log.Debug("SpecificDice has no DieCombos.");
+                Log.Debug("SpecificDice has no DieCombos.");
                 return false;
             }
 
             if (_dieCombosToGain.All(dc => dc.WoundsValue) && GetBeneficiaryHero().Wounds == 0 && ChildEffectController != null)
             {
-                this.Log.Debug("SpecificDice is all wounds which is 0, and ChildEffect exists, so calling ChildEffect.CanBeEnabledNow()");
+                Log.Debug("SpecificDice is all wounds which is 0, and ChildEffect exists, so calling ChildEffect.CanBeEnabledNow()");
                 return ChildEffectController.CanBeEnabledNow();
             }
 

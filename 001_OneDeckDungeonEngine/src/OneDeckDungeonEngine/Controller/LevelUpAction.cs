@@ -37,7 +37,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 					AdjustPotionTokens(GameController.CurrentLevelController.NumberOfPotionTokensGained, null);
 				}
 			} else {
-				if (Game.Difficulty != GameDifficulty.Easy || GameController.HasGameStarted){
+				if (Game.Difficulty != Difficulty.Novice || GameController.HasGameStarted){
 					Log.Warning("LevelUpAction() was called by " + this.SourceString + ", but the heroes are already at their max level.");
 				}
 			}

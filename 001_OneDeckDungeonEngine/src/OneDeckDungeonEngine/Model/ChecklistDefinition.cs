@@ -17,7 +17,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
 		#region Constructors
 
 		public ChecklistDefinition(string identifier)
-			:base("ChecklistList", "checklists", identifier, shouldCache: true, useLegacyIdentifier:true)
+			:base("ChecklistList", "checklists", identifier)
 		{
 		}
 
@@ -25,7 +25,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
 		/// Do not use. For Definition cache only.
 		/// </summary>
 		public ChecklistDefinition(JSONObject json, string identifier)
-			:base(json, identifier, useLegacyIdentifier:true)
+			:base(json, identifier)
 		{
 		}
 

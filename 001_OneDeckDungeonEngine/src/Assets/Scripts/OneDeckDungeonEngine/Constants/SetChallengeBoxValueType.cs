@@ -2,7 +2,7 @@ namespace Handelabra.OneDeckDungeon.Engine
 {
     public enum SetChallengeBoxValueType
     {
-        NumberOfOpenDoors,
+        DamageDiceBox,
         DamageOnBoss,
     }
 }

@@ -28,5 +28,6 @@ namespace Handelabra.OneDeckDungeon.Engine
         EndOfTurn, 
         ResistPoison,
         StartOfBoss,
+        None,
     }
 }

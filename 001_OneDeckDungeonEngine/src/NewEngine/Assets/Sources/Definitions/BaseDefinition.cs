@@ -208,7 +208,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             return null;
         }
 
-        protected IEnumerable<ChallengeBoxDefinition> GetArrayChallengeBoxDefinitions(JSONObject jsonObject, string arrayIdentifier, bool isOptional)
+        protected IEnumerable<ChallengeBoxDefinition> GetArrayChallengeBoxDefinitions(JSONObject jsonObject, string arrayIdentifier, bool isOptional = false)
         {
             JSONArray jArray = GetArray(jsonObject, arrayIdentifier, isOptional);
             List<ChallengeBoxDefinition> challengeBoxDefinitionList = new List<ChallengeBoxDefinition>();
@@ -475,7 +475,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             return valueIfUndefined;
         }
 
-        protected StateType? GetStateType(JSONObject jsonObject, string key, bool isOptional, StateType? valueIfUndefined)
+        protected StateType? GetStateType(JSONObject jsonObject, string key, bool isOptional, StateType? valueIfUndefined = null)
         {
             string str = GetString(jsonObject, key, isOptional);
             if (str != null)
@@ -607,23 +607,23 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             if (str != null)
             {
                 str = str.ToLower();
-                Quantity.NumberType? numberType = null;
+                NumberType? numberType = null;
                 int? between1 = null;
                 int? between2 = null;
                 int? multiplier = null;
                 if (str.Contains("upto") || str.Contains("<="))
                 {
-                    numberType = Quantity.NumberType.UpTo;
+                    numberType = NumberType.UpTo;
                     str = str.Replace("upto", "").Replace("<=", "");
                 }
                 if (str.Contains("all"))
-                    numberType = Quantity.NumberType.All;
+                    numberType = NumberType.All;
                 if (str.Contains("any"))
-                    numberType = Quantity.NumberType.Any;
+                    numberType = NumberType.Any;
                 //Has Multiplier
                 if (str.Contains("x"))
                 {
-                    numberType = Quantity.NumberType.Dynamic;
+                    numberType = NumberType.Dynamic;
                     if (str.Contains("/"))
                     {
                         string[] multiplierSplit = str.Split('/');
@@ -633,12 +633,12 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
                     }
                 }
                 if (str.Contains("-"))
-                    numberType = Quantity.NumberType.Between;
+                    numberType = NumberType.Between;
 
                 if (numberType == null)
-                    numberType = Quantity.NumberType.Exactly;
+                    numberType = NumberType.Exactly;
 
-                if (numberType == Quantity.NumberType.Exactly || numberType == Quantity.NumberType.UpTo)
+                if (numberType == NumberType.Exactly || numberType == NumberType.UpTo)
                 {
                     try
                     {
@@ -651,15 +651,15 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
                     }
                 }
 
-                if (numberType == Quantity.NumberType.UpTo)
+                if (numberType == NumberType.UpTo)
                     between1 = 0;
-                if (numberType == Quantity.NumberType.Between)
+                if (numberType == NumberType.Between)
                 {
                     string[] strBetween = str.Split('-');
                     between1 = int.Parse(strBetween.ElementAt(0));
                     between2 = int.Parse(strBetween.ElementAt(1));
                 }
-                if (numberType == Quantity.NumberType.Exactly)
+                if (numberType == NumberType.Exactly)
                     between1 = between2;
 
                 return new Quantity(numberType.Value, between1, between2, multiplier);
@@ -697,7 +697,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             return null;
         }
 
-        public IEnumerable<EncounterType> GetArrayEncounterType(JSONObject jsonObject, string key, bool isOptional)
+        public IEnumerable<EncounterType> GetArrayEncounterType(JSONObject jsonObject, string key, bool isOptional = false)
         {
             List<EncounterType> encounterTypes = new List<EncounterType>();
             IEnumerable<string> encounterStrings = GetArrayStr(jsonObject, key, isOptional);
@@ -713,7 +713,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             return encounterTypes;
         }
 
-        public IEnumerable<Item> GetArrayItemTypes(JSONObject jsonObject, string key, bool isOptional)
+        public IEnumerable<Item> GetArrayItemTypes(JSONObject jsonObject, string key, bool isOptional = false)
         {
             List<Item> itemTypes = new List<Item>();
             IEnumerable<string> itemStrings = GetArrayStr(jsonObject, key, isOptional);
@@ -754,7 +754,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             }
         }
 
-        public EffectDefinition GetEffectDefinition(JSONObject jsonObject, string key, bool isOptional, bool isChildEffect = false)
+        public EffectDefinition GetEffectDefinition(JSONObject jsonObject, string key, bool isOptional = false, bool isChildEffect = false)
         {
             JSONObject jObject = GetObject(jsonObject, key, isOptional);
             if (jObject != null)
@@ -824,7 +824,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             return perilDef;
         }
 
-        public SkillDefinition GetSkillDefinition(JSONObject jsonObject, string key, bool isOptional)
+        public SkillDefinition GetSkillDefinition(JSONObject jsonObject, string key, bool isOptional = false)
         {
             string skillIdentifier = GetString(jsonObject, key, isOptional);
             if (skillIdentifier != null)
@@ -870,7 +870,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             return null;
         }
 
-        public PerilOptionDefinition GetPerilOptionDefinition(JSONObject jsonObject, string key, bool isOptional)
+        public PerilOptionDefinition GetPerilOptionDefinition(JSONObject jsonObject, string key, bool isOptional = false)
         {
             JSONObject jObject = GetObject(jsonObject, key, isOptional);
             if (jObject != null)

@@ -21,7 +21,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             Identifier = GetString(jsonObject, "identifier");
             Title = GetString(jsonObject, "title");
             TalentDefinitions = GetArrayTalentDefinitions(jsonObject, "talents");
-            IsBasic = GetBoolean(jsonObject, "isBasic", defaultValue:true);
+            IsBasic = GetBoolean(jsonObject, "isBasic", true, true);
         }
 
         IEnumerable<TalentDefinition> GetArrayTalentDefinitions(Boomlagoon.JSON.JSONObject jsonObject, string key, bool isOptional = false)
