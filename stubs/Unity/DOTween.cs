@@ -1,0 +1,192 @@
+// Stand-in for DOTween (DG.Tweening): a tween jumps to its end value at once and calls its start and complete callbacks.
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DG.Tweening
+{
+    public delegate void TweenCallback();
+
+    public enum Ease
+    {
+        Unset,
+        Linear,
+        InSine,
+        OutSine,
+        InOutSine,
+        InQuad,
+        OutQuad,
+        InOutQuad,
+        OutBack,
+        InBack,
+        OutBounce
+    }
+
+    public enum LoopType
+    {
+        Restart,
+        Yoyo,
+        Incremental
+    }
+
+    public enum RotateMode
+    {
+        Fast,
+        FastBeyond360,
+        WorldAxisAdd,
+        LocalAxisAdd
+    }
+
+    public class Tween
+    {
+        readonly Action<float> apply;
+        object target;
+        bool endless;
+
+        internal Tween(object target, Action<float> apply)
+        {
+            this.target = target;
+            this.apply = apply;
+            apply?.Invoke(1f);
+        }
+
+        internal object Target => target;
+
+        public bool IsActive() => endless;
+
+        public bool IsPlaying() => endless;
+
+        public YieldInstruction WaitForCompletion() => null;
+
+        public void Kill(bool complete = false)
+        {
+            endless = false;
+        }
+
+        public void Complete()
+        {
+        }
+
+        internal void Loop(int loops, LoopType loopType)
+        {
+            endless = loops < 0;
+            // A yoyo that runs an even (or endless) number of times is left at its start.
+            if (loopType == LoopType.Yoyo && (endless || loops % 2 == 0))
+            {
+                apply?.Invoke(0f);
+            }
+        }
+
+        internal void Fire(TweenCallback action, bool atEnd)
+        {
+            if (!atEnd || !endless)
+            {
+                action?.Invoke();
+            }
+        }
+    }
+
+    public class Tweener : Tween
+    {
+        internal Tweener(object target, Action<float> apply) : base(target, apply)
+        {
+        }
+    }
+
+    public static class DOTween
+    {
+        public static int Kill(object targetOrId, bool complete = false) => 0;
+
+        public static int KillAll(bool complete = false) => 0;
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
+
+        public static T SetDelay<T>(this T t, float delay) where T : Tween => t;
+
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
+        {
+            t.Loop(loops, LoopType.Restart);
+            return t;
+        }
+
+        public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
+        {
+            t.Loop(loops, loopType);
+            return t;
+        }
+
+        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
+
+        public static T SetId<T>(this T t, object id) where T : Tween => t;
+
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.Fire(action, false);
+            return t;
+        }
+
+        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.Fire(action, true);
+            return t;
+        }
+
+        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
+        {
+            t.Fire(action, true);
+            return t;
+        }
+    }
+
+    public static class ShortcutExtensions
+    {
+        static Tweener To<T>(object target, T from, T to, Func<T, T, float, T> lerp, Action<T> set)
+        {
+            return new Tweener(target, f => set(lerp(from, to, f)));
+        }
+
+        static Vector3 Lerp3(Vector3 a, Vector3 b, float f) => f >= 1f ? b : f <= 0f ? a : Vector3.Lerp(a, b, f);
+        static Vector2 Lerp2(Vector2 a, Vector2 b, float f) => f >= 1f ? b : f <= 0f ? a : Vector2.Lerp(a, b, f);
+        static float Lerp1(float a, float b, float f) => f >= 1f ? b : f <= 0f ? a : Mathf.Lerp(a, b, f);
+        static Color LerpC(Color a, Color b, float f) => f >= 1f ? b : f <= 0f ? a : Color.Lerp(a, b, f);
+        static Rect LerpR(Rect a, Rect b, float f) => f >= 1f ? b : a;
+
+        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => To(t, t.position, endValue, Lerp3, v => t.position = v);
+
+        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => To(t, t.localPosition, endValue, Lerp3, v => t.localPosition = v);
+
+        public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) => To(t, t.localScale, endValue, Lerp3, v => t.localScale = v);
+
+        public static Tweener DOScale(this Transform t, float endValue, float duration) => t.DOScale(new Vector3(endValue, endValue, endValue), duration);
+
+        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) => To(t, t.eulerAngles, endValue, Lerp3, v => t.eulerAngles = v);
+
+        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) => To(t, t.localEulerAngles, endValue, Lerp3, v => t.localEulerAngles = v);
+
+        public static Tweener DOBlendableRotateBy(this Transform t, Vector3 byValue, float duration, RotateMode mode = RotateMode.Fast) => To(t, t.eulerAngles, t.eulerAngles + byValue, Lerp3, v => t.eulerAngles = v);
+
+        public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) => To(t, t.anchoredPosition, endValue, Lerp2, v => t.anchoredPosition = v);
+
+        public static Tweener DOAnchorPosY(this RectTransform t, float endValue, float duration, bool snapping = false) => To(t, t.anchoredPosition, new Vector2(t.anchoredPosition.x, endValue), Lerp2, v => t.anchoredPosition = v);
+
+        public static Tweener DOSizeDelta(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) => To(t, t.sizeDelta, endValue, Lerp2, v => t.sizeDelta = v);
+
+        public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) => To(g, g.alpha, endValue, Lerp1, v => g.alpha = v);
+
+        public static Tweener DOFade(this Graphic g, float endValue, float duration)
+        {
+            Color end = g.color;
+            end.a = endValue;
+            return g.DOColor(end, duration);
+        }
+
+        public static Tweener DOColor(this Graphic g, Color endValue, float duration) => To(g, g.color, endValue, LerpC, v => g.color = v);
+
+        public static Tweener DOPixelRect(this Camera c, Rect endValue, float duration) => To(c, c.pixelRect, endValue, LerpR, v => c.pixelRect = v);
+
+        public static int DOKill(this Component target, bool complete = false) => 0;
+    }
+}

@@ -1,0 +1,108 @@
+// Stand-in for the Parse SDK for Unity: objects keep their fields in memory; no server is called, so a query fails.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Parse
+{
+    public class ParseException : Exception
+    {
+        public enum ErrorCode
+        {
+            OtherCause = -1,
+            ConnectionFailed = 100
+        }
+
+        public ParseException(ErrorCode code, string message) : base(message)
+        {
+            Code = code;
+        }
+
+        public ErrorCode Code { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ParseClassNameAttribute : Attribute
+    {
+        public ParseClassNameAttribute(string className)
+        {
+            ClassName = className;
+        }
+
+        public string ClassName { get; }
+    }
+
+    public class ParseObject
+    {
+        readonly Dictionary<string, object> fields = new Dictionary<string, object>();
+
+        public string ObjectId { get; set; }
+        public DateTime? CreatedAt { get; set; }
+        public DateTime? UpdatedAt { get; set; }
+
+        public object this[string key]
+        {
+            get { return fields[key]; }
+            set { fields[key] = value; }
+        }
+
+        public static void RegisterSubclass<T>() where T : ParseObject, new()
+        {
+        }
+
+        public bool ContainsKey(string key) => fields.ContainsKey(key);
+
+        public T Get<T>(string key) => (T)fields[key];
+
+        public bool TryGetValue<T>(string key, out T result)
+        {
+            if (fields.TryGetValue(key, out object value) && value is T typed)
+            {
+                result = typed;
+                return true;
+            }
+            result = default(T);
+            return false;
+        }
+    }
+
+    public class ParseFile
+    {
+        public ParseFile(string name, Uri url)
+        {
+            Name = name;
+            Url = url;
+        }
+
+        public string Name { get; }
+        public Uri Url { get; }
+    }
+
+    public class ParseQuery<T> where T : ParseObject
+    {
+        public ParseQuery(string className)
+        {
+        }
+
+        public ParseQuery<T> WhereGreaterThan(string key, object value) => this;
+
+        public ParseQuery<T> WhereEqualTo(string key, object value) => this;
+
+        public Task<IEnumerable<T>> FindAsync() => Task.FromException<IEnumerable<T>>(new ParseException(ParseException.ErrorCode.ConnectionFailed, "No Parse server is reachable."));
+    }
+
+    public static class ParseExtensions
+    {
+        public static Task<T> OnMainThread<T>(this Task<T> task) => task;
+
+        public static Task OnMainThread(this Task task) => task;
+    }
+
+    public class ParseInitializeBehaviour : MonoBehaviour
+    {
+        public string applicationID;
+        public string dotnetKey;
+        public string serverURL;
+    }
+}
