@@ -237,6 +237,24 @@ namespace Steamworks
         }
     }
 
+    // No Steam Cloud: there is no file to list, read or write.
+    public static class SteamRemoteStorage
+    {
+        public static int GetFileCount() => 0;
+
+        public static string GetFileNameAndSize(int iFile, out int pnFileSizeInBytes)
+        {
+            pnFileSizeInBytes = 0;
+            return "";
+        }
+
+        public static bool FileExists(string pchFile) => false;
+        public static int GetFileSize(string pchFile) => 0;
+        public static int FileRead(string pchFile, byte[] pvData, int cubDataToRead) => 0;
+        public static bool FileWrite(string pchFile, byte[] pvData, int cubData) => false;
+        public static bool FileDelete(string pchFile) => false;
+    }
+
     public static class SteamUserStats
     {
         public static bool RequestCurrentStats() => false;

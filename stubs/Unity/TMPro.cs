@@ -59,6 +59,17 @@ namespace TMPro
         public bool enableVertexGradient { get; set; }
         public TMP_ColorGradient colorGradientPreset { get; set; }
         public int maxVisibleCharacters { get; set; } = 99999;
+        public float alpha
+        {
+            get { return color.a; }
+            set
+            {
+                Color c = color;
+                c.a = value;
+                color = c;
+            }
+        }
+
         public float preferredWidth => content.Length * fontSize * 0.5f;
         public float preferredHeight => fontSize;
 

@@ -76,6 +76,8 @@ namespace UnityEngine.EventSystems
         public Camera pressEventCamera { get; set; }
         public Camera enterEventCamera { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
+
+        public bool IsPointerMoving() => delta != Vector2.zero;
     }
 
     public interface IEventSystemHandler

@@ -113,6 +113,7 @@ namespace UnityEngine
         Return = 13,
         Escape = 27,
         Space = 32,
+        RightShift = 303,
         LeftShift = 304,
         LeftControl = 306,
         Mouse0 = 323

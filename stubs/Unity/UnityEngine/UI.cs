@@ -122,6 +122,11 @@ namespace UnityEngine.UI
 
         public virtual bool IsInteractable() => isInteractable && isActiveAndEnabled;
 
+        // Navigation neighbours come from the layout on screen; the stand-in has none.
+        public virtual Selectable FindSelectableOnUp() => null;
+
+        public virtual Selectable FindSelectableOnDown() => null;
+
         public virtual void Select()
         {
             EventSystem.current.SetSelectedGameObject(gameObject);
@@ -308,7 +313,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    public class InputField : Selectable, IPointerClickHandler
     {
         public class OnChangeEvent : UnityEvent<string>
         {
@@ -339,6 +344,11 @@ namespace UnityEngine.UI
                     onValueChanged.Invoke(v);
                 }
             }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            ActivateInputField();
         }
 
         public void ActivateInputField()
@@ -502,8 +512,28 @@ namespace UnityEngine.UI
     {
     }
 
+    public class GraphicRaycaster : UIBehaviour
+    {
+    }
+
     public class CanvasScaler : UIBehaviour
     {
+        public enum ScaleMode
+        {
+            ConstantPixelSize,
+            ScaleWithScreenSize,
+            ConstantPhysicalSize
+        }
+
+        public enum ScreenMatchMode
+        {
+            MatchWidthOrHeight,
+            Expand,
+            Shrink
+        }
+
+        public ScaleMode uiScaleMode { get; set; }
+        public ScreenMatchMode screenMatchMode { get; set; }
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
         public float matchWidthOrHeight { get; set; }
     }
