@@ -45,7 +45,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             IsEndingState = true;
             ReturnAllEncounterDiceToGeneralSupply();
             MoveCard(CurrentEncounterCardController, Discard);
-            DeactivateAll(includeThisStateEffect: true);
+            DeactivateAll();
             SetNextState(StateType.EndOfEncounter);
             StartWatchingActions();
         }

@@ -28,7 +28,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 if (IsTakeDamageAction(action, (TakeDamageAction a) => a.TakeDamageReason == TakeDamageReason.StairsTokens))
                 {
                     TakeDamageAction = action as TakeDamageAction;
-                    UseSkill(OwnerSkillController);
+                    UseSkill(OwnerSkillController, null);
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 MoveDie(PoisonDie, OutOfGame, MoveDieReason.Effect);
             }            
-            ResistPoison(null, force: true);
+            ResistPoison(null, autoSucceed: true);
         }
     }
 }

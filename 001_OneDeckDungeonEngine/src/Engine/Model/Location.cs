@@ -158,7 +158,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
 			}
 		}
 
-		public IEnumerable<EncounterCard> EncounterCards => Cards.Where(c => c.IsEncounter).Select(c => c.ToEncounter());
+		public IEnumerable<EncounterCard> EncounterCards => Cards.Where(c => c != null && c.IsEncounter).Select(c => c.ToEncounter());
 
 		public Location(LocationType locationType, object owner, int? numberOfCardSlots = null)
 		{

@@ -106,7 +106,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         private void SetDieCombosThenSelectAndRerollDice(DieType dieType)
         {
-            RerollableDieCombos = new DieCombo[] { new DieCombo(dieType) };
+            RerollableDieCombos = new DieCombo[] { new DieCombo(dieType, null) };
             SelectAndRerollDice();
             RerollableDieCombos = null;
         }
@@ -143,7 +143,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                         {
                             automaticallyRerollableDice = rerollableDiceOfHero.ToList();
                         }
-                        ActivateSelectDice(rerollableDiceOfHero, Quantity, (SelectDiceActivation a) => ActivateRollDice(a.SelectedDice, RollDiceReason.RerollDice, a.DecisionMakers.First()), hero.ToEnumerable(), SelectDiceReason.RerollDice, automaticallyRerollableDice: automaticallyRerollableDice);
+                        ActivateSelectDice(rerollableDiceOfHero, Quantity, (SelectDiceActivation a) => ActivateRollDice(a.SelectedDice, RollDiceReason.RerollDice, a.DecisionMakers.First()), hero.ToEnumerable(), SelectDiceReason.RerollDice, suggestedSelection: automaticallyRerollableDice);
                     }
                 }
             }

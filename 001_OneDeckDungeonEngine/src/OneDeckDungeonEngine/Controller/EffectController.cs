@@ -491,7 +491,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             return false;
         }
 
-        public virtual bool IsEffectLimitedByAvailableDice(Activation activation, int? choiceIndex)
+        public virtual bool IsEffectLimitedByAvailableDice(Activation activation, int? choiceIndex = null)
         {
             return false;
         }

@@ -161,7 +161,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 Int32 heroicValue = this.DiceBeingConverted.OrderBy(d => d.CurrentValue.Value).Select(d => d.CurrentValue.Value).First();
 
-                this.MoveDice(this.DiceBeingConverted, this.GeneralSupply, MoveDieReason.ReturningToGeneralSupply, useContext: true);
+                this.MoveDice(this.DiceBeingConverted, this.GeneralSupply, MoveDieReason.ReturningToGeneralSupply, notifyEffects: true);
 
                 // SetValue of the converted heroic die.
                 this.ConvertedHeroicDie.SetValue(heroicValue);

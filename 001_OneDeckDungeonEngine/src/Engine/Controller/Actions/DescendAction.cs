@@ -12,7 +12,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public override void DoActivation()
         {
-            this.DeactivateAll(destroyingAll: true);
+            this.DeactivateAll();
 
             this.Descend();
         }

@@ -53,7 +53,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 			heroicDiceInSupply = heroicDiceInSupply.Take(actualNumberToRoll).ToList();
 			if(actualNumberToRoll > 0)
 			{
-				MoveDice(heroicDiceInSupply, OwnerHeroCardController.DicePool);
+				MoveDice(heroicDiceInSupply, OwnerHeroCardController.DicePool, MoveDieReason.Effect);
 				ActivateRollDice(heroicDiceInSupply, RollDiceReason.HeroicFeat, DecisionMakers.First(), (activation) => 
 				                 {
 				                 	CheckForPenaltyResponse(activation);
@@ -72,7 +72,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 			if (activation.DiceToRoll.Any(d => d.IsCurrentValue(1)))
 			{
 				TakeDamage(1, TakeDamageReason.Effect, OwnerHeroCardController);
-				SpendTime(3);
+				SpendTime(3, SpendTimeReason.Effect);
 			}
 			
 			GameController.AfterAction(activation.RollDiceAction);		

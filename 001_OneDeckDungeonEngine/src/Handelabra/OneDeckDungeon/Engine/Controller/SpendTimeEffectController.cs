@@ -74,7 +74,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 int? who = null;
 
-                if (DoesGameActionMeetCondition(gameAction, timing, out who))
+                if (DoesGameActionMeetCondition(gameAction, timing, ref who))
                 {
                     bool gameActionMeetsOtherConditions = true;
 

@@ -77,7 +77,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 					useActiveRule = false;
 				}
 
-				ActivateChallengeBox(cbc, useDefaultActiveRule: useActiveRule);
+				ActivateChallengeBox(cbc, useActiveRule);
 			}
 		}
 

@@ -40,8 +40,8 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public override void AfterAction(GameAction action)
         {
-            int? num;
-            if (DoesGameActionMeetCondition(action, ActionTiming.After, out num))
+            int? num = null;
+            if (DoesGameActionMeetCondition(action, ActionTiming.After, ref num))
             {
                 if (DoConditionsHaveConditionType(ConditionType.DieValuesRolled))
                 {

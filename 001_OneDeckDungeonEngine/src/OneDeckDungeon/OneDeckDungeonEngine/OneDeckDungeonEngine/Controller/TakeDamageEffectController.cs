@@ -12,9 +12,9 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public override void AfterAction(GameAction action)
         {
-            int? num;
+            int? num = null;
             if ((IsChangeStateAction(action) && IsConditionMet()) ||
-                DoesGameActionMeetCondition(action, ActionTiming.After, out num))
+                DoesGameActionMeetCondition(action, ActionTiming.After, ref num))
             {
                 DoEffect();
             }

@@ -86,7 +86,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             return HeroicFeat == feat;
         }
 
-        public void SpendTimeToRollDice(int timeToSpend, int numberOfDiceToRoll, DieType dieTypeToRoll, bool discardOneAfterwards, bool notifyEffects, Action afterDiscardResponse = null)
+        public void SpendTimeToRollDice(int timeToSpend, int numberOfDiceToRoll, DieType dieTypeToRoll, bool discardOneAfterwards = false, bool notifyEffects = true, Action afterDiscardResponse = null)
         {
             Action response = () =>
             {

@@ -18,8 +18,8 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
 		public override void AfterAction(GameAction action)
 		{
-			int? amount;
-			if (DoesGameActionMeetCondition(action, ActionTiming.After, out amount))
+			int? amount = null;
+			if (DoesGameActionMeetCondition(action, ActionTiming.After, ref amount))
 			{
 				SelectDiceActivation selectDice = FindActivations<SelectDiceActivation>().FirstOrDefault();
 				if (selectDice != null)
