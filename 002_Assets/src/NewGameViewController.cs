@@ -531,11 +531,11 @@ namespace Handelabra.OneDeckDungeon.View
 					// core game can swap between standard or hybrid decks
 					if (newgame.DeckTypes.Count == 1)
 					{
-						newgame.SetDeckTypes(DeckType.Standard, DeckType.Forest);
+						newgame.SetDeckTypes(DeckType.BaseGame, DeckType.ForestOfShadows);
 					}
 					else
 					{
-						newgame.SetDeckTypes(DeckType.Standard);
+						newgame.SetDeckTypes(DeckType.BaseGame);
 					}
 				}
 				else if (dungeon.ExpansionIdentifier == "ForestOfShadows")
@@ -543,11 +543,11 @@ namespace Handelabra.OneDeckDungeon.View
 					// forest of shadows can swap between forest or hybrid decks
 					if (newgame.DeckTypes.Count == 1)
 					{
-						newgame.SetDeckTypes(DeckType.Standard, DeckType.Forest);
+						newgame.SetDeckTypes(DeckType.BaseGame, DeckType.ForestOfShadows);
 					}
 					else
 					{
-						newgame.SetDeckTypes(DeckType.Forest);
+						newgame.SetDeckTypes(DeckType.ForestOfShadows);
 					}
 				}
 				else
@@ -555,15 +555,15 @@ namespace Handelabra.OneDeckDungeon.View
 					// other dungeons cycle through standard, forest and hybrid decks
 					if (newgame.DeckTypes.Count == 2)
 					{
-						newgame.SetDeckTypes(DeckType.Standard);
+						newgame.SetDeckTypes(DeckType.BaseGame);
 					}
-					else if (newgame.DeckTypes.First() == DeckType.Standard)
+					else if (newgame.DeckTypes.First() == DeckType.BaseGame)
 					{
-						newgame.SetDeckTypes(DeckType.Forest);
+						newgame.SetDeckTypes(DeckType.ForestOfShadows);
 					}
 					else
 					{
-						newgame.SetDeckTypes(DeckType.Standard, DeckType.Forest);
+						newgame.SetDeckTypes(DeckType.BaseGame, DeckType.ForestOfShadows);
 					}
 				}
 				UpdateDeckButtonLabel();
@@ -572,7 +572,7 @@ namespace Handelabra.OneDeckDungeon.View
 
 		void ShowDeckButton(DungeonCardController dungeon)
 		{
-			if (DLCHelper.IsDeckPlayable(DeckType.Forest))
+			if (DLCHelper.IsDeckPlayable(DeckType.ForestOfShadows))
 			{
 				var newgame = NewGameDataContainer.Instance;
                 DeckButton.gameObject.SetActive(true);
@@ -580,7 +580,7 @@ namespace Handelabra.OneDeckDungeon.View
                 if (dungeon.ExpansionIdentifier == "BaseGame")
 				{
 					// core game can swap between standard or hybrid decks
-					if (newgame.DeckTypes.Count == 1 && newgame.DeckTypes.Contains(DeckType.Forest))
+					if (newgame.DeckTypes.Count == 1 && newgame.DeckTypes.Contains(DeckType.ForestOfShadows))
 					{
 						reset = true;
 					}
@@ -588,7 +588,7 @@ namespace Handelabra.OneDeckDungeon.View
 				else if (dungeon.ExpansionIdentifier == "ForestOfShadows")
 				{
 					// forest of shadows can swap between forest or hybrid decks
-					if (newgame.DeckTypes.Count == 1 && newgame.DeckTypes.Contains(DeckType.Standard))
+					if (newgame.DeckTypes.Count == 1 && newgame.DeckTypes.Contains(DeckType.BaseGame))
 					{
 						reset = true;
 					}
@@ -610,10 +610,10 @@ namespace Handelabra.OneDeckDungeon.View
 			{
 				switch (newgame.DeckTypes.First())
 				{
-					case DeckType.Standard:
+					case DeckType.BaseGame:
 						label = "Standard Deck";
 						break;
-					case DeckType.Forest:
+					case DeckType.ForestOfShadows:
 						label = "Forest Deck";
 						break;
 				}

@@ -128,7 +128,7 @@ namespace Handelabra.OneDeckDungeon.View
 		{
 			var characters = new Dictionary<string, Engine.Model.Checklist>();
 			characters["Mage"] = this._controller.Checklist;
-			var game = new Game("DragonsCave", new string[] { "Mage" }, GameConstants.CoreGamePotions, null, Difficulty.Normal, characters, null);
+			var game = new Game("DragonsCave", new string[] { "Mage" }, GameConstants.CoreGamePotions, null, Difficulty.Veteran, characters, null);
 			var gameController = new GameController(game);
 			var skillController = gameController.HeroCardControllers.First().BasicSkillController;
 			Debug.Log("Showing basic skill: " + skillController);

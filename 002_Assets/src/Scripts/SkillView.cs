@@ -11,7 +11,6 @@ using Handelabra.OneDeckDungeon;
 using Handelabra.OneDeckDungeon.Engine;
 using UnityEngine.Events;
 using System.Collections;
-using Handelabra.OneDeckDungeon.Model;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
 

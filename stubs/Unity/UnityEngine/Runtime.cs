@@ -116,6 +116,7 @@ namespace UnityEngine
         RightShift = 303,
         LeftShift = 304,
         LeftControl = 306,
+        Menu = 319,
         Mouse0 = 323
     }
 

@@ -28,8 +28,8 @@ namespace Handelabra.OneDeckDungeon.View
 		public static Dictionary<DieType, Color> BoxHighlightColors = new Dictionary<DieType, Color>
 		{
 			{ DieType.Magic, HexColor.HexToRGB("d7006a") },
-			{ DieType.Ranged, HexColor.HexToRGB("0067ff") },
-			{ DieType.Melee, HexColor.HexToRGB("ffae00") },
+			{ DieType.Agility, HexColor.HexToRGB("0067ff") },
+			{ DieType.Strength, HexColor.HexToRGB("ffae00") },
 		};
 
 		public static Dictionary<DungeonDifficulty, Color> DungeonDifficultyColors = new Dictionary<DungeonDifficulty, Color>
@@ -37,7 +37,7 @@ namespace Handelabra.OneDeckDungeon.View
 			{ DungeonDifficulty.Easy, HexColor.HexToRGB("22411d") },
 			{ DungeonDifficulty.Medium, HexColor.HexToRGB("825321") },
 			{ DungeonDifficulty.Hard, HexColor.HexToRGB("481211") },
-			{ DungeonDifficulty.Expert, HexColor.HexToRGB("301230") },
+			{ DungeonDifficulty.VeryHard, HexColor.HexToRGB("301230") },
 		};
 		#endregion Colors
 
@@ -267,49 +267,43 @@ namespace Handelabra.OneDeckDungeon.View
 		#region String Constants
 		public static Dictionary<SelectCardsReason, string> SelectHeroButtonTitles = new Dictionary<SelectCardsReason, string>()
 		{
-			{ SelectCardsReason.Add, "Mine!" },
-			{ SelectCardsReason.Reveal, "Mine!" },
-			{ SelectCardsReason.OtherRevealsIfYouTake, "I'll get dice first!" },
-			{ SelectCardsReason.ReplaceRevealedHeroic, "I'll roll {Heroic}" },
-			{ SelectCardsReason.ReplaceRevealedHeroicRule, "I'll take {Heroic}" },
-			{ SelectCardsReason.Heal, "Heal me!" },
-			{ SelectCardsReason.RerollDice, "Reroll my dice!" },
-			{ SelectCardsReason.RevealDice, "Roll my dice!" },
-			{ SelectCardsReason.Drink, "I'll drink {Potion}" },
-			{ SelectCardsReason.OtherRevealsHealthIfYouFlee, "I'll take extra {Health}" },
-			{ SelectCardsReason.AddRevealedHealthToSelf, "I'll take {Health}" },
-			{ SelectCardsReason.AddRevealedTwoHealthToSelf, "I'll take {Health}{Health}" },
-			{ SelectCardsReason.AddRevealedPoisonToSelf, "I'll take {Poison}" },
-			{ SelectCardsReason.AddRevealedPoisonToSelfIfYouFlee, "I'll take extra {Poison}" },
-			{ SelectCardsReason.RemovePoisonFromSelfIfYouFlee, "I'll remove {Poison}" },
-			{ SelectCardsReason.AddRevealedPoisonToSelfAndRemoveFromSelf, "I'll convert {Poison} to {Health}" },
+			{ SelectCardsReason.HeroToGainItem, "Mine!" },
+			{ SelectCardsReason.HeroToGainSkill, "Mine!" },
+			{ SelectCardsReason.HeroToGatherDiceFirst, "I'll get dice first!" },
+			{ SelectCardsReason.HeroToGetBonusHeroicDie, "I'll roll {Heroic}" },
+			{ SelectCardsReason.HeroToGetConvertedHeroicDie, "I'll take {Heroic}" },
+			{ SelectCardsReason.HeroToHeal, "Heal me!" },
+			{ SelectCardsReason.HeroToRerollDice, "Reroll my dice!" },
+			{ SelectCardsReason.HeroToRollDice, "Roll my dice!" },
+			{ SelectCardsReason.HeroToUsePotion, "I'll drink {Potion}" },
+			{ SelectCardsReason.HeroToTakeExtraDamage, "I'll take extra {Health}" },
+			{ SelectCardsReason.HeroToTakeOneDamage, "I'll take {Health}" },
+			{ SelectCardsReason.HeroToTakeTwoDamage, "I'll take {Health}{Health}" },
+			{ SelectCardsReason.HeroToTakeOnePoison, "I'll take {Poison}" },
+			{ SelectCardsReason.HeroToTakeExtraPoison, "I'll take extra {Poison}" },
+			{ SelectCardsReason.HeroToRemovePoison, "I'll remove {Poison}" },
+			{ SelectCardsReason.ConvertingPoisonToWound, "I'll convert {Poison} to {Health}" },
 		};
 
 		public static Dictionary<StateType, string> StateTypeNames = new Dictionary<StateType, string>()
 		{
-			{ StateType.Start, "Start of Turn" },
-			{ StateType.PlayerTurn_EncounterStart, "Start of Turn" },
-			{ StateType.MenuState, "Start of Turn" },
-			{ StateType.ChooseDungeonRoom, "Exploring" },
-			{ StateType.EnterRoom, "Enter a Room" },
-			{ StateType.DescendOrStay, "Descend or Stay" },
+			{ StateType.StartOfTurn, "Start of Turn" },
+			{ StateType.ChooseDungeonOption, "Exploring" },
+			{ StateType.OpenDoor, "Enter a Room" },
+			{ StateType.Descend, "Descend or Stay" },
 			{ StateType.StartOfEncounter, "Start of Encounter" },
-			{ StateType.StartOfEncounter_Hallway, "Start of Encounter" },
-			{ StateType.EncounterChoice, "Choose Peril Option" },
-			{ StateType.EncounterChoice_Hallway, "Choose Peril Option" },
-			{ StateType.UseHeroicFeatOfClarity, "Use Heroic Feat" },
-			{ StateType.SelectAndRollDice, "Gather & Roll Dice" },
-			{ StateType.SelectAndRollDice_Hallway, "Gather & Roll Dice" },
-			{ StateType.UseSkills_PlaceDice, "Use Skills & Place Dice" },
+			{ StateType.ChoosePerilOption, "Choose Peril Option" },
+			{ StateType.UseHeroicFeat, "Use Heroic Feat" },
+			{ StateType.GatherDice, "Gather & Roll Dice" },
+			{ StateType.RollDice, "Gather & Roll Dice" },
+			{ StateType.UseSkillsPlaceDice, "Use Skills & Place Dice" },
 			{ StateType.SufferConsequences, "Suffer Consequences" },
 			{ StateType.StartOfRound, "Start of Round" },
-			{ StateType.PlayerTurn_RoundStart, "Start of Round" },
-			{ StateType.StrikeBoss, "Strike the Boss" },
+			{ StateType.StrikeTheBoss, "Strike the Boss" },
 			{ StateType.EndOfRound, "End of Round" },
 			{ StateType.ClaimLoot, "Claim Loot" },
-			{ StateType.DrawCardAndEndTurn, "End of Turn" },
-			{ StateType.PlayerTurn_EndOfTurn, "End of Turn" },
-			{ StateType.ResolvePoison, "Resist Poison" },
+			{ StateType.EndOfTurn, "End of Turn" },
+			{ StateType.ResistPoison, "Resist Poison" },
 		};
 		#endregion String Constants
 

@@ -66,7 +66,7 @@ namespace Handelabra.OneDeckDungeon.View
 			string deckIdentifier = (DeckType == DeckType.Treasure) ? "Healing" : "Cure";
 
 			// Create a View for every skill in the core game.
-			var game = new Game("DragonsCave", heroIdentifiers, new List<string>{deckIdentifier}, null, Difficulty.Normal, null, new List<DeckType>{DeckType});
+			var game = new Game("DragonsCave", heroIdentifiers, new List<string>{deckIdentifier}, null, Difficulty.Veteran, null, new List<DeckType>{DeckType});
 			var controller = new GameController(game);
 
 			var identifiers = new HashSet<string>();
@@ -132,7 +132,7 @@ namespace Handelabra.OneDeckDungeon.View
 				if (!neverTalent)
 				{
 					allChosen.SetChosenFocus(fc.Identifier);
-					game = new Game("DragonsCave", new List<string>{"Archer"}, GameConstants.CoreGamePotions, null, Difficulty.Normal, deckChecklists);
+					game = new Game("DragonsCave", new List<string>{"Archer"}, GameConstants.CoreGamePotions, null, Difficulty.Veteran, deckChecklists);
 					controller = new GameController(game);
 					foreach (var talentController in controller.HeroCardControllers.First().TalentSkillControllers)
 					{
@@ -150,7 +150,7 @@ namespace Handelabra.OneDeckDungeon.View
 			foreach (var bc in allChosen.BasicSkillCardDefinitions)
 			{
 				allChosen.SetChosenBasicSkill(bc.Identifier);
-				game = new Game("DragonsCave", new List<string>{"Archer"}, GameConstants.CoreGamePotions, null, Difficulty.Normal, deckChecklists);
+				game = new Game("DragonsCave", new List<string>{"Archer"}, GameConstants.CoreGamePotions, null, Difficulty.Veteran, deckChecklists);
 				controller = new GameController(game);
 				var view = this.CreateView(prefab);
 				var basicController = controller.HeroCardControllers.First().BasicSkillController;

@@ -94,7 +94,7 @@ namespace Handelabra.OneDeckDungeon.View
         }
         public void ReplaceActiveGoal(TutorialGoal oldGoal, TutorialGoal newGoal)
         {
-            _activeGoals.Replace(oldGoal, newGoal);
+            _activeGoals[_activeGoals.IndexOf(oldGoal)] = newGoal;
         }
 
         public TutorialPopup GetPopup(StateType? state = null, string action = null, string variant = null, string activation = null)

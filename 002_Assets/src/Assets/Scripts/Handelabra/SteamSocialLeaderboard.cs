@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Steamworks;
+using Range = UnityEngine.SocialPlatforms.Range;
 
 namespace Handelabra {
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Handelabra.OneDeckDungeon.Model;
 using System.Text;
 using System.Linq;
 using UnityEngine.EventSystems;

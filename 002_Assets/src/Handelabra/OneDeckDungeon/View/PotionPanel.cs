@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-using EngineCommon;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.View;
 

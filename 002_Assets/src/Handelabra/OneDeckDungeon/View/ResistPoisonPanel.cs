@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
-using EngineCommon;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 
 namespace Handelabra.OneDeckDungeon.View

@@ -5,7 +5,6 @@ using System.Linq;
 using Handelabra;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
-using Handelabra.OneDeckDungeon.Engine.ViewModel;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;

@@ -3,7 +3,6 @@ using Handelabra.OneDeckDungeon.Engine.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Handelabra.OneDeckDungeon.Engine.ViewModel;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using Handelabra.OneDeckDungeon.Engine.Model;
-using Handelabra.OneDeckDungeon.Common;
 using System.Runtime.Serialization.Formatters.Binary;
 using Steamworks;
 using Handelabra.OneDeckDungeon.Engine;
@@ -518,7 +517,7 @@ namespace Handelabra.OneDeckDungeon.View
                 }
 
                 AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
-                loadedObject = bf.UnsafeDeserialize(stream, null);
+                loadedObject = bf.Deserialize(stream);
                 Debug.Log("Successfully loaded data from " + name + " (" + filename + ")");
             }
             catch (Exception ex)

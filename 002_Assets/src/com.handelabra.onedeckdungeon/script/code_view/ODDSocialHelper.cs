@@ -117,7 +117,7 @@ namespace Handelabra.OneDeckDungeon.View
 
             if (game.IsGameOver)
             {
-                if (game.GameOverEndingResult == EndingResult.HeroesWin)
+                if (game.GameOverEndingResult == EndingResult.WinBossDefeated)
                 {
                     // Calculate Win statistics.
                     foreach (var hero in game.HeroCardControllers)
@@ -149,7 +149,7 @@ namespace Handelabra.OneDeckDungeon.View
                             else if (GameConstants.ForestOfShadowsDungeons.ContainsAll(campaign.ConqueredDungeonIdentifiers))
                                 achievementsEarned.Add(Achievement_ForestCampaignWin);
 
-                            if (campaign.LowestDifficulty == Difficulty.ThreeDots)
+                            if (campaign.LowestDifficulty == Difficulty.Fearless)
                                 achievementsEarned.Add(Achievement_CampaignWinFearless);
 
                             if (campaign.NumberOfGames == 5)
@@ -164,17 +164,17 @@ namespace Handelabra.OneDeckDungeon.View
                     }
 
                     // Calculate difficulty awards.
-                    if (game.Game.Difficulty >= Difficulty.TwoDots)
+                    if (game.Game.Difficulty >= Difficulty.Veteran)
                     {
-                        string twoDotAchievement = Achievement_Difficulty_Prefix + Difficulty.TwoDots;
+                        string twoDotAchievement = Achievement_Difficulty_Prefix + Difficulty.Veteran;
                         achievementsEarned.Add(twoDotAchievement);
                     }
-                    if (game.Game.Difficulty >= Difficulty.ThreeDots)
+                    if (game.Game.Difficulty >= Difficulty.Fearless)
                     {
-                        string threeDotAchievement = Achievement_Difficulty_Prefix + Difficulty.ThreeDots;
+                        string threeDotAchievement = Achievement_Difficulty_Prefix + Difficulty.Fearless;
                         achievementsEarned.Add(threeDotAchievement);
 
-                        if (game.DungeonCardController.DungeonDifficulty >= Difficulty.TwoDots &&
+                        if (game.DungeonCardController.DungeonDifficulty >= Difficulty.Veteran &&
                             !game.Game.IsUsingChecklists && campaign == null)
                         {
                             achievementsEarned.Add(Achievement_ThreeDotFearless);
@@ -427,7 +427,7 @@ namespace Handelabra.OneDeckDungeon.View
             if (action.GameController.Game.SavedAchievementSupportVersion < InitialAchievementSupportVersion)
                 return;
 
-            if (action.EndingResult == EndingResult.HeroesDefeated)
+            if (action.EndingResult == EndingResult.LoseHeroesDefeated)
             {
                 StateType previousState = action.GameController.CurrentStateController.StateType;
                 if (previousState == StateType.HeroTurn || previousState == StateType.HeroSufferEffect)
@@ -658,8 +658,8 @@ namespace Handelabra.OneDeckDungeon.View
             AddGooglePlayMapping("GOOGLE_PLAY_ACHIEVEMENT_ID_24", Achievement_Defeat_Prefix + "SmolderingRuins");
             AddGooglePlayMapping("GOOGLE_PLAY_ACHIEVEMENT_ID_25", Achievement_Defeat_Prefix + "TheVileRoots");
 
-            AddGooglePlayMapping("GOOGLE_PLAY_ACHIEVEMENT_ID_26", Achievement_Difficulty_Prefix + Difficulty.TwoDots);
-            AddGooglePlayMapping("GOOGLE_PLAY_ACHIEVEMENT_ID_27", Achievement_Difficulty_Prefix + Difficulty.ThreeDots);
+            AddGooglePlayMapping("GOOGLE_PLAY_ACHIEVEMENT_ID_26", Achievement_Difficulty_Prefix + Difficulty.Veteran);
+            AddGooglePlayMapping("GOOGLE_PLAY_ACHIEVEMENT_ID_27", Achievement_Difficulty_Prefix + Difficulty.Fearless);
 
             AddGooglePlayMapping("GOOGLE_PLAY_ACHIEVEMENT_ID_28", Achievement_MaxLevel);
             AddGooglePlayMapping("GOOGLE_PLAY_ACHIEVEMENT_ID_29", Achievement_CompleteChecklist);
@@ -704,28 +704,28 @@ namespace Handelabra.OneDeckDungeon.View
 
         public override void AddGooglePlayLeaderboardMappings()
         {
-            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_01", Leaderboard_Casual_Prefix + Difficulty.Amber);
-            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_02", Leaderboard_Casual_Prefix + Difficulty.OneDot);
-            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_03", Leaderboard_Casual_Prefix + Difficulty.TwoDots);
-            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_04", Leaderboard_Casual_Prefix + Difficulty.ThreeDots);
+            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_01", Leaderboard_Casual_Prefix + Difficulty.Novice);
+            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_02", Leaderboard_Casual_Prefix + Difficulty.Standard);
+            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_03", Leaderboard_Casual_Prefix + Difficulty.Veteran);
+            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_04", Leaderboard_Casual_Prefix + Difficulty.Fearless);
             
-            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_05", Leaderboard_Campaign_Prefix + Difficulty.Amber);
-            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_06", Leaderboard_Campaign_Prefix + Difficulty.OneDot);
-            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_07", Leaderboard_Campaign_Prefix + Difficulty.TwoDots);
-            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_08", Leaderboard_Campaign_Prefix + Difficulty.ThreeDots);
+            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_05", Leaderboard_Campaign_Prefix + Difficulty.Novice);
+            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_06", Leaderboard_Campaign_Prefix + Difficulty.Standard);
+            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_07", Leaderboard_Campaign_Prefix + Difficulty.Veteran);
+            AddGooglePlayMapping("GOOGLE_PLAY_LEADERBOARD_ID_08", Leaderboard_Campaign_Prefix + Difficulty.Fearless);
         }
 
         public override void AddSteamLeaderboardMappings()
         {
-            _steamLeaderboardMap[Leaderboard_Casual_Prefix + Difficulty.Amber] = 2606138;
-            _steamLeaderboardMap[Leaderboard_Casual_Prefix + Difficulty.OneDot] = 2606139;
-            _steamLeaderboardMap[Leaderboard_Casual_Prefix + Difficulty.TwoDots] = 2606140;
-            _steamLeaderboardMap[Leaderboard_Casual_Prefix + Difficulty.ThreeDots] = 2606141;
+            _steamLeaderboardMap[Leaderboard_Casual_Prefix + Difficulty.Novice] = 2606138;
+            _steamLeaderboardMap[Leaderboard_Casual_Prefix + Difficulty.Standard] = 2606139;
+            _steamLeaderboardMap[Leaderboard_Casual_Prefix + Difficulty.Veteran] = 2606140;
+            _steamLeaderboardMap[Leaderboard_Casual_Prefix + Difficulty.Fearless] = 2606141;
 
-            _steamLeaderboardMap[Leaderboard_Campaign_Prefix + Difficulty.Amber] = 2650584;
-            _steamLeaderboardMap[Leaderboard_Campaign_Prefix + Difficulty.OneDot] = 2650585;
-            _steamLeaderboardMap[Leaderboard_Campaign_Prefix + Difficulty.TwoDots] = 2650586;
-            _steamLeaderboardMap[Leaderboard_Campaign_Prefix + Difficulty.ThreeDots] = 2650587;
+            _steamLeaderboardMap[Leaderboard_Campaign_Prefix + Difficulty.Novice] = 2650584;
+            _steamLeaderboardMap[Leaderboard_Campaign_Prefix + Difficulty.Standard] = 2650585;
+            _steamLeaderboardMap[Leaderboard_Campaign_Prefix + Difficulty.Veteran] = 2650586;
+            _steamLeaderboardMap[Leaderboard_Campaign_Prefix + Difficulty.Fearless] = 2650587;
         }
 
         #endregion

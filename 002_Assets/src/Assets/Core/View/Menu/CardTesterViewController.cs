@@ -67,7 +67,7 @@ namespace Handelabra.OneDeckDungeon.View
                 }
             }
 
-            Game gameModel = new Game(dungeonIdentifier, heroIdentifier.ToEnumerable(), GameConstants.CoreGamePotions, null, Difficulty.Normal, null, challengeDeckType.ToEnumerable());
+            Game gameModel = new Game(dungeonIdentifier, heroIdentifier.ToEnumerable(), GameConstants.CoreGamePotions, null, Difficulty.Veteran, null, challengeDeckType.ToEnumerable());
 
             GameController gameController = new GameController(gameModel);
 

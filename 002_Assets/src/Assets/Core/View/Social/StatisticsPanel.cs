@@ -232,10 +232,10 @@ namespace Handelabra.OneDeckDungeon.View
 
                 switch (game.GameOverEndingResult)
                 {
-                    case EndingResult.UnitedWeStand:
+                    case EndingResult.WinBossDefeated:
                         gameText = "Won";
                         break;
-                    case EndingResult.AllHeroesAreThinkingOfAnName:
+                    case EndingResult.LoseHeroesDefeated:
                         gameText = "Lost";
                         break;
                 }
@@ -344,7 +344,7 @@ namespace Handelabra.OneDeckDungeon.View
                 case "EncountersSurvived":
                     IEnumerable<SufferConsequencesJournalEntry> suffersJournal = game.Journal.FindSufferConsequencesJournalEntries(e => e.EncounterCard != null);
                     result = suffersJournal.Count();
-                    if(result > 0 && game.GameOverEndingResult == EndingResult.AllHeroesAreThinkingOfAnName)
+                    if(result > 0 && game.GameOverEndingResult == EndingResult.LoseHeroesDefeated)
                     {
                         //if we lose the dungeon, we wont count that last encounter.
                         EncounterCardController lastEncounter = game.CurrentEncounterCardController;

@@ -5,7 +5,6 @@ using DG.Tweening;
 using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
-using Handelabra.OneDeckDungeon.Engine.Serialization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -74,7 +73,7 @@ namespace Handelabra.OneDeckDungeon.View {
 				endingResult = container.GameOverAction.EndingResult;
 
 				if (gameController.IsCurrentChallengeBoss()
-					|| endingResult == EndingResult.Victory)
+					|| endingResult == EndingResult.WinBossDefeated)
 				{
 					spriteAtlas = BossSpriteAtlas;
 					identifier = ((ChallengeController)gameController.DungeonCardController.BossController).Identifier;
@@ -93,7 +92,7 @@ namespace Handelabra.OneDeckDungeon.View {
 					}
 					else
 					{
-						if (gameController.IsCurrentState(StateType.LosePoisonAll))
+						if (gameController.IsCurrentState(StateType.ResistPoison))
 						{
 							identifier = "LoseToPoison";
 							enemyName = "Poison";
@@ -125,13 +124,13 @@ namespace Handelabra.OneDeckDungeon.View {
 			{
 				Debug.LogWarning("End game data container is null!");
 
-				endingResult = EndingResult.Defeat;
+				endingResult = EndingResult.LoseHeroesDefeated;
 				var heroes = DebugHelper.Instance.Heroes;
 				
 				spriteAtlas = EncounterSpriteAtlas;
 				identifier = "GloopingOoze";
 				enemyName = "Glooping Ooze";
-				var difficulty = Difficulty.Story;
+				var difficulty = Difficulty.Novice;
 
 				var game = new Game(DebugHelper.Instance.Dungeon, heroes, GameConstants.CoreGamePotions, difficulty: difficulty, deckTypes: DebugHelper.Instance.DeckTypes);
 				game.SetCurrentLevelNumber(DebugHelper.Instance.InitialFloor);
@@ -150,7 +149,7 @@ namespace Handelabra.OneDeckDungeon.View {
 			
 			switch (endingResult)
 			{
-				case EndingResult.Defeat:
+				case EndingResult.LoseHeroesDefeated:
 					heading = "Defeat...";
 					description = "You were unable to seal the dungeon, and it remains a source of danger for one and all.";
 					_sharingText = string.Format("I was defeated by {0} at {1} in One Deck Dungeon... #onedeckdungeon", enemyName, gameController.DungeonCardController.Title);
@@ -187,7 +186,7 @@ namespace Handelabra.OneDeckDungeon.View {
 						}
 					}
 					break;
-				case EndingResult.Victory:
+				case EndingResult.WinBossDefeated:
 					heading = "Victory!";
 					description = "After defeating the boss, you seal the dungeon forever. The world is now safer, thanks to you!";
 					_sharingText = string.Format("I vanquished the {0} in One Deck Dungeon! #onedeckdungeon", enemyName);
@@ -315,7 +314,7 @@ namespace Handelabra.OneDeckDungeon.View {
 				StartCoroutine(SwitchToMenuMusic(item.subItems[0].Clip.length + MusicDelay));
 			}
 
-			StatisticsPanel.Configure(gameController, true, true);
+			StatisticsPanel.Configure(gameController, true, true, 0);
 		}
 
 		private void Update()

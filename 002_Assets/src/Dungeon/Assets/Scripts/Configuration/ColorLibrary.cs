@@ -14,5 +14,5 @@ namespace Handelabra.OneDeckDungeon.View
 
     [System.Serializable]
     [EditableEntry(typeof(EditableOrderedDictionary_string_Color))]
-    public sealed class OrderedDictionary_string_Color : OrderedDictionary<string, Color> { }
+    public sealed class OrderedDictionary_string_Color : Rotorz.Extras.Collections.OrderedDictionary<string, Color> { }
 }

@@ -43,7 +43,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 NewGameDataContainer.Instance.SetDifficultyFromCampaign();
             }
-            NewGameDataContainer.Instance.DeckTypes.Add(Engine.DeckType.Core);
+            NewGameDataContainer.Instance.DeckTypes.Add(Engine.DeckType.BaseGame);
             NewGameDataContainer.Instance.Potions.AddRange(GameConstants.CoreGamePotions);
 
             return NewGameDataContainer.Instance;
@@ -105,7 +105,7 @@ namespace Handelabra.OneDeckDungeon.View
             Potions = GameConstants.CoreGamePotions.ToList();
             Difficulty = Engine.Difficulty.Easy;
             IsTutorial = true;
-            this.DeckTypes.Add(Engine.DeckType.Core);
+            this.DeckTypes.Add(Engine.DeckType.BaseGame);
         }
 
         public void SetDeckTypes(params Engine.DeckType[] types)
@@ -124,7 +124,7 @@ namespace Handelabra.OneDeckDungeon.View
         {
             if (GameConstants.CoreGameDungeons.Contains(dungeonIdentifier))
             {
-                SetDeckTypes(Engine.DeckType.Core);
+                SetDeckTypes(Engine.DeckType.BaseGame);
             }
             else if (GameConstants.ForestOfShadowsDungeons.Contains(dungeonIdentifier))
             {
@@ -132,7 +132,7 @@ namespace Handelabra.OneDeckDungeon.View
             }
             else
             {
-                SetDeckTypes(Engine.DeckType.Core, Engine.DeckType.ForestOfShadows);
+                SetDeckTypes(Engine.DeckType.BaseGame, Engine.DeckType.ForestOfShadows);
             }
         }
 
@@ -169,7 +169,7 @@ namespace Handelabra.OneDeckDungeon.View
                 // make a dungeon that's not impossible
                 if (GameConstants.CoreGameDungeons.Contains(Dungeon))
                 {
-                    DeckTypes.Add(Engine.DeckType.Core);
+                    DeckTypes.Add(Engine.DeckType.BaseGame);
                     if (random.Next(int.MinValue, int.MaxValue) > 0)
                     {
                         DeckTypes.Add(Engine.DeckType.ForestOfShadows);
@@ -180,7 +180,7 @@ namespace Handelabra.OneDeckDungeon.View
                     DeckTypes.Add(Engine.DeckType.ForestOfShadows);
                     if (random.Next(int.MinValue, int.MaxValue) > 0)
                     {
-                        DeckTypes.Add(Engine.DeckType.Core);
+                        DeckTypes.Add(Engine.DeckType.BaseGame);
                     }
                 }
                 else
@@ -189,7 +189,7 @@ namespace Handelabra.OneDeckDungeon.View
                     var types = random.Next(0, 3);
                     if (types == 0)
                     {
-                        SetDeckTypes(Engine.DeckType.Core);
+                        SetDeckTypes(Engine.DeckType.BaseGame);
                     }
                     else if (types == 1)
                     {
@@ -197,7 +197,7 @@ namespace Handelabra.OneDeckDungeon.View
                     }
                     else
                     {
-                        SetDeckTypes(Engine.DeckType.Core, Engine.DeckType.ForestOfShadows);
+                        SetDeckTypes(Engine.DeckType.BaseGame, Engine.DeckType.ForestOfShadows);
                     }
                 }
             }

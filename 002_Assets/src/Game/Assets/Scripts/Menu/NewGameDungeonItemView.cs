@@ -1,3 +1,4 @@
+using System.Linq;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ namespace Handelabra.OneDeckDungeon.View
     using UnityEngine;
     using UnityEngine.SceneManagement;
     using UnityEngine.UI;
-    using Stores;
 
     public class MainMenuViewController : ViewController
     {

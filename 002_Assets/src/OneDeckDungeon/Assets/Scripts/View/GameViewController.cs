@@ -1215,13 +1215,13 @@ namespace Handelabra.OneDeckDungeon.View
 
         public void DebugWin()
         {
-            GameController.GameOver(null, EndingResult.VictoryByRemovingAllMonsters);
+            GameController.GameOver(null, EndingResult.WinBossDefeated);
             this.MenuPanel.gameObject.SetActive(false);
         }
 
         public void DebugLose()
         {
-            GameController.GameOver(null, EndingResult.DefeatByLevelingUp);
+            GameController.GameOver(null, EndingResult.LoseHeroesDefeated);
             this.MenuPanel.gameObject.SetActive(false);
         }
 
@@ -1340,7 +1340,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 deckName = "Hybrid";
             }
-            else if (this.GameController.DeckTypes.First() == DeckType.Standard)
+            else if (this.GameController.DeckTypes.First() == DeckType.BaseGame)
             {
                 deckName = "Standard";
             }

@@ -46,7 +46,7 @@ namespace Handelabra.OneDeckDungeon.View
             string targetName = null;
             DungeonCardDefinition dungeonDefinition = DefinitionCache.GetDungeonCardDefinition(info.DungeonIdentifier);
 
-            if (info.EndingResult == EndingResult.VictoryForGroup)
+            if (info.EndingResult == EndingResult.WinBossDefeated)
             {
                 summaryFormat = "{0} {1} victorious over the {2}";
                 targetName = dungeonDefinition.BossDefinition.Title;
@@ -73,6 +73,24 @@ namespace Handelabra.OneDeckDungeon.View
             }
 
             UpdateImages(info.DungeonIdentifier, info.HeroCardIdentifiers);
+        }
+
+        /// <summary>
+        /// Shows the campaign's game in progress.
+        /// </summary>
+        public void ConfigureForCurrentGame(Campaign campaign)
+        {
+            Game game = campaign.CurrentGame;
+            NumberLabel.text = (campaign.CurrentGameNumber.Value + 1).ToString();
+
+            IEnumerable<string> heroIdentifiers = game.HeroCards.Select(h => h.Identifier).ToList();
+            string heroNames = heroIdentifiers.Select(h => DefinitionCache.GetHeroCardDefinition(h).Title).ToRecursiveString(" & ");
+            string isAre = heroIdentifiers.Count() == 1 ? "is" : "are";
+            SummaryLabel.text = string.Format("{0} {1} exploring the {2}", heroNames, isAre, DefinitionCache.GetDungeonCardDefinition(game.DungeonCard.Identifier).Title);
+            WinIndicator.SetActive(false);
+            CheckmarksLabel.text = null;
+
+            UpdateImages(game.DungeonCard.Identifier, heroIdentifiers);
         }
 
         private void UpdateImages(string dungeonIdentifier, IEnumerable<string> heroIdentifiers)

@@ -6,7 +6,6 @@ using Boomlagoon.JSON;
 using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
-using Handelabra.OneDeckDungeon.Network;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
@@ -42,7 +41,7 @@ namespace Handelabra.OneDeckDungeon.View
         [NonSerialized]
         private Campaign _campaign;
 
-        private DeckType _campaignMode = DeckType.Standard;
+        private DeckType _campaignMode = DeckType.BaseGame;
 
         // Start is called before the first frame update
         void Start()
@@ -107,7 +106,7 @@ namespace Handelabra.OneDeckDungeon.View
 		private void UpdateCampaignTitle()
 		{
             DeckType currentMode = GetCurrentMode();
-            CampaignTitleLabel.text = currentMode == DeckType.Standard ? "Core Game Gauntlet" : "Forest of Shadows Gauntlet";
+            CampaignTitleLabel.text = currentMode == DeckType.BaseGame ? "Core Game Gauntlet" : "Forest of Shadows Gauntlet";
 		}
 
         private DeckType GetCurrentMode()
@@ -119,7 +118,7 @@ namespace Handelabra.OneDeckDungeon.View
                 // check if we can actually play FoS
                 if (GameConstants.CoreGameDungeons.ContainsAll(_campaign.RequiredDungeonIdentifiers))
                 {
-                    currentMode = DeckType.Standard;
+                    currentMode = DeckType.BaseGame;
                 }
                 else
                 {
@@ -138,7 +137,7 @@ namespace Handelabra.OneDeckDungeon.View
             DeckType deckType = GetCurrentMode();
 
             // pick the correct set of dungeons
-            string[] dungeonNames = deckType == DeckType.Standard ? GameConstants.CoreGameDungeons : GameConstants.ForestOfShadowsDungeons;
+            string[] dungeonNames = deckType == DeckType.BaseGame ? GameConstants.CoreGameDungeons : GameConstants.ForestOfShadowsDungeons;
             
             // create stub controllers for visualization
             List<DungeonCardController> controllers = new List<DungeonCardController>();
@@ -187,7 +186,7 @@ namespace Handelabra.OneDeckDungeon.View
                 if (_campaign.NumberOfGames == 5)
                 {
                     // perfect score
-                    if (lowestDifficulty < Difficulty.Mastery)
+                    if (lowestDifficulty < Difficulty.Fearless)
                     {
                         message += " Congratulations, that's the best score possible! Try again on a harder difficulty level.";
                     }
@@ -199,7 +198,7 @@ namespace Handelabra.OneDeckDungeon.View
                 else
                 {
                     // sub-perfect score
-                    if (lowestDifficulty < Difficulty.Mastery)
+                    if (lowestDifficulty < Difficulty.Fearless)
                     {
                         message += " Congratulations! Try again for a lower score, or play on a higher difficulty!";
                     }
@@ -224,7 +223,7 @@ namespace Handelabra.OneDeckDungeon.View
             }
             // pick the correct set of dungeons
             DeckType deckType = GetCurrentMode();
-            string[] dungeonNames = deckType == DeckType.Standard ? GameConstants.CoreGameDungeons : GameConstants.ForestOfShadowsDungeons;
+            string[] dungeonNames = deckType == DeckType.BaseGame ? GameConstants.CoreGameDungeons : GameConstants.ForestOfShadowsDungeons;
             _campaign = new Campaign(checklists, dungeonNames);
             GameSerializer.SaveForContinue(_campaign);
             StartOrContinueGame();
@@ -272,7 +271,7 @@ namespace Handelabra.OneDeckDungeon.View
                     cv.gameObject.SetActive(true);
 
                     // set non-purchasable
-                    ChecklistController cc = new ChecklistController(checklist, null, _campaign);
+                    ChecklistController cc = new ChecklistController(checklist, null, _campaign, null);
                     cv.Clear();
                     cv.Configure(cc);
                 }
@@ -310,11 +309,11 @@ namespace Handelabra.OneDeckDungeon.View
 		{
             switch (_campaignMode)
             {
-                case DeckType.Standard:
+                case DeckType.BaseGame:
                     _campaignMode = DeckType.ForestOfShadows;
                     break;
                 case DeckType.ForestOfShadows:
-                    _campaignMode = DeckType.Standard;
+                    _campaignMode = DeckType.BaseGame;
                     break;
             }
             UpdateCampaignTitle();

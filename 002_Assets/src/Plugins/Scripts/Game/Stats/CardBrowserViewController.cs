@@ -18,7 +18,7 @@ namespace Handelabra.OneDeckDungeon.View
 
 		private void Start()
 		{
-            _selectedDeckTypes.Add(DeckType.Standard);
+            _selectedDeckTypes.Add(DeckType.BaseGame);
             PopulateButtons[0].Clicked();
             PopulateClicked(PopulateButtons[0]);
         }
@@ -31,16 +31,16 @@ namespace Handelabra.OneDeckDungeon.View
                 if (_selectedDeckTypes.Count() > 1)
                 {
                     _selectedDeckTypes.Clear();
-                    _selectedDeckTypes.Add(DeckType.Standard);
+                    _selectedDeckTypes.Add(DeckType.BaseGame);
                 }
-                else if (_selectedDeckTypes.First() == DeckType.Standard)
+                else if (_selectedDeckTypes.First() == DeckType.BaseGame)
                 {
                     _selectedDeckTypes.Clear();
                     _selectedDeckTypes.Add(DeckType.ForestOfShadows);
                 }
                 else
                 {
-                    _selectedDeckTypes.Add(DeckType.Standard);
+                    _selectedDeckTypes.Add(DeckType.BaseGame);
                 }
             }
             else
@@ -87,7 +87,7 @@ namespace Handelabra.OneDeckDungeon.View
                     {
                         labelText = "Hybrid Deck";
                     }
-                    else if (_selectedDeckTypes.Contains(DeckType.Standard))
+                    else if (_selectedDeckTypes.Contains(DeckType.BaseGame))
                     {
                         labelText = "Standard Deck";
                     }

@@ -105,7 +105,7 @@ namespace Handelabra.OneDeckDungeon.View
                 var gameIdentifiers = new Dictionary<string, Checklist>();
                 gameIdentifiers[HeroCard.Identifier] = _checklist.Checklist;
 
-                var game = new Game("DragonsCave", new string[] { HeroCard.Identifier }, GameConstants.CoreGamePotions, null, Difficulty.Normal, gameIdentifiers, null);
+                var game = new Game("DragonsCave", new string[] { HeroCard.Identifier }, GameConstants.CoreGamePotions, null, Difficulty.Veteran, gameIdentifiers, null);
                 GameController controller = new GameController(game);
 
                 BasicSkillView.Configure(controller.HeroCardControllers.First().BasicSkillController, false);

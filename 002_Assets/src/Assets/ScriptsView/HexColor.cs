@@ -1,0 +1,24 @@
+using System.Globalization;
+using UnityEngine;
+
+namespace Handelabra.OneDeckDungeon.View
+{
+    /// <summary>
+    /// Converts between colors and their hexadecimal "RRGGBB" or "RRGGBBAA" text.
+    /// </summary>
+    public static class HexColor
+    {
+        public static Color HexToRGB(string hex)
+        {
+            hex = hex.TrimStart('#');
+            float Channel(int index) => byte.Parse(hex.Substring(index * 2, 2), NumberStyles.HexNumber) / 255f;
+            return new Color(Channel(0), Channel(1), Channel(2), hex.Length >= 8 ? Channel(3) : 1f);
+        }
+
+        public static string RGBToHex(Color color)
+        {
+            string Channel(float value) => ((byte)Mathf.RoundToInt(Mathf.Clamp01(value) * 255f)).ToString("X2");
+            return Channel(color.r) + Channel(color.g) + Channel(color.b);
+        }
+    }
+}
