@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Handelabra;
+using Handelabra.OneDeckDungeon.Engine;
+using Handelabra.OneDeckDungeon.Engine.Model;
+using Handelabra.OneDeckDungeon.View;
+using UnityEngine;
+using Xunit;
+
+namespace OneDeckDungeon.Tests
+{
+    // The front end's own rules that run without a scene.
+    public class FrontEndTests
+    {
+        // A game itself cannot be saved yet: the engine's Game holds a System.Random, which BinaryFormatter refuses on net10.0 (see README).
+        [Fact]
+        public void GameSerializerSavesAndLoadsACampaignAndAChecklist()
+        {
+            Directory.CreateDirectory(GameSerializer.GetSaveFolder());
+            var checklist = new Checklist();
+            var campaign = new Campaign(new[] { checklist }, GameConstants.CoreGameDungeons);
+
+            Assert.True(GameSerializer.SaveForContinue(campaign));
+            Assert.True(GameSerializer.HasCampaign());
+            var loaded = GameSerializer.LoadContinueCampaign();
+            Assert.Equal(GameConstants.CoreGameDungeons, loaded.RequiredDungeonIdentifiers);
+            Assert.Equal(1, loaded.NumberOfHeroes);
+            Assert.Null(loaded.CurrentGame);
+
+            Assert.True(GameSerializer.SaveChecklist(checklist, "Archer", true));
+            Assert.Equal(checklist.Focuses.Select(f => f.Identifier), GameSerializer.LoadChecklist("Archer").Focuses.Select(f => f.Identifier));
+            GameSerializer.DeleteSaveFilename(GameSerializer.GetContinueCampaignFileName());
+            Assert.False(GameSerializer.HasCampaign());
+        }
+
+        [Fact]
+        public void PlayerPrefsXKeepsTypedAndProtectedValues()
+        {
+            PlayerPrefsX.SetBool("test-bool", true);
+            PlayerPrefsX.SetFloat("test-float", 0.25f);
+            PlayerPrefsX.SetProtectedInt("test-protected", 42);
+
+            Assert.True(PlayerPrefsX.GetBool("test-bool"));
+            Assert.Equal(0.25f, PlayerPrefsX.GetFloat("test-float"));
+            Assert.Equal(42, PlayerPrefsX.GetProtectedInt("test-protected", 0));
+            Assert.NotEqual("42", PlayerPrefsX.GetString("test-protected"));
+            Assert.Equal(5, PlayerPrefsX.GetInt("test-missing", 5));
+        }
+
+        [Fact]
+        public void MyObfuscatorRoundTripsAndHidesText()
+        {
+            IObfuscator obfuscator = new MyObfuscator();
+            var hidden = obfuscator.Obfuscate("PhoenixsDen,Witch", "PayoutCache");
+
+            Assert.NotEqual("PhoenixsDen,Witch", hidden);
+            Assert.Equal("PhoenixsDen,Witch", obfuscator.Unobfuscate(hidden, "PayoutCache"));
+            Assert.Equal("", obfuscator.Obfuscate("", "k"));
+        }
+
+        [Fact]
+        public void KeyChainKeepsStringsObfuscated()
+        {
+            KeyChain.SetString("TestKey", "a,b");
+            Assert.Equal("a,b", KeyChain.GetString("TestKey", null));
+            Assert.Equal("none", KeyChain.GetString("MissingKey", "none"));
+        }
+
+        [Fact]
+        public void TextHelperReplacesTemplates()
+        {
+            var text = TextHelper.ReplaceTemplates("Roll {Heroic}{BR}[b]now[/b]", HexColor.RGBToHex(HexColor.HexToRGB("ffae00")));
+
+            Assert.Equal("Roll <sprite name=\"Heroic\" color=#FFAE00>" + Environment.NewLine + "<style=\"N\">now</style>", text);
+            Assert.Contains("color=#FFFFFF", TextHelper.ReplaceTemplates("{Skull}"));
+        }
+
+        [Fact]
+        public void HelpDataModelReadsSectionsAndWraps()
+        {
+            var help = new HelpDataModel(@"{""sections"":[
+                {""id"":""Basics"",""title"":""Basics"",""pages"":[{""id"":""B1"",""title"":""One"",""atlas"":0},{""id"":""B2"",""title"":""Two"",""atlas"":1,""standaloneOnly"":true}]},
+                {""id"":""Dice"",""title"":""Dice"",""pages"":[{""id"":""D1"",""title"":""Rolling"",""atlas"":2}]}]}");
+
+            var basics = help.Sections.First();
+            Assert.Single(basics.Pages);
+            var dice = help.FindNextPage(basics.Pages.First());
+            Assert.Equal("D1", dice.Identifier);
+            Assert.Equal(2, dice.AtlasIndex);
+            Assert.Same(basics, help.FindNextSection(dice.Section));
+            Assert.Equal("B1", help.FindPreviousPage(dice).Identifier);
+        }
+
+        [Fact]
+        public void TutorialDataModelTracksGoalsAndPopups()
+        {
+            var tutorial = new TutorialDataModel(@"{
+                ""goals"":[{""identifier"":""Explore"",""title"":""Explore"",""description"":""Add doors""},{""identifier"":""OpenDoor"",""title"":""Open"",""description"":""Open a door""},{""identifier"":""Descend"",""title"":""Down"",""description"":""Go down""}],
+                ""initialGoals"":[""Explore""],
+                ""popups"":[{""text"":""Explore!"",""state"":""Explore""},{""text"":""Open!"",""action"":""OpenDoor"",""goal"":""OpenDoor""}]}");
+
+            Assert.Equal(TutorialDataModel.Goal.Explore, tutorial.ActiveGoals.Single().Identifier);
+            Assert.Equal("Explore!", tutorial.GetPopup(StateType.Explore).Text);
+            Assert.Equal("Open!", tutorial.GetPopup(action: "OpenDoor").Text);
+
+            tutorial.LoadSaveState("0,Explore");
+            Assert.Null(tutorial.GetPopup(StateType.Explore));
+            Assert.Equal(TutorialDataModel.Goal.OpenDoor, tutorial.ActiveGoals.Single().Identifier);
+            Assert.Equal("0,Explore", tutorial.GetSaveState());
+
+            tutorial.ReplaceActiveGoal(tutorial.Goals[TutorialDataModel.Goal.OpenDoor], tutorial.Goals[TutorialDataModel.Goal.Descend]);
+            Assert.Equal(TutorialDataModel.Goal.Descend, tutorial.ActiveGoals.Single().Identifier);
+        }
+
+        [Fact]
+        public void StoreAnswersNotPurchased()
+        {
+            Assert.Empty(DLCManager.PurchasedProducts);
+            Assert.False(DLCHelper.IsProductPurchased("STEAM_DLC_ID_1"));
+            Assert.False(DLCHelper.IsDeckPlayable(DeckType.ForestOfShadows));
+            Assert.False(DLCHelper.IsHeroPlayable("Witch"));
+            Assert.True(DLCHelper.IsHeroPlayable("Archer"));
+            Assert.Equal(GameConstants.CoreGameDungeons, DLCHelper.AllPlayableDungeonIdentifiers);
+            Assert.Empty(DLCHelper.AllPlayableBasicPotionIdentifiers);
+        }
+    }
+}
