@@ -1340,7 +1340,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 deckName = "Hybrid";
             }
-            else if (this.GameController.DeckTypes.First() == DeckType.Standard)
+            else if (this.GameController.DeckTypes.First() == DeckType.BaseGame)
             {
                 deckName = "Standard";
             }
