@@ -76,7 +76,7 @@ namespace OneDeckDungeon.Example
                 || activation is SelectEffectActivation || activation is SelectNumberActivation || activation is SelectSkillActivation
                 || activation is SelectChallengeBoxActivation || activation is PerilOptionsActivation || activation is EnterRoomOrFleeActivation
                 || activation is ClaimLootActivation) return 3;
-            if (activation is ExploreActivation) return 4;
+            if (activation is ExploreActivation || activation is ConvertExperienceToPotionActivation) return 4;
             if (activation is ContinueActivation) return 5;
             return int.MaxValue;
         }
