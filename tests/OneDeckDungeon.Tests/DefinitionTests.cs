@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Handelabra;
 using Handelabra.OneDeckDungeon.Engine;
+using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
 using Xunit;
 
@@ -26,31 +26,9 @@ namespace OneDeckDungeon.Tests
             return errors;
         }
 
-        // The engine's sources, to see that a class type names a controller that exists (controllers come into the build with #4).
-        static string EngineSource()
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "OneDeckDungeon.sln")))
-            {
-                dir = dir.Parent;
-            }
-            var src = Path.Combine(dir.FullName, "001_OneDeckDungeonEngine", "src");
-            return string.Join("\n", Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
-        }
-
-        static IEnumerable<EffectDefinition> WithChildren(EffectDefinition effect)
-        {
-            for (var e = effect; e != null; e = e.ChildEffectDefinition)
-            {
-                yield return e;
-            }
-        }
-
         [Fact]
         public void EveryIdentifierTheCodeNamesResolves()
         {
-            var effects = new List<EffectDefinition>();
-            var feats = new List<string>();
             var errors = CaptureErrors(() =>
             {
                 foreach (var id in Constants.CanonicalHeroIdentifiers)
@@ -61,10 +39,8 @@ namespace OneDeckDungeon.Tests
                     {
                         Assert.True(side.Health > 0 && side.Strength + side.Agility + side.Magic > 0, id);
                         Assert.True(side.InnateSkillDefinition.WasDefinitionFound, id);
-                        effects.Add(side.InnateSkillDefinition.EffectDefinition);
                     }
                     Assert.NotEmpty(hero.HeroicFeatDefinition.EncounterTypes);
-                    feats.Add(hero.HeroicFeatDefinition.Identifier);
                 }
 
                 foreach (var id in Constants.CanonicalDungeonIdentifiers)
@@ -74,8 +50,6 @@ namespace OneDeckDungeon.Tests
                     Assert.Equal(Constants.LastDungeonFloorNumber, dungeon.DungeonFloorDefinitions.Count());
                     Assert.True(dungeon.BossDefinition.Health > 0 && dungeon.BossDefinition.ChallengeBoxDefinitions.Any(), id);
                     Assert.Same(dungeon.BossDefinition, DefinitionCache.GetBossDefinition(id, dungeon.BossDefinition.Identifier));
-                    effects.Add(dungeon.BossDefinition.EffectDefinition);
-                    effects.AddRange(dungeon.DungeonFloorDefinitions.Select(f => f.EffectDefinition).Where(e => e != null));
                 }
 
                 foreach (var id in Constants.CanonicalEncounterIdentifiers)
@@ -86,17 +60,9 @@ namespace OneDeckDungeon.Tests
                     Assert.True(encounter.ExperiencePoints >= Constants.MinimumEncounterCardExperiencePoints, id);
                     Assert.NotEmpty(encounter.Items);
                     Assert.True(encounter.HasSkillReward ? encounter.SkillDefinition.WasDefinitionFound : encounter.PotionDefinition.WasDefinitionFound, id);
-                    if (encounter.HasSkillReward)
-                    {
-                        effects.Add(encounter.SkillDefinition.EffectDefinition);
-                    }
                     if (encounter.IsFoe)
                     {
                         Assert.NotEmpty(encounter.FoeDefinition.ChallengeBoxDefinitions);
-                        if (encounter.FoeDefinition.EffectDefinition != null)
-                        {
-                            effects.Add(encounter.FoeDefinition.EffectDefinition);
-                        }
                     }
                     else
                     {
@@ -109,7 +75,6 @@ namespace OneDeckDungeon.Tests
                 {
                     var potion = DefinitionCache.GetPotionDefinition(id);
                     Assert.True(potion.WasDefinitionFound, id);
-                    effects.Add(potion.EffectDefinition);
                 }
 
                 for (int n = Constants.MinimumHeroLevelNumber; n <= Constants.MaximumHeroLevelNumber; n++)
@@ -124,22 +89,25 @@ namespace OneDeckDungeon.Tests
                 Assert.True(checklist.FocusDefinitions.Single(f => f.IsBasic).Identifier == "Basic");
                 Assert.Equal(BasicSkills, checklist.BasicSkillCardDefinitions.Select(b => b.Identifier));
                 Assert.All(checklist.BasicSkillCardDefinitions, b => Assert.True(b.SkillDefinition.WasDefinitionFound, b.Identifier));
-                foreach (var talent in checklist.FocusDefinitions.SelectMany(f => f.TalentDefinitions).Where(t => t.SkillDefinition != null))
-                {
-                    effects.Add(talent.SkillDefinition.EffectDefinition);
-                }
             });
             Assert.Empty(errors);
 
-            var source = EngineSource();
-            foreach (var feat in feats.Distinct())
+            // Every heroic feat and effect class type names a controller: games with each hero and each deck make them all without a generic fallback.
+            var warnings = new List<string>();
+            Action<string> warn = warnings.Add;
+            Log.WarningDelegate += warn;
+            try
             {
-                Assert.True(source.Contains("class " + feat + "HeroicFeatController "), feat);
+                foreach (var deckType in new[] { DeckType.BaseGame, DeckType.ForestOfShadows })
+                {
+                    foreach (var id in Constants.CanonicalHeroIdentifiers)
+                    {
+                        new GameController(new Game("DragonsCave", new[] { id }, Potions, 1, deckTypes: new[] { deckType }));
+                    }
+                }
             }
-            foreach (var classType in effects.SelectMany(WithChildren).Select(e => e.EffectClassType).Distinct())
-            {
-                Assert.True(source.Contains("case EffectClassType." + classType + ":") && source.Contains("class " + classType + "EffectController "), classType.ToString());
-            }
+            finally { Log.WarningDelegate -= warn; }
+            Assert.DoesNotContain(warnings, w => w.Contains("No class exists"));
         }
 
         [Fact]
