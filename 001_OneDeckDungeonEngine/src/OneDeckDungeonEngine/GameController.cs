@@ -681,11 +681,11 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
         }
 
         /// <summary>
-        /// Activations may be enabled while the game runs and no hero has fallen.
+        /// Activations may be enabled while the game runs, unless an effect in play forbids it.
         /// </summary>
         public bool IsActivationAllowedToBeActivatedOrEnabled(Activation activation)
         {
-            return !IsGameOver;
+            return !IsGameOver && AskAll(AskType.ActivationCanBeActivatedOrEnabled, e => e.AskIfActivationCanBeActivatedOrEnabled(activation)) != false;
         }
 
         public void AfterActivationProceeds(Activation activation)
