@@ -21,7 +21,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public void ActivateOpenOrEnterDoors(BaseController source, Action<SelectCardActivation> response)
         {
-            ActivateSelectCard(source, DoorArea.CardControllers, SelectCardsReason.OpeningOrEnteringDoor, response, null, null, true);
+            ActivateSelectCard(source, DoorArea.CardControllers.Where(cc => cc != null), SelectCardsReason.OpeningOrEnteringDoor, response, null, null, true);
             ActivateSpecialSkills(source);
         }
 

@@ -147,9 +147,9 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
         public IEnumerable<EffectController> ActiveGameActionWatchers { get { return _gameActionWatchers; } }
 
         /// <summary>
-        /// True when nothing is left for the heroes to decide: the view may then call EnterNextState.
+        /// True when nothing is left for the heroes to decide (potions are never required): the view may then call EnterNextState.
         /// </summary>
-        public bool IsReadyToEnterNextState { get { return HasGameStarted && !IsGameOver && !_currentActivations.Any(a => !a.IsPersistent); } }
+        public bool IsReadyToEnterNextState { get { return HasGameStarted && !IsGameOver && !_currentActivations.Any(a => !a.IsPersistent && !(a is PotionActivation)); } }
 
         private IEnumerable<CardController> AllCardControllers
         {
@@ -448,6 +448,19 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 changeState.ToStateController.BaseRunState(false);
                 CheckForResolvedActions();
+                ActivatePotions(changeState.ToStateController);
+            }
+        }
+
+        /// <summary>
+        /// Each state offers the identified potions that can be drunk now.
+        /// </summary>
+        private void ActivatePotions(BaseController source)
+        {
+            Deactivate(a => a is PotionActivation);
+            foreach (PotionController potion in ActivePotionControllers.Where(pc => !IsGameOver && CanBeActivatedNow(pc)).ToList())
+            {
+                AddActivation(new PotionActivation(this, source, null, potion));
             }
         }
 

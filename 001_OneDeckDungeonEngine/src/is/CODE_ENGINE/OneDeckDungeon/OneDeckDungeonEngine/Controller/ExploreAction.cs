@@ -37,11 +37,11 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             for (int i = 0; i < num; ++i)
             {
                 EncounterCardController door = AddDoorToDoorArea();
-                _doorsExplored.Add(door);
                 if (door ==  null)
                 {
                     break;
                 }
+                _doorsExplored.Add(door);
             }
         }
 
