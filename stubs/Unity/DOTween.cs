@@ -185,6 +185,8 @@ namespace DG.Tweening
 
         public static Tweener DOColor(this Graphic g, Color endValue, float duration) => To(g, g.color, endValue, LerpC, v => g.color = v);
 
+        public static Tweener DOColor(this Material m, Color endValue, float duration) => To(m, m.color, endValue, LerpC, v => m.color = v);
+
         public static Tweener DOPixelRect(this Camera c, Rect endValue, float duration) => To(c, c.pixelRect, endValue, LerpR, v => c.pixelRect = v);
 
         public static int DOKill(this Component target, bool complete = false) => 0;

@@ -337,7 +337,7 @@ namespace Handelabra.OneDeckDungeon.View
                 // If it's not been used, check if it can be played 
                 if (!exhausted)
                 {
-                    bool canBePlayed = !_controller.GameController.IsCurrentState(StateType.PerilOption) || skill.GameController.CanBeActivatedNow(skill);
+                    bool canBePlayed = !_controller.GameController.IsCurrentState(StateType.ChoosePerilOption) || skill.GameController.CanBeActivatedNow(skill);
                     ShowSkillAvailable(canBePlayed);
                 }
             }

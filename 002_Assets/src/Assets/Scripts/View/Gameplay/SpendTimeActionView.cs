@@ -46,13 +46,13 @@ namespace Handelabra.OneDeckDungeon.View
 
             switch (spendTimeAction.SpendTimeReason)
             {
-                case SpendTimeReason.StartOfTurn:
+                case SpendTimeReason.StartingTurn:
                     coroutine = AnimateStartOfTurn(spendTimeAction);
                     break;
                 case SpendTimeReason.Effect:
                     coroutine = AnimateEffect(spendTimeAction);
                     break;
-                case SpendTimeReason.Consequences:
+                case SpendTimeReason.SufferingConsequences:
                     coroutine = AnimateConsequences(spendTimeAction);
                     break;
                 case SpendTimeReason.PerilPayment:

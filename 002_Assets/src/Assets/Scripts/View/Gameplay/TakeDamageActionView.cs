@@ -43,10 +43,10 @@ namespace Handelabra.OneDeckDungeon.View
 
             switch (damage.TakeDamageReason)
             {
-                case TakeDamageReason.BossConsequences:
+                case TakeDamageReason.StrikingTheBoss:
                     sourceParent = BossConsequencesPanel.transform;
                     break;
-                case TakeDamageReason.OtherConsequences:
+                case TakeDamageReason.SufferingConsequences:
                     if (damage.GameController.IsCurrentChallengeBoss())
                     {
                         sourceParent = BossConsequencesPanel.transform;
@@ -86,10 +86,10 @@ namespace Handelabra.OneDeckDungeon.View
                         Debug.LogWarning($"Owner: {damage.SourceEffectController.OwnerController}");
                     }
                     break;
-                case TakeDamageReason.SpentTime:
+                case TakeDamageReason.StairsTokens:
                     sourceParent = HourglassView.StairsCardView.transform;
                     break;
-                case TakeDamageReason.NotResistedPoison:
+                case TakeDamageReason.FailedPoisonRoll:
                     sourceParent = ResistPoisonPanel.DieLocation;
                     break;
                 default:
@@ -151,7 +151,7 @@ namespace Handelabra.OneDeckDungeon.View
                     });
                     tween.OnComplete(() =>
                     {
-                        if (damage.TakeDamageReason == TakeDamageReason.BossConsequences)
+                        if (damage.TakeDamageReason == TakeDamageReason.StrikingTheBoss)
                         {
                             EffectsHelper.PlayEffect("StrikeBoss");
                         }
@@ -161,7 +161,7 @@ namespace Handelabra.OneDeckDungeon.View
                     delay += GameConstants.DamageIconMoveInterval;
 
                     // Remove from the hourglass
-                    if (damage.TakeDamageReason == TakeDamageReason.SpentTime)
+                    if (damage.TakeDamageReason == TakeDamageReason.StairsTokens)
                     {
                         HourglassView.StairsCardView.RemoveDamageTokens(3);
                     }

@@ -250,7 +250,7 @@ namespace Handelabra.OneDeckDungeon.View
                         Talent talent = firstChecklist.FindTalent(talentIdentifier);
                         if (talent != null)
                         {
-                            firstChecklist.CheckCheckboxes(talent, CheckboxColor.Gold, talent.NumberOfUncheckedCheckboxes);
+                            firstChecklist.CheckCheckboxes(talent, CheckboxColor.Green, talent.NumberOfUncheckedCheckboxes);
                         }
                         else
                         {
@@ -390,7 +390,7 @@ namespace Handelabra.OneDeckDungeon.View
             this.ExplorationPanel.ConfigureWithGame(GameController);
             this.LevelPanel.Configure(this.GameController.CurrentLevelController);
             this.PotionPanel.Configure(GameController);
-            this.HeroicDieConverter.gameObject.SetActive(game.CurrentState != null && game.CurrentState.StateType == StateType.DrawEncounterCard);
+            this.HeroicDieConverter.gameObject.SetActive(game.CurrentState != null && game.CurrentState.StateType == StateType.UseSkillsPlaceDice);
             this.StatePanel.DisplayState(GameController.Game.CurrentState, true);
 
             string musicID = null;
@@ -430,7 +430,7 @@ namespace Handelabra.OneDeckDungeon.View
             yield return null;
 
             this.HeroesPanel.AddStoredDice();
-            if (game.CurrentState != null && game.CurrentState.StateType != StateType.LootEncounter)
+            if (game.CurrentState != null && game.CurrentState.StateType != StateType.ClaimLoot)
             {
                 foreach (KeyValuePair<HeroCard, DiceBox> kvp in this.ActiveDiceBoxes)
                 {
@@ -684,16 +684,16 @@ namespace Handelabra.OneDeckDungeon.View
                 if (cc != null)
                 {
                     Debug.Log("Current state: " + cc.State);
-                    if (cc.StateType > StateType.ExploreDungeon)
+                    if (cc.StateType > StateType.Explore)
                     {
                         panelToShow = this.EncounterPanel.gameObject;
                     }
-                    if (continuingGame && cc.StateType == StateType.ExploreDungeon)
+                    if (continuingGame && cc.StateType == StateType.Explore)
                     {
                         // Hourglass doesn't render when a hallway... so it looks weird if you show the exploration panel here.
                         panelToShow = this.EncounterPanel.gameObject;
                     }
-                    if (cc.StateType == StateType.LootEncounter)
+                    if (cc.StateType == StateType.ClaimLoot)
                     {
                         panelToShow = this.LootPanel.gameObject;
                         if (GameController.CurrentEncounterCardController.OwnerLocationController.IsDiscard == true)
@@ -701,7 +701,7 @@ namespace Handelabra.OneDeckDungeon.View
                             this.LootPanel.LootingPreventedIndicator.SetActive(true);
                         }
                     }
-                    if (cc.StateType >= StateType.GameOver)
+                    if (GameController.IsGameOver)
                     {
                         panelToShow = this.ExplorationPanel.gameObject;
                     }
@@ -919,7 +919,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 switch (activation.RevealedInformationType.Value)
                 {
-                    case RevealInformationType.DiscardPile:
+                    case RevealInformationType.DiscardedCard:
                         _hasUnseenCardsInDiscardPile = true;
                         break;
                     default:
@@ -946,7 +946,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 switch (action.RevealInformationType.Value)
                 {
-                    case RevealInformationType.DiscardPile:
+                    case RevealInformationType.DiscardedCard:
                         _hasUnseenCardsInDiscardPile = true;
                         break;
                     default:
@@ -1117,18 +1117,18 @@ namespace Handelabra.OneDeckDungeon.View
         {
             if(this.DimmingPanel.gameObject.activeSelf == true)
             {
-                return CannotMoveDieReason.InFrontIsShowing;
+                return CannotMoveDieReason.DimmingPanelActive;
             }
 
             if (AreHintsEnabled == true && this.TutorialManager.TutorialPanel.CanGameProceed() == false)
             {
-                return CannotMoveDieReason.HintInProgress;
+                return CannotMoveDieReason.TutorialPanelActive;
             }
 
             bool blockersActive = this.BlockingPanels.Any(g => g.activeSelf);
             if (blockersActive == true)
             {
-                return CannotMoveDieReason.BlockerPanel;
+                return CannotMoveDieReason.BlockingPanelActive;
             }
 
             if (die.OwnerLocation.IsChallengeBox == true)
@@ -1139,19 +1139,19 @@ namespace Handelabra.OneDeckDungeon.View
                 ChallengeBoxActivation activationInProcess = diceReturnClicks.FirstOrDefault(a => a.ChallengeBoxController.Dice.Contains(die));
                 if (activationInProcess != null)
                 {
-                    return CannotMoveDieReason.InMiddleOfActivation;
+                    return CannotMoveDieReason.OnDisabledActivation;
                 }
             }
 
             if(_processingActivations.Any(a => a is RollDiceActivation) || ActiveDiceBoxes.Values.Any(d => d.RollingInProgress == true))
             {
-                return CannotMoveDieReason.IsRolling;
+                return CannotMoveDieReason.RollingDice;
             }
 
             if(_processingGameActions.Any(a => a is MoveDieAction && (a as MoveDieAction).DieBeingMoved == die) ||
                 _pendingActionsAndActivations.Any(a => a is MoveDieAction && (a as MoveDieAction).DieBeingMoved == die))
             {
-                return CannotMoveDieReason.IsStillBeingMoved;
+                return CannotMoveDieReason.MovingDice;
             }
 
             return this.GameController.IsDieMovable(die);

@@ -11,11 +11,11 @@ namespace Handelabra.OneDeckDungeon.View
 		{
 			if (action.GameController.NumberOfHeroes == 1)
 			{
-				EffectsHelper.PlayEffect("Flee1P", waitUntilFinished: true);
+				EffectsHelper.PlayEffect("Flee1P", allowSimultaneous: false);
 			}
 			else if (action.GameController.NumberOfHeroes == 2)
 			{
-				EffectsHelper.PlayEffect("Flee2P", waitUntilFinished: true);
+				EffectsHelper.PlayEffect("Flee2P", allowSimultaneous: false);
 			}
 
 			FinishProcessingGameAction(action);

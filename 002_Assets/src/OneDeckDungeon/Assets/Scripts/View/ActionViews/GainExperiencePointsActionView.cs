@@ -30,7 +30,7 @@ namespace Handelabra.OneDeckDungeon.View
 				case GainExperiencePointsReason.EnemyDefeated:
 				{
 					// Play the loot sound
-					EffectsHelper.PlayEffect("Loot", waitUntilFinished: true);
+					EffectsHelper.PlayEffect("Loot", allowSimultaneous: false);
 
 					for (int i = 0; i < action.ExperiencePoints; i++)
 					{
@@ -84,7 +84,7 @@ namespace Handelabra.OneDeckDungeon.View
 					if (foundSources.Any(s => s is EffectController))
 					{
 						// Play sound effect only while card is selected from dice effect and potion
-						EffectsHelper.PlayEffect("Loot", waitUntilFinished: true);
+						EffectsHelper.PlayEffect("Loot", allowSimultaneous: false);
 					}
 					break;
 				}

@@ -21,7 +21,7 @@ namespace Handelabra.OneDeckDungeon.View
 		private IEnumerator AnimateAction(GainItemAction action)
 		{
 			// Play the loot sound
-			EffectsHelper.PlayEffect("Loot", waitUntilFinished: true);
+			EffectsHelper.PlayEffect("Loot", allowSimultaneous: false);
 
 			float moveDuration = GameConstants.LootMoveDuration;
 			foreach (Item item in action.ItemsBeingGained)

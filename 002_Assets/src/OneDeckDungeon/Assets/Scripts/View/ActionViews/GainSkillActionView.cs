@@ -26,7 +26,7 @@ namespace Handelabra.OneDeckDungeon.View
 			Debug.Log("GainSkillActionView.AnimateAction start: " + action);
 
 			// Play the loot sound
-			EffectsHelper.PlayEffect("Loot", waitUntilFinished: true);
+			EffectsHelper.PlayEffect("Loot", allowSimultaneous: false);
 
 			float moveDuration = GameConstants.LootMoveDuration;
 

@@ -193,7 +193,7 @@ namespace Handelabra.OneDeckDungeon.View
 
         public void ConfigureWithSelectCardActivation(SelectCardActivation activation, Action<CardController> completionHandler)
         {
-            if (activation.SelectCardReason == SelectCardsReason.OpenOrEnter)
+            if (activation.SelectCardReason == SelectCardsReason.OpeningOrEnteringDoor)
             {
                 this._selectCardOpenOrEnterCompletionHandler = completionHandler;
             }
@@ -207,7 +207,7 @@ namespace Handelabra.OneDeckDungeon.View
 
         public void Deactivate(SelectCardActivation activation)
         {
-            if (activation.SelectCardReason == SelectCardsReason.OpenOrEnter)
+            if (activation.SelectCardReason == SelectCardsReason.OpeningOrEnteringDoor)
             {
                 _selectCardOpenOrEnterCompletionHandler = null;
             }
@@ -228,7 +228,7 @@ namespace Handelabra.OneDeckDungeon.View
                 doorView.Button.interactable = activation.IsEnabled
                     && activation.CardChoices.Contains(doorView.Card);
                 doorView.Canvas.overrideSorting = false;
-                if (activation.SelectCardReason == SelectCardsReason.Discard
+                if (activation.SelectCardReason == SelectCardsReason.DiscardingDoor
                     && activation.CardChoices.Contains(doorView.Card))
                 {
                     doorView.Canvas.overrideSorting = true;

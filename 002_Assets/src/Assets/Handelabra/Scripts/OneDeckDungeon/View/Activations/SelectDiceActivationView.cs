@@ -19,7 +19,7 @@ namespace Handelabra.OneDeckDungeon.View
             var selectDice = activation as SelectDiceActivation;
             Debug.LogFormat("Select dice: min {0} max {1}", selectDice.MinimumNumberOfDice, selectDice.MaximumNumberOfDice);
 
-            if (selectDice.SelectDiceReason == SelectDiceReason.Exile)
+            if (selectDice.SelectDiceReason == SelectDiceReason.ExileDice)
             {
                 // handle generalSupply
 
@@ -48,7 +48,7 @@ namespace Handelabra.OneDeckDungeon.View
                         {
                             var spendTimeActionView = GameViewController.GameActionViewFactory.GetComponent<SpendTimeActionView>();
 
-                            StartCoroutine(spendTimeActionView.AnimateTimeIcons(true, spendTimeSourceSkillView.transform, DiceSupplyPanel.transform));
+                            StartCoroutine(spendTimeActionView.AnimateTimeIcons(1, spendTimeSourceSkillView.transform, DiceSupplyPanel.transform));
                         }
                     }
                 }
@@ -145,25 +145,25 @@ namespace Handelabra.OneDeckDungeon.View
             var confirmFormat = "Select {0} {1}";
             switch (activation.SelectDiceReason)
             {
-                case SelectDiceReason.FixedAttribute:
+                case SelectDiceReason.ChangeDice:
                     confirmFormat = "Change {0} {1}";
                     break;
-                case SelectDiceReason.Discard:
+                case SelectDiceReason.DiscardDice:
                     confirmFormat = "Discard {0} {1}";
                     break;
-                case SelectDiceReason.Roll:
+                case SelectDiceReason.RollingDice:
                     confirmFormat = "Roll {0} {1}";
                     break;
-                case SelectDiceReason.IncreaseDieValue:
+                case SelectDiceReason.IncreaseDice:
                     confirmFormat = "Increase {0} {1}";
                     break;
-                case SelectDiceReason.Reroll:
+                case SelectDiceReason.RerollDice:
                     confirmFormat = "Reroll {0} {1}";
                     break;
-                case SelectDiceReason.Result:
+                case SelectDiceReason.HeroicFeatDiceToRoll:
                     confirmFormat = "Roll {0} {1}";
                     break;
-                case SelectDiceReason.Exile:
+                case SelectDiceReason.ExileDice:
                     confirmFormat = "Exile {0} {1}";
                     break;
             }
@@ -187,7 +187,7 @@ namespace Handelabra.OneDeckDungeon.View
 
             DiceUIPanel.HideConfirmButton();
 
-            if (selectDice.SelectDiceReason == SelectDiceReason.Exile)
+            if (selectDice.SelectDiceReason == SelectDiceReason.ExileDice)
             {
                 var removableDice = selectDice.DiceChoices.Where(d => d.OwnerLocation.IsGeneralSupply);
 

@@ -31,7 +31,7 @@ namespace Handelabra.OneDeckDungeon.View
 
                 var stateType = skillActivation.GameController.CurrentStateController.StateType;
 
-                if (stateType != StateType.StartOfTurn && stateType != StateType.SkillActivations)
+                if (stateType != StateType.StartOfTurn && stateType != StateType.UseSkillsPlaceDice)
                 {
                     DimmingPanel.Show();
 
@@ -61,7 +61,7 @@ namespace Handelabra.OneDeckDungeon.View
 
             var stateType = skillActivation.GameController.CurrentStateController.StateType;
 
-            if (stateType != StateType.StartOfTurn && stateType != StateType.SkillActivations)
+            if (stateType != StateType.StartOfTurn && stateType != StateType.UseSkillsPlaceDice)
             {
                 DimmingPanel.Hide();
 

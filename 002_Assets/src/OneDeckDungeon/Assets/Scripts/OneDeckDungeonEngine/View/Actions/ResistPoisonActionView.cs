@@ -21,7 +21,7 @@ namespace Handelabra.OneDeckDungeon.View
             Dice dieView = GameViewController.FindDie(resist.GameController.PoisonDie);
             DiceBox box = dieView.GetComponent<GameDie>().DiceBox;
             Vector3 target = box.GetDieLocalPosition(ResistPoisonPanel.DieLocation);
-            box.MoveDie(dieView, target, GameConstants.DiceMoveDuration);
+            box.MoveDie(dieView, target, GameConstants.DiceMoveDuration, false);
             yield return new WaitForSeconds(GameConstants.DiceMoveDuration);
 
             TextMeshProUGUI view = resist.DidSuccessfullyResistPoison == true ? ResistPoisonPanel.SuccessLabel : ResistPoisonPanel.FailureLabel;
