@@ -9,6 +9,7 @@ using Xunit;
 
 namespace OneDeckDungeon.Tests
 {
+    [Collection("Definitions")] // the engine's definition cache is not safe to fill from two threads at once
     public class DefinitionTests
     {
         // Identifiers that only the front end names (002_Assets GameConstants); the rest come from the engine's Constants.

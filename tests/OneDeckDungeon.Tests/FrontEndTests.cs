@@ -12,9 +12,25 @@ using Xunit;
 namespace OneDeckDungeon.Tests
 {
     // The front end's own rules that run without a scene.
+    [Collection("Definitions")]
     public class FrontEndTests
     {
-        // A game itself cannot be saved yet: the engine's Game holds a System.Random, which BinaryFormatter refuses on net10.0 (see README).
+        [Fact]
+        public void GameSerializerSavesAndLoadsAGame()
+        {
+            Directory.CreateDirectory(GameSerializer.GetSaveFolder());
+            var game = new Game("DragonsCave", new[] { "Archer" }, Constants.CanonicalInitialPotionIdentifiers, 1);
+
+            Assert.True(GameSerializer.SaveForContinue(game));
+            Assert.True(GameSerializer.HasContinue());
+            var loaded = GameSerializer.LoadContinueGame();
+            Assert.Equal(game.DungeonCard.Identifier, loaded.DungeonCard.Identifier);
+            Assert.Equal(game.HeroCards.Select(h => h.Identifier), loaded.HeroCards.Select(h => h.Identifier));
+            Assert.NotNull(loaded.RNG);
+            GameSerializer.DeleteSaveFilename(GameSerializer.GetContinueGameFileName());
+            Assert.False(GameSerializer.HasContinue());
+        }
+
         [Fact]
         public void GameSerializerSavesAndLoadsACampaignAndAChecklist()
         {

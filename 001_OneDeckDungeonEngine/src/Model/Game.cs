@@ -27,7 +27,14 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
 
         public State OverrideNextState { get; private set; }
 
+		[field: NonSerialized]
 		public System.Random RNG { get; private set; }
+
+		[System.Runtime.Serialization.OnDeserialized]
+		private void RecreateRNG(System.Runtime.Serialization.StreamingContext context)
+		{
+			this.RNG = new System.Random();
+		}
 
 		public Location GeneralSupply { get; private set; }
 
