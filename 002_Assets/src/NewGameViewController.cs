@@ -96,7 +96,7 @@ namespace Handelabra.OneDeckDungeon.View
 				{
                     PlayerPrefsX.SetBool("ShowNewGameHint", false);
                     HintPopup.SetActive(true);
-					newgame.Difficulty = Difficulty.Advanced;
+					newgame.Difficulty = Difficulty.Novice;
 					newgame.IsTutorial = true;
 					_maxNumberOfHeroes = 1;
 					HeroSelectLabel.text = "Choose a Hero";
@@ -356,7 +356,7 @@ namespace Handelabra.OneDeckDungeon.View
 							var savedFocus = PlayerPrefsX.GetString(campaignFocusKey, checklist.Checklist.ChoosableFocuses.First().Identifier);
 							checklist.Checklist.SetChosenFocus(savedFocus);
 						}
-						if (checklist.Checklist.ActiveTalents.Any(t => t.TalentType == TalentType.Basic))
+						if (checklist.Checklist.ActiveTalents.Any(t => t.TalentType == TalentType.BasicSkill))
 						{
 							var campaignSkillKey = GameConstants.GetCampaignChecklistBasicSkillKey(view.name);
 							var savedSkill = PlayerPrefsX.GetString(campaignSkillKey, checklist.Checklist.BasicSkillCardDefinitions.First().Identifier);

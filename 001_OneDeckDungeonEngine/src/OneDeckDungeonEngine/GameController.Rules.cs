@@ -182,6 +182,24 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             return entries.Any(IsThisTurnOrRound);
         }
 
+        public bool HasEnteredRoomThisGame(Func<EncounterCard, bool> criteria)
+        {
+            return Journal.FindEnterRoomJournalEntries(e => criteria(e.RoomEntered)).Any();
+        }
+
+        /// <summary>
+        /// Wounds the heroes took in the boss fight, which is the game's last turn; 0 before it starts.
+        /// </summary>
+        public int GetTotalAmountOfDamageTakenByHeroesDuringBossFight()
+        {
+            if (!IsCurrentChallengeBoss())
+            {
+                return 0;
+            }
+            return Journal.FindTakeDamageJournalEntries(e => e.HeroThatTookDamage != null && e.TurnIndex == Game.CurrentTurnIndex)
+                .Sum(e => e.AmountOfDamageTaken);
+        }
+
         public bool HasSkillBeenUsedThisTurnOrRound(SkillController skillController)
         {
             return FindJournalEntriesThisTurnOrRound<UseSkillJournalEntry>(e => skillController.IsOrWasBaseModel(e.SkillUsed)).Any();

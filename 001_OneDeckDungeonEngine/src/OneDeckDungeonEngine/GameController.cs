@@ -130,6 +130,9 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public int NumberOfPotionTokens { get { return Game.NumberOfPotionTokens; } }
         public IEnumerable<PotionController> ActivePotionControllers { get { return Game.Potions.Select(p => FindPotionController(p)); } }
+        public IEnumerable<PotionController> InitialPotionControllers { get { return Game.InitialPotions.Select(p => FindPotionController(p)); } }
+        public IEnumerable<SkillController> SkillControllers { get { return AllSkillControllers; } }
+        public EndingResult? GameOverEndingResult { get { return Game.GameOverEndingResult; } }
 
         public int NumberOfStairsTokens { get { return StairsCardController.NumberOfTokens; } }
         public bool IsStairsCardVisible { get { return Deck.TopCard == StairsCardController; } }

@@ -18,8 +18,8 @@ namespace Handelabra.OneDeckDungeon.View
         {
             var trueAction = action as ChangeStateAction;
 
-            if(trueAction.ToStateController.StateType == StateType.Exploration
-                || trueAction.ToStateController.StateType == StateType.Exploration_LevelUp)
+            if(trueAction.ToStateController.StateType == StateType.Explore
+                || trueAction.ToStateController.StateType == StateType.StartOfTurn)
             {
                 // when exploration begins, remove 3 damage tokens from Caliana's panel if she is in the game
                 HeroCardController cal = trueAction.GameController.FindHeroCardController(
@@ -41,8 +41,8 @@ namespace Handelabra.OneDeckDungeon.View
 
             StatePanel.DisplayState(trueAction.ToStateController.State, false);
 
-            if (trueAction.ToStateController.StateType == StateType.Open_Blam
-                || trueAction.ToStateController.StateType == StateType.Open_LevelUp)
+            if (trueAction.ToStateController.StateType == StateType.OpenDoor
+                || trueAction.ToStateController.StateType == StateType.Descend)
             {
                 ExplorationPanel.ConfigureWithGame(action.GameController);
             }

@@ -25,7 +25,7 @@ namespace Handelabra.OneDeckDungeon.View
                 case Engine.CardType.Hero:
                     heroes.Add(CardIdentifier);
                     break;
-                case Engine.CardType.Location:
+                case Engine.CardType.Dungeon:
                     dungeon = CardIdentifier;
                     heroes.Add("Mage");
                     break;
@@ -46,7 +46,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 cardController = gameController.LevelControllers.FirstOrDefault(l => l.Identifier == CardIdentifier);
             }
-            else if (cardController == null && CardType == Engine.CardType.Start)
+            else if (cardController == null && CardType == Engine.CardType.Stairs)
             {
                 cardController = gameController.StairsCardController;
             }

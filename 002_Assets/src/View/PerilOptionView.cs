@@ -49,7 +49,7 @@ namespace Handelabra.OneDeckDungeon.View
 			this.SplitLootArrowImage.gameObject.SetActive(perilOption.LootType != null);
 			if (perilOption.LootType != null)
 			{
-				if (perilOption.LootType.Value == Engine.LootType.Skill)
+				if (perilOption.LootType.Value == Engine.LootType.SkillOrPotion)
 				{
 					this.SplitLootArrowImage.transform.localRotation = Quaternion.Euler(0, 0, 90.0f);
 					this.SplitLootLabel.text = ((ChallengeController)perilOption.OwnerPerilController).OwnerEncounterCardController.HasPotionReward ? "POTION" : "SKILL";

@@ -33,7 +33,7 @@ namespace Handelabra.OneDeckDungeon.View
                 var position = Vector3.zero;
 
                 // move the experience points to the xp bar
-                if (move.FromLocationController.LocationType == LocationType.HeroSkills)
+                if (move.FromLocationController.LocationType == LocationType.Skills)
                 {
                     var hero = move.FromLocationController.OwnerHeroCardController;
                     var skillController = move.CardBeingMoved.ToEncounter().SkillController;
@@ -47,7 +47,7 @@ namespace Handelabra.OneDeckDungeon.View
                     var heroPanel = HeroesPanel.FindHeroPanel(hero);
                     heroPanel.RemoveSkillView(skillController);
                 }
-                else if (move.FromLocationController.LocationType == LocationType.Inventory)
+                else if (move.FromLocationController.LocationType == LocationType.Items)
                 {
                     var hero = move.FromLocationController.OwnerHeroCardController;
                     

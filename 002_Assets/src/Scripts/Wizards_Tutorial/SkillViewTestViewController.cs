@@ -63,7 +63,7 @@ namespace Handelabra.OneDeckDungeon.View
 			List<string> heroIdentifiers = new List<string>{
 				"Mage"
 			};
-			string deckIdentifier = (DeckType == DeckType.Treasure) ? "Healing" : "Cure";
+			string deckIdentifier = (DeckType == DeckType.BaseGame) ? "Healing" : "Cure";
 
 			// Create a View for every skill in the core game.
 			var game = new Game("DragonsCave", heroIdentifiers, new List<string>{deckIdentifier}, null, Difficulty.Veteran, null, new List<DeckType>{DeckType});

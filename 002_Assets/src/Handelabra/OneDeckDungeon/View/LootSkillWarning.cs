@@ -33,7 +33,7 @@ namespace Handelabra.OneDeckDungeon.View
                     }
                 }
 
-                IEnumerable<HeroCardController> heroesWithSkill = gc.HeroCardControllers.Where(h => gc.DoesHeroHaveSkill(h, card.SkillController.Identifier));
+                IEnumerable<HeroCardController> heroesWithSkill = gc.HeroCardControllers.Where(h => h.HasSkill(card.SkillController.Identifier));
                 foreach (HeroCardController heroWithSkill in heroesWithSkill)
                 {
                     reasons.Add(string.Format("{0} already knows this skill.", heroWithSkill.Title));

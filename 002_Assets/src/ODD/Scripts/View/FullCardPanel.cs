@@ -72,7 +72,7 @@ namespace Handelabra.OneDeckDungeon.View
 		public void ShowCard(CardController card, bool showFront, IEnumerable<CardController> contextCards = null)
 		{
 			// Create the card view
-			CardViewFactory.CardViewType type = showFront ? CardViewFactory.CardViewType.Full : CardViewFactory.CardViewType.FullBack;
+			CardViewFactory.CardViewType type = showFront ? CardViewFactory.CardViewType.FullCardFront : CardViewFactory.CardViewType.FullCardBack;
 			_fullCardView = CreateCardView(card, type);
 			_showingFront = showFront;
 			_contextCards = contextCards;
@@ -233,7 +233,7 @@ namespace Handelabra.OneDeckDungeon.View
 			float dimmerValue = 0.5f;
 			float inScaleFactor = 0.9f;
 
-			CardViewFactory.CardViewType type = _showingFront ? CardViewFactory.CardViewType.FullBack : CardViewFactory.CardViewType.Full;
+			CardViewFactory.CardViewType type = _showingFront ? CardViewFactory.CardViewType.FullCardBack : CardViewFactory.CardViewType.FullCardFront;
 			CardView oldCardView = _fullCardView;
 			CardView newCardView = CreateCardView(_fullCardView.Card, type);
 			_fullCardView = newCardView;

@@ -174,7 +174,7 @@ namespace Handelabra.OneDeckDungeon.View
                         string threeDotAchievement = Achievement_Difficulty_Prefix + Difficulty.Fearless;
                         achievementsEarned.Add(threeDotAchievement);
 
-                        if (game.DungeonCardController.DungeonDifficulty >= Difficulty.Veteran &&
+                        if (game.DungeonCardController.DungeonDifficulty >= DungeonDifficulty.Hard &&
                             !game.Game.IsUsingChecklists && campaign == null)
                         {
                             achievementsEarned.Add(Achievement_ThreeDotFearless);
@@ -362,7 +362,7 @@ namespace Handelabra.OneDeckDungeon.View
                 return;
 
             // Check for winning
-            if (action.ToStateController.StateType == StateType.ChangeEncounterRoom)
+            if (action.ToStateController.StateType == StateType.OpenDoor)
             {
                 if (_SuperSwarmEarned)
                 {
@@ -430,7 +430,7 @@ namespace Handelabra.OneDeckDungeon.View
             if (action.EndingResult == EndingResult.LoseHeroesDefeated)
             {
                 StateType previousState = action.GameController.CurrentStateController.StateType;
-                if (previousState == StateType.HeroTurn || previousState == StateType.HeroSufferEffect)
+                if (previousState == StateType.UseSkillsPlaceDice || previousState == StateType.SufferConsequences)
                 {
                     var encounter = action.GameController.CurrentEncounterCardController;
                     if (encounter != null && encounter.IsFoe && encounter.FoeController.HasEffect)
@@ -447,7 +447,7 @@ namespace Handelabra.OneDeckDungeon.View
                 if (action.GameController.IsForestOfShadowsMode)
                 {
                     var lastTakeDamageAction = action.GameController.Journal.FindTakeDamageJournalEntries(null).LastOrDefault();
-                    if (lastTakeDamageAction != null && lastTakeDamageAction.Reason == TakeDamageReason.PoisonTokens)
+                    if (lastTakeDamageAction != null && lastTakeDamageAction.Reason == TakeDamageReason.FailedPoisonRoll)
                     {
                         SocialHelper.AwardAchievement(Achievement_LoseToPoisonTokens);
                     }
@@ -506,7 +506,7 @@ namespace Handelabra.OneDeckDungeon.View
                 IEnumerable<ChallengeBoxController> boxes = action.GameController.ActiveChallengeBoxesForCurrentChallenge;
                 foreach (ChallengeBoxController box in boxes)
                 {
-                    IEnumerable<int> values = diceRolls.Where(r => r.DieRolled.DieType == box.DieType || r.DieRolled.DieType == DieType.AllGood).
+                    IEnumerable<int> values = diceRolls.Where(r => r.DieRolled.DieType == box.DieType || r.DieRolled.DieType == DieType.Heroic).
                         Select(r => r.DieValueAfterRoll);
                     if (box.IsMultiBox)
                     {

@@ -42,7 +42,7 @@ namespace Handelabra.OneDeckDungeon.View
                 Debug.Log("It's an encounter: " + encounterDef);
                 if (encounterDef.ExpansionIdentifier != "BaseGame")
                 {
-                    challengeDeckType = DeckType.Remix;
+                    challengeDeckType = DeckType.ForestOfShadows;
                 }
             }
             else

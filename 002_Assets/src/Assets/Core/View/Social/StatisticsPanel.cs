@@ -48,7 +48,7 @@ namespace Handelabra.OneDeckDungeon.View
                 numColumns += 1;
             }
 
-            if (showGlobalTotal && Social.Active is Handelabra.OneDeckDungeon.SteamSocial)
+            if (showGlobalTotal && Social.Active is SteamSocial)
             {
                 // Column for "Global" value (only if we're using SteamSocial)
                 numColumns += 1;
@@ -65,11 +65,11 @@ namespace Handelabra.OneDeckDungeon.View
             AddHeaderRow(game, showLocalTotal, showGlobalTotal);
 
             // If we're using SteamSocial, we need to throw up a loading output first
-            if (Social.Active is Handelabra.OneDeckDungeon.SteamSocial)
+            if (Social.Active is SteamSocial)
             {
                 ShowLoading(numRows, numColumns);
 
-                SteamSocial steam = Social.Active as Handelabra.OneDeckDungeon.SteamSocial;
+                SteamSocial steam = Social.Active as SteamSocial;
                 steam.LoadGlobalStats(globalHistory, (success) => {
                     HideLoading();
                     AddStatRows(game, showLocalTotal, showGlobalTotal, globalHistory);
@@ -334,7 +334,7 @@ namespace Handelabra.OneDeckDungeon.View
                     result = game.CurrentExperiencePoints + xpFromGame;
                     break;
                 case "TimeSpent":
-                    IEnumerable<SpendTimeJournalEntry> spendJournal = game.Journal.FindSpendTimeJournalEntries();
+                    IEnumerable<SpendTimeJournalEntry> spendJournal = game.Journal.FindSpendTimeJournalEntries(e => true);
                     result = spendJournal.Select(e => e.AmountOfTimeSpent).Sum();
                     break;
                 case "DamageTaken":

@@ -48,7 +48,7 @@ namespace Handelabra.OneDeckDungeon.View
         {
             int state = PlayerPrefsX.GetInt("StatisticsHistoryAmountIndex");
             string amountName = this.HistoryLabels[state];
-            this.NavigationBar.SetRightButtonVisible(Social.Active is Handelabra.OneDeckDungeon.SteamSocial, amountName);
+            this.NavigationBar.SetRightButtonVisible(Social.Active is SteamSocial, amountName);
         }
 
         public void UpdateTable(int globalHistoryAmount)

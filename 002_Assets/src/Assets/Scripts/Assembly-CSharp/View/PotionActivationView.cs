@@ -31,7 +31,7 @@ namespace Handelabra.OneDeckDungeon.View
         {
             string identifier = potion.PotionController.Identifier;
             StateType currentState = potion.GameController.CurrentStateController.StateType;
-            return (identifier == "Invisibility" && currentState != StateType.EnterDungeon) || (identifier == "Healing" && currentState == StateType.TriggerImminentEvent);
+            return (identifier == "Invisibility" && currentState != StateType.StartOfFloor) || (identifier == "Healing" && currentState == StateType.SufferConsequences);
         }
 
         public override bool Deactivate(Activation activation)

@@ -18,7 +18,7 @@ namespace Handelabra.OneDeckDungeon.View
             Debug.Log("SelectCardActivationView reason: " + sca.SelectCardReason);
             switch (sca.SelectCardReason)
             {
-                case SelectCardsReason.ViewAndDiscard:
+                case SelectCardsReason.OpeningOrEnteringDoor:
                     ExplorationPanel.ConfigureWithSelectCardActivation(sca, delegate(CardController card)
                     {
                         sca.GiveInfo(card);
@@ -26,7 +26,7 @@ namespace Handelabra.OneDeckDungeon.View
                         ProceedWithActivation(sca);
                     });
                     break;
-                case SelectCardsReason.PurgingPastPresent:
+                case SelectCardsReason.DiscardingDoor:
                     DimmingPanel.Show(true);
                     ExplorationPanel.ConfigureWithSelectCardActivation(sca, delegate(CardController card)
                     {
@@ -35,8 +35,8 @@ namespace Handelabra.OneDeckDungeon.View
                         ProceedWithActivation(sca);
                     });
                     break;
-                case SelectCardsReason.View:
-                case SelectCardsReason.Select:
+                case SelectCardsReason.ConvertingItemToExperience:
+                case SelectCardsReason.ConvertingSkillToExperience:
                     IEnumerable<HeroCardController> pingableHeroes = sca.CardChoices.Select(c => c.OwnerLocationController.OwnerHeroCardController).Distinct();
                     foreach(HeroCardController pingableHero in pingableHeroes)
                     {
@@ -75,15 +75,15 @@ namespace Handelabra.OneDeckDungeon.View
             SelectCardActivation sca = activation as SelectCardActivation;
             switch (sca.SelectCardReason)
             {
-                case SelectCardsReason.ViewAndDiscard:
+                case SelectCardsReason.OpeningOrEnteringDoor:
                     ExplorationPanel.Deactivate(sca);
                     break;
-                case SelectCardsReason.PurgingPastPresent:
+                case SelectCardsReason.DiscardingDoor:
                     ExplorationPanel.Deactivate(sca);
                     DimmingPanel.Hide(true);
                     break;
-                case SelectCardsReason.View:
-                case SelectCardsReason.Select:
+                case SelectCardsReason.ConvertingItemToExperience:
+                case SelectCardsReason.ConvertingSkillToExperience:
                     IEnumerable<HeroCardController> pingableHeroes = sca.CardChoices.Select(c => c.OwnerLocationController.OwnerHeroCardController).Distinct();
                     foreach (HeroCardController pingableHero in pingableHeroes)
                     {
@@ -114,11 +114,11 @@ namespace Handelabra.OneDeckDungeon.View
             SelectCardActivation sca = activation as SelectCardActivation;
             switch (sca.SelectCardReason)
             {
-                case SelectCardsReason.ViewAndDiscard:
+                case SelectCardsReason.OpeningOrEnteringDoor:
                     ExplorationPanel.UpdateActivationEnabled(sca);
                     break;
-                case SelectCardsReason.View:
-                case SelectCardsReason.Select:
+                case SelectCardsReason.ConvertingItemToExperience:
+                case SelectCardsReason.ConvertingSkillToExperience:
                     IEnumerable<HeroCardController> pingableHeroes = sca.CardChoices.Select(c => c.OwnerLocationController.OwnerHeroCardController).Distinct();
                     foreach (HeroCardController pingableHero in pingableHeroes)
                     {

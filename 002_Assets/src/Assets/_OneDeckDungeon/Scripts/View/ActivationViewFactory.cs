@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using UnityEngine;
 

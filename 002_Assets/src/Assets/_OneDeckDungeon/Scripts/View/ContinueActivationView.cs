@@ -31,7 +31,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 Debug.Log("Continue button clicked for " + ca);
                 bool shouldStop = false;
-                if(ca.ContinueReason == ContinueReason.EndEncounter && PlayerPrefsX.GetBool("ConfirmEndEncounter", true))
+                if(ca.ContinueReason == ContinueReason.FinishedPlacingDice && PlayerPrefsX.GetBool("ConfirmEndEncounter", true))
                 {
                     GameController gc = ca.GameController;
                     ConsequencesPreview cp = gc.GetCurrentConsequences(true);
@@ -66,7 +66,7 @@ namespace Handelabra.OneDeckDungeon.View
                 else
                 {   
                     RemoveCallback(ca, true);
-                    if(ca.ContinueReason == ContinueReason.EndEncounter)
+                    if(ca.ContinueReason == ContinueReason.FinishedPlacingDice)
                     {
                         ConsequencesPreview cp = activation.GameController.GetCurrentConsequences(true);
                         if(cp.TotalWoundsFromBoxesAndEffects + cp.TotalTimeFromBoxesAndEffects + cp.TotalPoisonFromBoxesAndEffects == 0)
@@ -79,7 +79,7 @@ namespace Handelabra.OneDeckDungeon.View
             };
             ContinueButton.onClick.AddListener(callback);
             _callbacks[ca] = callback;
-            if(ca.ContinueReason == ContinueReason.UsePotion)
+            if(ca.ContinueReason == ContinueReason.SkipUsePotion)
                 GameViewController.UpdateActivationViewDisplays();
         }
 
@@ -123,22 +123,22 @@ namespace Handelabra.OneDeckDungeon.View
             GameController gc = activation.GameController;
             switch(activation.ContinueReason)
             {
-                case(ContinueReason.EndEncounter):
+                case(ContinueReason.FinishedPlacingDice):
                     text = gc.IsCurrentChallengeBoss() ? "End Round" : "End Encounter";
                 break;
-                case(ContinueReason.AddDoor):
+                case(ContinueReason.SkipAddingDoor):
                     text = "Don't Add Door";
                 break;
-                case(ContinueReason.ExperiencePotion):
+                case(ContinueReason.SkipConvertExperienceToPotion):
                     text = "Don't Convert XP to Potion";
                 break;
-                case(ContinueReason.StayOnFloor):
+                case(ContinueReason.SkipDescend):
                     text = string.Format("Stay on Floor {0}", gc.DungeonCardController.CurrentFloorNumber);
                 break;
-                case(ContinueReason.HeroicFeat):
+                case(ContinueReason.SkipUseHeroicFeat):
                     text = "Skip Heroic Feat";
                 break;
-                case(ContinueReason.UsePotion):
+                case(ContinueReason.SkipUsePotion):
                     text = "Don't Use Potion";
                 break;
             }

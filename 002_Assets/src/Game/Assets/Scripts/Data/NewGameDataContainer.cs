@@ -103,7 +103,7 @@ namespace Handelabra.OneDeckDungeon.View
             Heroes.Add("Warrior");
             Dungeon = "DragonsCave";
             Potions = GameConstants.CoreGamePotions.ToList();
-            Difficulty = Engine.Difficulty.Easy;
+            Difficulty = Engine.Difficulty.Novice;
             IsTutorial = true;
             this.DeckTypes.Add(Engine.DeckType.BaseGame);
         }

@@ -163,15 +163,15 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 var changeAction = (action as ChangeStateAction);
                 stateType = changeAction.ToStateController.StateType;
-                if (stateType == StateType.PerformEncounter)
+                if (stateType == StateType.StartOfRound)
                 {
                     replacements.Add(gc.Game.DungeonCard.CurrentFloorNumber.ToString());
                 }
-                if (stateType == StateType.StartEncounter && gc.CurrentEncounterCardController != null)
+                if (stateType == StateType.StartOfEncounter && gc.CurrentEncounterCardController != null)
                 {
                     replacements.Add(gc.CurrentEncounterCardController.IsFoe ? "combat" : "peril");
                 }
-                if (stateType == StateType.UsingItemsAndSkills &&
+                if (stateType == StateType.UseSkillsPlaceDice &&
                     gc.HeroCardControllers.Any(h => h.GainedSkillControllers
                         .Any(s => !s.IsPassive && !gc.CanBeActivatedNow(s))))
                 {
@@ -195,7 +195,7 @@ namespace Handelabra.OneDeckDungeon.View
             else if (action is TakeDamageAction)
             {
                 var damageAction = (action as TakeDamageAction);
-                if (gc.NumberOfHeroes == 2 && damageAction.AmountOfDamage >= 2 && damageAction.TakeDamageReason != TakeDamageReason.Extra)
+                if (gc.NumberOfHeroes == 2 && damageAction.AmountOfDamage >= 2 && damageAction.TakeDamageReason != TakeDamageReason.Effect)
                 {
                     replacements.Add("2PSplit");
                 }
@@ -219,7 +219,7 @@ namespace Handelabra.OneDeckDungeon.View
             else if (action is MoveDieAction)
             {
                 var moveDieAction = (action as MoveDieAction);
-                if (moveDieAction.MoveDieReason == MoveDieReason.Exile)
+                if (moveDieAction.MoveDieReason == MoveDieReason.ExileDie)
                 {
                     replacements.Add("ExileDie");
                 }

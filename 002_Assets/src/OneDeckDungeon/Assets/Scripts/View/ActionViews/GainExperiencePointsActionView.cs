@@ -27,7 +27,7 @@ namespace Handelabra.OneDeckDungeon.View
 			
 			switch (action.GainExperiencePointsReason)
 			{
-				case GainExperiencePointsReason.EnemyDefeated:
+				case GainExperiencePointsReason.ClaimingLootAsExperience:
 				{
 					// Play the loot sound
 					EffectsHelper.PlayEffect("Loot", allowSimultaneous: false);
@@ -76,8 +76,8 @@ namespace Handelabra.OneDeckDungeon.View
 					break;
 				}
 
-				case GainExperiencePointsReason.Potion:
-				case GainExperiencePointsReason.Miss:
+				case GainExperiencePointsReason.ConvertingItemToExperience:
+				case GainExperiencePointsReason.ConvertingSkillToExperience:
 				{
 					IEnumerable<BaseController> foundSources = action.GetSourcesRecursive();
 

@@ -36,7 +36,7 @@ namespace Handelabra.OneDeckDungeon.View
 			yield return new WaitForSeconds(moveDuration);
 
 			HeroPanel cardView = HeroesPanel.FindHeroPanel(action.HeroCardGainingItem);
-			cardView.Configure(action.HeroCardGainingItem, showItems: true);
+			cardView.Configure(action.HeroCardGainingItem, true);
 		}
 	}
 }

@@ -30,13 +30,13 @@ namespace Handelabra.OneDeckDungeon.View
             Debug.Log("HeroCardView.ConfigureWithSelectCardActivation: " + activation);
             _selectCardActivation = activation;
 
-            if (activation.SelectCardReason == SelectCardsReason.SelectItemToDiscard)
+            if (activation.SelectCardReason == SelectCardsReason.ConvertingItemToExperience)
             {
                 HideItemPopouts();
                 var cards = activation.CardChoices.Where(c => c.OwnerLocationController.IsItemLocationOfHero(HeroCard));
                 ShowItemPopouts(cards, completionHandler);
             }
-            else if (activation.SelectCardReason == SelectCardsReason.ConvertXPToDie)
+            else if (activation.SelectCardReason == SelectCardsReason.ConvertingSkillToExperience)
             {
                 foreach (CardController card in activation.CardChoices)
                 {
@@ -76,11 +76,11 @@ namespace Handelabra.OneDeckDungeon.View
 
         public void DeactivateSelectCard(SelectCardActivation activation)
         {
-            if (activation.SelectCardReason == SelectCardsReason.SelectItemToDiscard)
+            if (activation.SelectCardReason == SelectCardsReason.ConvertingItemToExperience)
             {
                 HideItemPopouts();
             }
-            else if (activation.SelectCardReason == SelectCardsReason.ConvertXPToDie)
+            else if (activation.SelectCardReason == SelectCardsReason.ConvertingSkillToExperience)
             {
                 foreach (SkillView skillView in _skillViews)
                 {
@@ -104,11 +104,11 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 updated = true;
 
-                if (activation.SelectCardReason == SelectCardsReason.SelectItemToDiscard)
+                if (activation.SelectCardReason == SelectCardsReason.ConvertingItemToExperience)
                 {
                     EnableItemPopouts(activation.IsEnabled);
                 }
-                else if (activation.SelectCardReason == SelectCardsReason.ConvertXPToDie)
+                else if (activation.SelectCardReason == SelectCardsReason.ConvertingSkillToExperience)
                 {
                     EnableSkillPopouts(activation.IsEnabled);
                 }

@@ -38,13 +38,13 @@ namespace Handelabra.OneDeckDungeon.View
 
             switch (move.MovePoisonTokensReason)
             {
-                case MovePoisonTokensReason.AddedByGameState:
+                case MovePoisonTokensReason.SufferingConsequences:
                     sourceParent = move.GameController.IsCurrentChallengeBoss() ? BossConsequencesPanel.transform : EncounterConsequencesPanel.transform;
                     break;
-                case MovePoisonTokensReason.ResistPoison:
+                case MovePoisonTokensReason.ResistingPoison:
                     target = ResistPoisonPanel.DieLocation;
                     break;
-                case MovePoisonTokensReason.UsePotion:               
+                case MovePoisonTokensReason.InsteadOfHealingDamage:               
                     var sources = move.GetSourcesRecursive();
                     var potionSource = sources.Where(s => s is PotionController).FirstOrDefault();
                     if (potionSource != null)
@@ -60,7 +60,7 @@ namespace Handelabra.OneDeckDungeon.View
                         }
                     }
                     break;
-                case MovePoisonTokensReason.AddedByBack:
+                case MovePoisonTokensReason.Effect:
                     if (move.FromLocationController.IsGeneralSupply && move.ToLocationController.IsOutOfGame)
                     {
                         sourceParent = DiceSupplyPanel.transform;
