@@ -67,7 +67,7 @@ namespace Handelabra.OneDeckDungeon.View
 
         public override void ConfigureWithParameters(params object[] args)
         {
-            this.NavigationBar.SetRightButtonVisible(false);
+            this.NavigationBar.SetRightButtonVisible(false, null);
 
             if (args.Length > 0 && args[0] is string && !String.IsNullOrEmpty(args[0] as string))
             {
@@ -177,62 +177,62 @@ namespace Handelabra.OneDeckDungeon.View
 
             switch (state)
             {
-                case StateType.GS_SelectHero:
-                case StateType.GS_FromMenu:
-                case StateType.GS_StartTurnIntro_ChooseAdventurerAbility:
-                case StateType.GS_StartTurnIntro_Explore:
+                case StateType.StartOfFloor:
+                case StateType.None:
+                case StateType.ChooseDungeonOption:
+                case StateType.StartOfTurn:
                     section = "gameplay";
                     page = "turn1";
                     break;
-                case StateType.GS_StartRound:
+                case StateType.EndOfTurn:
                     section = "gameplay";
                     page = "turn2";
                     break;
-                case StateType.GS_Explore:
-                case StateType.GS_StartTurnIntro_RandomForcedMove:
+                case StateType.Explore:
+                case StateType.OpenDoor:
                     section = "gameplay";
                     page = "explore";
                     break;
-                case StateType.GS_StartRoom:
+                case StateType.BeforeEncounter:
                     section = "gameplay";
                     page = "enter-a-room";
                     break;
-                case StateType.GS_StartEncounters:
+                case StateType.Descend:
                     section = "gameplay";
                     page = "descending";
                     break;
-                case StateType.GS_StartEncountersIntro:
-                case StateType.GS_WaitForTurnAdvantage:
-                case StateType.GS_RevealTopTrap:
-                case StateType.GS_HoneycombClearTrapSetting:
+                case StateType.StartOfEncounter:
+                case StateType.ChoosePerilOption:
+                case StateType.PerilPayment:
+                case StateType.StartOfRound:
                     section = "gameplay";
                     page = "encounter-steps-1";
                     break;
-                case StateType.GS_CheckForActivation:
+                case StateType.GatherDice:
                     section = "gameplay";
                     page = "encounter-steps-2";
                     break;
-                case StateType.GS_ShowLoot:
-                case StateType.GS_CheckBossIntro:
-				case StateType.GS_BossSetup:
-                case StateType.GS_BossFightPossibleActivation:
+                case StateType.ClaimLoot:
+                case StateType.StartOfBoss:
+				case StateType.StrikeTheBoss:
+                case StateType.EndOfRound:
                     section = "gameplay";
                     page = "boss-fight";
                     break;
-                case StateType.GS_NoActivation:
-                case StateType.GS_PlayerSelectTarget:
+                case StateType.RollDice:
+                case StateType.UseHeroicFeat:
                     section = "gameplay";
                     page = "encounter-steps-3";
                     break;
-                case StateType.GS_PlayerSelectCalamity:
+                case StateType.UseSkillsPlaceDice:
                     section = "gameplay";
                     page = "encounter-steps-4a";
                     break;
-                case StateType.GS_PlayerChooseMove:
+                case StateType.SufferConsequences:
 					section = "gameplay";
                     page = "encounter-steps-5";
                     break;
-                case StateType.GS_MonsterMove:
+                case StateType.EndOfEncounter:
                     section = "gameplay";
                     page = "encounter-steps-6";
                     break;

@@ -75,21 +75,21 @@ namespace Handelabra.OneDeckDungeon.View
 
 			float endDieScale = diceBox.DieScale;
 
-			if (dieView == null && move.ToLocationController.LocationType != LocationType.ReadyToRoll) {
+			if (dieView == null && move.ToLocationController.LocationType != LocationType.GeneralSupply) {
 
 				RectTransform startRectTransform = null;
 
 				List<Dice> diceCollection = null;
 
 				switch (move.MoveDieReason) {
-				case MoveDieReason.StartingDSPoolDice:
+				case MoveDieReason.GetBonusHeroicDie:
 					startRectTransform = DiceSupplyPanel.GetComponent<RectTransform>();
 					break;
-				case MoveDieReason.ApiPowerChoice:
+				case MoveDieReason.ConvertingToHeroicDie:
 					startRectTransform = HeroicDieConverter.GetComponent<RectTransform>();
 					diceCollection = diceBox.ReadyToRollDice;
 					break;
-				case MoveDieReason.ApiPowerResult:
+				case MoveDieReason.Effect:
 
 					if (move.Source is HeroicFeatController) {
 						HeroicFeatController api = move.Source as HeroicFeatController;
@@ -110,12 +110,12 @@ namespace Handelabra.OneDeckDungeon.View
 
 					diceCollection = die.HasCurrentValue ? diceBox.PoolDice : diceBox.ReadyToRollDice;
 					break;
-				case MoveDieReason.StartingCharacterItem:
-				case MoveDieReason.RevertToItem:
+				case MoveDieReason.GatheringDice:
+				case MoveDieReason.ChangingDie:
 					if (die.DieType == DieType.Heroic) {
 						startRectTransform = LevelPanel.GetComponent<RectTransform>();
 					} else {
-						Item item = die.DieType;
+						Item item = (Item)die.DieType;
 						ItemView itemView = HeroesPanel.FindItemView(move.DieOwnerHeroCardController, item);
 						if (itemView != null) {
 							startRectTransform = itemView.GetComponent<RectTransform>();
@@ -123,7 +123,7 @@ namespace Handelabra.OneDeckDungeon.View
 					}
 					diceCollection = diceBox.ReadyToRollDice;
 					break;
-				case MoveDieReason.AcquireHeroicDie:
+				case MoveDieReason.StoringHeroicDie:
 					startRectTransform = DiceSupplyPanel.GetComponent<RectTransform>();
 
 					HeroCardController hcc = move.ToLocationController.OwnerHeroCardController;
@@ -132,10 +132,10 @@ namespace Handelabra.OneDeckDungeon.View
 
 					endDieScale = hic.StoredDieScale;
 					break;
-				case MoveDieReason.VillainExiled:
+				case MoveDieReason.ExileDie:
 					startRectTransform = DiceSupplyPanel.GetComponent<RectTransform>();
 					break;
-				case MoveDieReason.HeroCardDamage:
+				case MoveDieReason.HeroicFeatDiceCannotBeUsedDuringBossFight:
 					if (move.Source is HeroicFeatController) {
 						HeroicFeatController api = move.Source as HeroicFeatController;
 						SkillView skillView = HeroesPanel.FindHeroicFeatView(api);
@@ -150,7 +150,7 @@ namespace Handelabra.OneDeckDungeon.View
 					ResistPoisonPanel.gameObject.SetActive(true);
 					ResistPoisonPanel.Configure(move.GameController);
 					break;
-				case MoveDieReason.Undefined:
+				case MoveDieReason.Debugging:
 					startRectTransform = DiceSupplyPanel.GetComponent<RectTransform>();
 					break;
 				default:
@@ -235,7 +235,7 @@ namespace Handelabra.OneDeckDungeon.View
 						doMove = false;
 					}
 					break;
-				case LocationType.ReadyToRoll:
+				case LocationType.GeneralSupply:
 
 					RectTransform dsRectTransform = DiceSupplyPanel.GetComponent<RectTransform>();
 
@@ -243,7 +243,7 @@ namespace Handelabra.OneDeckDungeon.View
 
 					doScaleAfterwards = true;
 
-					if (move.MoveDieReason == MoveDieReason.VillainRetreat) {
+					if (move.MoveDieReason == MoveDieReason.DiscardingDice) {
 						if (move.SourceDungeonFloorController != null) {
 							
 							BounceView(EncounterPanel.DungeonCardView.TitleHeading.gameObject);
@@ -265,12 +265,12 @@ namespace Handelabra.OneDeckDungeon.View
 					}
 
 					break;
-				case LocationType.HeroBox:
+				case LocationType.Payment:
 
 					doMove = false;
 
 					break;
-				case LocationType.HeroicFeatStorage:
+				case LocationType.Storage:
 
 					HeroCardController heroCardController = move.ToLocationController.OwnerHeroCardController;
 					HeroicFeatController hfc = heroCardController.HeroicFeatController;
@@ -279,9 +279,9 @@ namespace Handelabra.OneDeckDungeon.View
 					endPosition = hic.GetStoredDieLocation(die, diceBox);
 					endDieScale = hic.StoredDieScale;
 					break;
-				case LocationType.InPlay:
+				case LocationType.OutOfGame:
 
-					if (move.MoveDieReason == MoveDieReason.VillainExiled) {
+					if (move.MoveDieReason == MoveDieReason.ExileDie) {
 						endDieScale = diceBox.DieScale * 2.0f;
 						endPosition = new Vector3(0, 3, 0);
 					} else {
@@ -292,7 +292,7 @@ namespace Handelabra.OneDeckDungeon.View
 
 						doScaleAfterwards = true;
 
-						if (die.DieType == DieType.Peril) {
+						if (die.DieType == DieType.Poison) {
 							ResistPoisonPanel.gameObject.SetActive(false);
 						}
 					}
@@ -316,7 +316,7 @@ namespace Handelabra.OneDeckDungeon.View
 
 						EffectsHelper.PlayEffect("GatherDice");
 
-					} else if (move.MoveDieReason == MoveDieReason.VillainRetreat || (move.FromLocationController.IsDicePool && move.MoveDieReason == MoveDieReason.HeroOneDieTurn_AsPerPlayerAction)) {
+					} else if (move.MoveDieReason == MoveDieReason.DiscardingDice || (move.FromLocationController.IsDicePool && move.MoveDieReason == MoveDieReason.ReturningToGeneralSupply)) {
 
 						EffectsHelper.PlayEffect("DiscardDice");
 
@@ -373,7 +373,7 @@ namespace Handelabra.OneDeckDungeon.View
 					yield return new WaitForSeconds(GameConstants.AddDieDelay);
 				}
 
-				if (move.MoveDieReason == MoveDieReason.VillainExiled) {
+				if (move.MoveDieReason == MoveDieReason.ExileDie) {
 
 					dieView.transform.rotation = Quaternion.identity;
 
