@@ -27,10 +27,10 @@ namespace Handelabra.OneDeckDungeon.View
 			
 			switch (action.GainExperiencePointsReason)
 			{
-				case GainExperiencePointsReason.EnemyDefeated:
+				case GainExperiencePointsReason.ClaimingLootAsExperience:
 				{
 					// Play the loot sound
-					EffectsHelper.PlayEffect("Loot", waitUntilFinished: true);
+					EffectsHelper.PlayEffect("Loot", allowSimultaneous: false);
 
 					for (int i = 0; i < action.ExperiencePoints; i++)
 					{
@@ -76,15 +76,15 @@ namespace Handelabra.OneDeckDungeon.View
 					break;
 				}
 
-				case GainExperiencePointsReason.Potion:
-				case GainExperiencePointsReason.Miss:
+				case GainExperiencePointsReason.ConvertingItemToExperience:
+				case GainExperiencePointsReason.ConvertingSkillToExperience:
 				{
 					IEnumerable<BaseController> foundSources = action.GetSourcesRecursive();
 
 					if (foundSources.Any(s => s is EffectController))
 					{
 						// Play sound effect only while card is selected from dice effect and potion
-						EffectsHelper.PlayEffect("Loot", waitUntilFinished: true);
+						EffectsHelper.PlayEffect("Loot", allowSimultaneous: false);
 					}
 					break;
 				}

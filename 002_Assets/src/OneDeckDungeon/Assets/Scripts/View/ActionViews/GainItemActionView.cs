@@ -21,7 +21,7 @@ namespace Handelabra.OneDeckDungeon.View
 		private IEnumerator AnimateAction(GainItemAction action)
 		{
 			// Play the loot sound
-			EffectsHelper.PlayEffect("Loot", waitUntilFinished: true);
+			EffectsHelper.PlayEffect("Loot", allowSimultaneous: false);
 
 			float moveDuration = GameConstants.LootMoveDuration;
 			foreach (Item item in action.ItemsBeingGained)
@@ -36,7 +36,7 @@ namespace Handelabra.OneDeckDungeon.View
 			yield return new WaitForSeconds(moveDuration);
 
 			HeroPanel cardView = HeroesPanel.FindHeroPanel(action.HeroCardGainingItem);
-			cardView.Configure(action.HeroCardGainingItem, showItems: true);
+			cardView.Configure(action.HeroCardGainingItem, true);
 		}
 	}
 }
