@@ -9,6 +9,7 @@ using Xunit;
 
 namespace OneDeckDungeon.Tests
 {
+    [Collection("Definitions")]
     public class GameControllerTests
     {
         // A started game, the heroes' first choice waiting.
