@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 
@@ -38,11 +37,7 @@ namespace Boomlagoon.JSON
         public JSONValue(JSONArray array) : this(JSONValueType.Array) { Array = array; }
         public JSONValue(bool boolean) : this(JSONValueType.Boolean) { Boolean = boolean; }
 
-        public static implicit operator JSONValue(string str) { return new JSONValue(str); }
         public static implicit operator JSONValue(double number) { return new JSONValue(number); }
-        public static implicit operator JSONValue(JSONObject obj) { return new JSONValue(obj); }
-        public static implicit operator JSONValue(JSONArray array) { return new JSONValue(array); }
-        public static implicit operator JSONValue(bool boolean) { return new JSONValue(boolean); }
 
         internal static JSONValue FromElement(JsonElement element)
         {
@@ -75,34 +70,15 @@ namespace Boomlagoon.JSON
                 default: writer.WriteNullValue(); break;
             }
         }
-
-        public override string ToString()
-        {
-            return Type == JSONValueType.String ? Str : Type == JSONValueType.Number ? Number.ToString(CultureInfo.InvariantCulture) : Type == JSONValueType.Object ? Obj.ToString() : Boolean.ToString();
-        }
     }
 
     public class JSONArray : IEnumerable<JSONValue>
     {
         private readonly List<JSONValue> _values;
 
-        public JSONArray()
-        {
-            _values = new List<JSONValue>();
-        }
-
         public JSONArray(IEnumerable<JSONValue> values)
         {
             _values = values.ToList();
-        }
-
-        public int Length { get { return _values.Count; } }
-
-        public JSONValue this[int index] { get { return _values[index]; } }
-
-        public void Add(JSONValue value)
-        {
-            _values.Add(value);
         }
 
         public IEnumerator<JSONValue> GetEnumerator()
