@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
+using Handelabra.OneDeckDungeon.View;
 using OneDeckDungeon.Example;
 using Xunit;
 
@@ -170,6 +172,10 @@ namespace OneDeckDungeon.Tests
             var options = peril.PerilOptionChoices.ToList();
             int index = options.FindIndex(o => o.CostTime > 0);
             Assert.True(index >= 0);
+            peril.GiveInfo(options.Count);
+            peril.Proceed();
+            Assert.Same(peril, Only<PerilOptionsActivation>(gc));
+            Assert.False(gc.IsReadyToEnterNextState);
             peril.GiveInfo(index);
             peril.Proceed();
             int time = gc.TimeRemaining;
@@ -207,12 +213,43 @@ namespace OneDeckDungeon.Tests
         {
             var gc = Start(1);
             HeroCardController hero = gc.OnePlayerHero;
-            PlayUntil(gc, () => hero.Wounds > 0 && gc.IsActivated<PotionActivation>(a => a.IsEnabled), 3);
+            PlayUntil(gc, () => hero.Wounds > 0 && gc.CurrentActivations.Any() && gc.CurrentActivations.All(a => a is PotionActivation && a.IsEnabled), 3);
+            Assert.True(gc.IsReadyToEnterNextState);
             int wounds = hero.Wounds, tokens = gc.NumberOfPotionTokens;
             Only<PotionActivation>(gc).Proceed();
 
             Assert.Equal(Math.Max(0, wounds - 2), hero.Wounds);
             Assert.Equal(tokens - 1, gc.NumberOfPotionTokens);
+        }
+
+        [Fact]
+        public void DrinkingCureTakesPoisonOffTheHero()
+        {
+            var gc = new GameController(new Game("TheMudlands", new[] { "Warrior" }, new[] { Constants.InitialCurePotionIdentifier }, 1));
+            gc.StartGame(false, true);
+            HeroCardController hero = gc.OnePlayerHero;
+            gc.AdjustPoisonTokensOnHero(gc.CurrentStateController, hero, 2, MovePoisonTokensReason.Effect);
+            gc.EnterNextState();
+            Only<PotionActivation>(gc).Proceed();
+
+            Assert.Equal(0, hero.NumberOfPoisonTokens);
+            Assert.Equal(0, hero.Wounds);
+        }
+
+        [Fact]
+        public void ContinuingASavedGameOffersItsChoicesAndPotionsAgain()
+        {
+            var gc = Start(1);
+            PlayUntil(gc, () => gc.IsCurrentState(StateType.ChooseDungeonOption) && gc.IsActivated<PotionActivation>(a => a.IsEnabled), 3);
+            Directory.CreateDirectory(GameSerializer.GetSaveFolder());
+            Assert.True(GameSerializer.SaveForContinue(gc.Game));
+            var continued = new GameController(GameSerializer.LoadContinueGame());
+            continued.StartGame(true, true);
+            GameSerializer.DeleteSaveFilename(GameSerializer.GetContinueGameFileName());
+
+            Func<GameController, IEnumerable<string>> offered = c => c.CurrentActivations.Select(a => a.GetType().Name + a.IsEnabled).OrderBy(n => n);
+            Assert.Contains(nameof(PotionActivation) + true, offered(continued));
+            Assert.Equal(offered(gc), offered(continued));
         }
 
         [Fact]
@@ -249,6 +286,14 @@ namespace OneDeckDungeon.Tests
                 claim.Proceed();
                 Assert.Contains(claim.EncounterCardWithLoot, place.Value().CardControllers);
             }
+
+            gc = Start(9);
+            PlayUntil(gc, () => gc.IsActivated<ClaimLootActivation>(a => a.HasPotionReward && a.LootTypeChoices.Contains(LootType.SkillOrPotion)));
+            var potion = Only<ClaimLootActivation>(gc);
+            potion.GiveInfo(LootType.SkillOrPotion);
+            potion.Proceed();
+            Assert.Contains(potion.EncounterCardWithLoot, gc.IdentifiedPotionsLocation.CardControllers);
+            Assert.Contains(potion.PotionController, gc.ActivePotionControllers);
         }
 
         [Fact]
@@ -265,11 +310,29 @@ namespace OneDeckDungeon.Tests
         }
 
         [Fact]
-        public void DescendingWhenTheStairsShowStartsTheNextFloor()
+        public void ConvertingExperienceToAPotionTokenCanBeDeclined()
+        {
+            var gc = Start(1);
+            PlayUntil(gc, () => gc.IsActivated<ConvertExperienceToPotionActivation>());
+            int experience = gc.CurrentExperiencePoints, tokens = gc.NumberOfPotionTokens;
+            Only<ContinueActivation>(gc, a => a.ContinueReason == ContinueReason.SkipConvertExperienceToPotion).Proceed();
+
+            Assert.Empty(gc.FindActivations(a => !(a is PotionActivation)));
+            Assert.Equal(experience, gc.CurrentExperiencePoints);
+            Assert.Equal(tokens, gc.NumberOfPotionTokens);
+        }
+
+        [Fact]
+        public void StayingOnTheFloorThenDescendingLaterStartsTheNextFloor()
         {
             var gc = Start(1);
             PlayUntil(gc, () => gc.IsActivated<DescendActivation>());
             Assert.True(gc.IsStairsCardVisible);
+            Only<ContinueActivation>(gc, a => a.ContinueReason == ContinueReason.SkipDescend).Proceed();
+            Assert.True(gc.IsReadyToEnterNextState);
+            PlayUntil(gc, () => gc.IsCurrentState(StateType.ChooseDungeonOption), descend: false);
+            Assert.Equal(1, gc.DungeonCardController.CurrentFloorNumber);
+            PlayUntil(gc, () => gc.IsActivated<DescendActivation>());
             Only<DescendActivation>(gc).Proceed();
             PlayUntil(gc, () => gc.IsCurrentState(StateType.StartOfFloor));
 
@@ -284,6 +347,7 @@ namespace OneDeckDungeon.Tests
             var gc = Start(8);
             PlayUntil(gc, () => PlacingDiceOn(gc, c => c.IsBoss));
             BossController boss = gc.DungeonCardController.BossController;
+            Assert.Equal(3, Only<ConvertDiceToHeroicDieActivation>(gc).NumberOfDiceRequiredForConversion);
             int health = boss.CurrentHealth;
             var boxes = gc.ActiveChallengeBoxesForCurrentChallenge.ToList();
             PlayUntil(gc, () => gc.IsCurrentState(StateType.StrikeTheBoss));

@@ -83,6 +83,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             if (CanConvertExperienceToPotionTokens() && !IsActivated<ConvertExperienceToPotionActivation>())
             {
                 ActivateConvertExperienceToPotions(source, CurrentLevelController.ExperienceToGainPotionToken.Value, 1);
+                ActivateContinue(source, false, ContinueReason.SkipConvertExperienceToPotion);
             }
         }
 
@@ -93,7 +94,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public void ActivateConvertDiceToHeroicDie(BaseController source)
         {
-            AddActivation(new ConvertDiceToHeroicDieActivation(this, source, null, Constants.NumberOfDiceRequiredToConvertToHeroicDie));
+            AddActivation(new ConvertDiceToHeroicDieActivation(this, source, null, FindAskers(AskType.HeroicDieConversionRate).Max(e => e.AskForHeroicDieConversionRate()) ?? Constants.NumberOfDiceRequiredToConvertToHeroicDie));
         }
 
         public void ActivateSkill(BaseController source, SkillController skill)

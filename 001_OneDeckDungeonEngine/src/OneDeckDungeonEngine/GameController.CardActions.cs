@@ -261,6 +261,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             if (IsStairsCardVisible && !IsActivated<DescendActivation>())
             {
                 AddActivation(new DescendActivation(this, source, null, response, true));
+                ActivateContinue(source, false, ContinueReason.SkipDescend);
             }
         }
 

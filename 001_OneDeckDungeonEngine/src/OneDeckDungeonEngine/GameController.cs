@@ -150,9 +150,9 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
         public IEnumerable<EffectController> ActiveGameActionWatchers { get { return _gameActionWatchers; } }
 
         /// <summary>
-        /// True when nothing is left for the heroes to decide (potions are never required): the view may then call EnterNextState.
+        /// True when nothing is left for the heroes to decide: the view may then call EnterNextState.
         /// </summary>
-        public bool IsReadyToEnterNextState { get { return HasGameStarted && !IsGameOver && !_currentActivations.Any(a => !a.IsPersistent && !(a is PotionActivation)); } }
+        public bool IsReadyToEnterNextState { get { return HasGameStarted && !IsGameOver && !_currentActivations.Any(a => !a.IsPersistent); } }
 
         private IEnumerable<CardController> AllCardControllers
         {
@@ -415,6 +415,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 {
                     CurrentStateController.BaseRunState(true);
                     CheckForResolvedActions();
+                    ActivatePotions(CurrentStateController);
                 }
                 else
                 {

@@ -55,7 +55,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             int timeToSpend = index == 0 ? 2 : 4;
             int minimumDice = index == 0 ? 2 : 3;
 
-            SpendTimeToRollDice(timeToSpend, minimumDice, DieType.Heroic, true, false);
+            SpendTimeToRollDice(timeToSpend, minimumDice, DieType.Heroic, true);
         }
 
         /// <summary>

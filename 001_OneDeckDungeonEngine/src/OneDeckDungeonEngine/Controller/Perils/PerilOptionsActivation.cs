@@ -25,9 +25,8 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
 		public override void DoActivation()
 		{
-			DeactivateAll(true);
-
 			if (SelectedPerilOptionIndex.HasValue && SelectedPerilOptionIndex.Value < PerilOptionChoices.Count()) {
+				DeactivateAll(true);
 				SetPerilOption(PerilController, SelectedPerilOptionIndex.Value);
 			} else {
 				Log.Warning("View tried to called PerilOptionActivation.Proceed() while the SelectedPerilOption was either null or invalid. Was GiveInfo() called correctly?");
