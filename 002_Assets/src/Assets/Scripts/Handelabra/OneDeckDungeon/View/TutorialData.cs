@@ -265,6 +265,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 _dataModel.LoadSaveState(saveState);
             }
+            TutorialPanel.UpdateGoals(_dataModel.ActiveGoals);
         }
     }
 }
