@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Handelabra;
 using Handelabra.OneDeckDungeon.Engine;
+using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
 using Handelabra.OneDeckDungeon.View;
 using UnityEngine;
@@ -128,6 +129,54 @@ namespace OneDeckDungeon.Tests
 
             tutorial.ReplaceActiveGoal(tutorial.Goals[TutorialDataModel.Goal.OpenDoor], tutorial.Goals[TutorialDataModel.Goal.Descend]);
             Assert.Equal(TutorialDataModel.Goal.Descend, tutorial.ActiveGoals.Single().Identifier);
+        }
+
+        [Fact]
+        public void TutorialGoalIsAccomplishedByItsActionAndReplacedByTheNext()
+        {
+            var manager = new GameObject("Tutorial").AddComponent<TutorialManager>();
+            manager.TutorialData = new TextAsset(@"{""goals"":[{""identifier"":""Explore"",""title"":""Explore"",""description"":""Add doors""},{""identifier"":""OpenDoor"",""title"":""Open"",""description"":""Open a door""}],
+                ""initialGoals"":[""Explore""],""popups"":[]}");
+            var panel = manager.TutorialPanel = new GameObject("TutorialPanel").AddComponent<TutorialPanel>();
+            panel.TutorialManager = manager;
+            panel.GoalBoxes = new[] { new GameObject("Goal").AddComponent<TutorialGoalBox>() };
+            panel.GoalBoxes[0].TitleLabel = panel.GoalBoxes[0].gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+            panel.AccomplishedGoalPanel = new GameObject("Accomplished");
+            panel.AccomplishedGoalPanel.SetActive(false);
+            panel.AccomplishedGoalTitleLabel = panel.AccomplishedGoalPanel.AddComponent<TMPro.TextMeshProUGUI>();
+            panel.AccomplishedGoalDescriptionLabel = new GameObject().AddComponent<TMPro.TextMeshProUGUI>();
+            panel.PopupPanel = new GameObject("Popup");
+            panel.PopupPanel.SetActive(false);
+            PlayerPrefsX.DeleteKey("HintState");
+            manager.EnableHints(true);
+            Assert.Equal("Explore", panel.GoalBoxes[0].TitleLabel.text);
+
+            var gc = new GameController(new Game("DragonsCave", new[] { "Warrior" }, new[] { "Healing" }, 1));
+            gc.OnDidPerformActionInvoker += manager.HandleDidPerformGameAction;
+            gc.StartGame(false, true);
+            while (!gc.IsActivated<ExploreActivation>())
+            {
+                gc.EnterNextState();
+            }
+            gc.FindActivations<ExploreActivation>().Single().Proceed();
+            gc.EnterNextState();
+
+            Assert.Equal("Open", panel.GoalBoxes[0].TitleLabel.text);
+            panel.SendMessage("Update");
+            Assert.Equal("Explore", panel.AccomplishedGoalTitleLabel.text);
+            Assert.Equal("Explore", PlayerPrefsX.GetString("HintState"));
+            Assert.False(PlayerPrefsX.GetBool(GameConstants.CompletedTutorialKey));
+
+            while (!gc.IsActivated<SelectCardActivation>())
+            {
+                gc.EnterNextState();
+            }
+            var door = gc.FindActivations<SelectCardActivation>().Single();
+            door.GiveInfo(door.CardChoices.First());
+            door.Proceed();
+            gc.EnterNextState();
+            Assert.False(panel.GoalBoxes[0].gameObject.activeSelf);
+            Assert.True(PlayerPrefsX.GetBool(GameConstants.CompletedTutorialKey));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -30,6 +31,23 @@ namespace Handelabra.OneDeckDungeon.View
         public TextAsset TutorialData;
 
         protected TutorialDataModel _dataModel;
+
+        // The goals that an action of this type accomplishes whenever it is performed.
+        protected static readonly Dictionary<Type, TutorialDataModel.Goal> GoalActions = new Dictionary<Type, TutorialDataModel.Goal>
+        {
+            { typeof(ExploreAction), TutorialDataModel.Goal.Explore },
+            { typeof(OpenDoorAction), TutorialDataModel.Goal.OpenDoor },
+            { typeof(UseHeroicFeatAction), TutorialDataModel.Goal.UseHeroicFeat },
+            { typeof(ConvertDiceToHeroicDieAction), TutorialDataModel.Goal.CreateHeroicDie },
+            { typeof(GainSkillAction), TutorialDataModel.Goal.LearnSkill },
+            { typeof(GainItemAction), TutorialDataModel.Goal.EquipItem },
+            { typeof(IdentifyPotionAction), TutorialDataModel.Goal.IdentifyPotion },
+            { typeof(UseSkillAction), TutorialDataModel.Goal.UseSkill },
+            { typeof(UsePotionAction), TutorialDataModel.Goal.DrinkPotion },
+            { typeof(LevelUpAction), TutorialDataModel.Goal.LevelUp },
+            { typeof(DescendAction), TutorialDataModel.Goal.Descend },
+            { typeof(RevealDungeonBossAction), TutorialDataModel.Goal.FightBoss },
+        };
 
         public virtual void HandleActivation(Activation activation)
         {
@@ -148,6 +166,76 @@ namespace Handelabra.OneDeckDungeon.View
 
         public virtual void HandleDidPerformGameAction(GameAction action)
         {
+            GameController gc = action.GameController;
+            List<TutorialDataModel.Goal> goals = new List<TutorialDataModel.Goal> { };
+
+            if (action is MoveDieAction)
+            {
+                var moveDieAction = (action as MoveDieAction);
+                var box = moveDieAction.ToLocationController as ChallengeBoxController;
+                if (moveDieAction.IsPlacingDieInChallengeBox && box != null && box.IsFullyCovered)
+                {
+                    if (box.OwnerCardController is DungeonCardController)
+                    {
+                        goals.Add(TutorialDataModel.Goal.FillDungeonBox);
+                    }
+                    if (box.IsArmor)
+                    {
+                        goals.Add(TutorialDataModel.Goal.FillArmorBox);
+                    }
+                    if (box.IsMultiBox)
+                    {
+                        goals.Add(TutorialDataModel.Goal.FillMultiBox);
+                    }
+                }
+            }
+            else if (action is ChangeStateAction)
+            {
+                var changeAction = (action as ChangeStateAction);
+                if (changeAction.ToStateController.StateType == StateType.ClaimLoot && gc.CurrentEncounterCardController != null)
+                {
+                    goals.Add(gc.CurrentEncounterCardController.IsFoe ? TutorialDataModel.Goal.SurviveCombat : TutorialDataModel.Goal.SurvivePeril);
+                }
+            }
+            else if (action is GameOverAction)
+            {
+                if ((action as GameOverAction).EndingResult == EndingResult.WinBossDefeated)
+                {
+                    goals.Add(TutorialDataModel.Goal.DefeatBoss);
+                }
+            }
+            else if (GoalActions.ContainsKey(action.GetType()))
+            {
+                goals.Add(GoalActions[action.GetType()]);
+            }
+
+            var accomplishedGoals = _dataModel.ActiveGoals.Where(g => goals.Contains(g.Identifier)).ToList();
+            foreach (var goal in accomplishedGoals)
+            {
+                Debug.Log("Tutorial goal accomplished: " + goal.Identifier);
+                goal.Accomplished = true;
+                TutorialPanel.EnqueueAccomplishedGoal(goal);
+                TutorialGoal newGoal = _dataModel.FindNextGoal(goal);
+                if (newGoal != null)
+                {
+                    _dataModel.ReplaceActiveGoal(goal, newGoal);
+                }
+                else
+                {
+                    _dataModel.RemoveActiveGoal(goal);
+                }
+            }
+
+            if (accomplishedGoals.Count > 0)
+            {
+                TutorialPanel.UpdateGoals(_dataModel.ActiveGoals);
+                SaveHintState();
+                if (!_dataModel.ActiveGoals.Any())
+                {
+                    PlayerPrefsX.SetBool(GameConstants.CompletedTutorialKey, true);
+                    PlayerPrefsX.Save();
+                }
+            }
         }
 
         public virtual void HandleFinishProcessingGameAction(GameAction action)
