@@ -1,4 +1,9 @@
-// Stand-in for UnityEngine's physics and web download: Rigidbody, Collider, Physics (no collider is ever hit), RaycastHit, WWW (no network: fails at once).
+// Stand-in for UnityEngine's physics and web download: Rigidbody, Collider, Physics (no collider is ever hit), RaycastHit, WWW and WWWForm (the request, http or file, is performed when the WWW is made).
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+
 namespace UnityEngine
 {
     public enum ForceMode
@@ -50,19 +55,60 @@ namespace UnityEngine
         }
     }
 
+    public class WWWForm
+    {
+        internal readonly MultipartFormDataContent content = new MultipartFormDataContent();
+
+        public void AddField(string fieldName, string value)
+        {
+            content.Add(new StringContent(value), fieldName);
+        }
+
+        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
+        {
+            content.Add(new ByteArrayContent(contents), fieldName, fileName);
+        }
+    }
+
     public class WWW : CustomYieldInstruction
     {
-        public WWW(string url)
+        static readonly HttpClient client = new HttpClient();
+
+        public WWW(string url) : this(url, null)
+        {
+        }
+
+        public WWW(string url, WWWForm form)
         {
             this.url = url;
+            try
+            {
+                if (url.StartsWith("file://"))
+                {
+                    bytes = File.ReadAllBytes(new Uri(url).LocalPath);
+                }
+                else
+                {
+                    HttpRequestMessage request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url) { Content = form?.content };
+                    using (HttpResponseMessage response = client.Send(request))
+                    {
+                        bytes = response.Content.ReadAsByteArrayAsync().Result;
+                        error = response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                error = e.Message;
+            }
         }
 
         public string url { get; }
         public bool isDone => true;
-        public string error => "No network in this build";
-        public int bytesDownloaded => 0;
-        public byte[] bytes => new byte[0];
-        public string text => "";
+        public string error { get; }
+        public int bytesDownloaded => bytes.Length;
+        public byte[] bytes { get; } = new byte[0];
+        public string text => Encoding.UTF8.GetString(bytes);
         public override bool keepWaiting => false;
     }
 }
