@@ -1,7 +1,11 @@
-// Stand-in for JsonFx.Json (imported by the front end, no member used).
+// Stand-in for JsonFx.Json, the reader FeedbackSender reads Trello's replies with; parsing is handed on to System.Text.Json.
 namespace JsonFx.Json
 {
     public class JsonReader
     {
+        public static T Deserialize<T>(string value)
+        {
+            return System.Text.Json.JsonSerializer.Deserialize<T>(value);
+        }
     }
 }

@@ -6,7 +6,9 @@ using Handelabra;
 using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Model;
 using Handelabra.OneDeckDungeon.View;
+using Trello;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace OneDeckDungeon.Tests
@@ -140,6 +142,57 @@ namespace OneDeckDungeon.Tests
             Assert.True(DLCHelper.IsHeroPlayable("Archer"));
             Assert.Equal(GameConstants.CoreGameDungeons, DLCHelper.AllPlayableDungeonIdentifiers);
             Assert.Empty(DLCHelper.AllPlayableBasicPotionIdentifiers);
+        }
+
+        [Fact]
+        public void FeedbackPanelSendsACardToTrello()
+        {
+            using var trello = new TrelloReplacement("tester");
+            FeedbackSender.TrelloAPIURL = trello.APIAddress;
+            Directory.CreateDirectory(GameSerializer.GetSaveFolder());
+            File.WriteAllText(GameSerializer.GetLogFilePath(), "Log line");
+            var panel = SendFeedback();
+
+            var card = trello.Cards.Single();
+            Assert.Equal(("Dice", "They roll.", "Bug"), (card.name, card.desc, card.labels.Single().name));
+            Assert.Equal(trello.Members.Single().id, card.idMembers.Single());
+            Assert.Equal(("log.txt", 8), (card.attachments.Single().name, card.attachments.Single().bytes));
+            Assert.Equal("Feedback sent.", panel.StatusLabel.text);
+            Assert.True(panel.ViewCardButton.interactable && panel.CloseButton.interactable);
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            panel.ViewCard();
+            Console.SetOut(console);
+            Assert.Contains("OpenURL " + card.url, output.ToString());
+        }
+
+        [Fact]
+        public void FeedbackPanelShowsTheErrorWhenTrelloIsNotThere()
+        {
+            FeedbackSender.TrelloAPIURL = "http://127.0.0.1:1/1/";
+            var panel = SendFeedback();
+
+            Assert.StartsWith("Could not send feedback: ", panel.StatusLabel.text);
+            Assert.Equal(Color.red, panel.StatusLabel.color);
+            Assert.True(panel.SendButton.interactable && panel.CloseButton.interactable);
+            Assert.False(panel.ViewCardButton.interactable);
+        }
+
+        static FeedbackPanel SendFeedback()
+        {
+            var go = new GameObject("FeedbackPanel");
+            go.SetActive(false);
+            var panel = go.AddComponent<FeedbackPanel>();
+            T Part<T>() where T : Component => new GameObject().AddComponent<T>();
+            (panel.SubjectInputField, panel.BodyInputField, panel.TrelloNameInputField) = (Part<InputField>(), Part<InputField>(), Part<InputField>());
+            (panel.StatusLabel, panel.SendButtonLabel, panel.BugCheckbox) = (Part<Text>(), Part<Text>(), Part<Toggle>());
+            (panel.SendButton, panel.ViewCardButton, panel.CloseButton) = (Part<Button>(), Part<Button>(), Part<Button>());
+            go.SetActive(true);
+            (panel.SubjectInputField.text, panel.BodyInputField.text, panel.TrelloNameInputField.text) = ("Dice", "They roll.", "tester");
+            panel.BugCheckbox.isOn = true;
+            panel.Send();
+            return panel;
         }
     }
 }

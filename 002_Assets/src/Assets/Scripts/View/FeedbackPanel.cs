@@ -181,6 +181,25 @@ namespace Handelabra.OneDeckDungeon.View
         private IEnumerator ActuallySend()
         {			
             yield return new WaitForEndOfFrame();
+
+            FeedbackSender sender = new FeedbackSender();
+            string trelloName = TrelloNameInputField.gameObject.activeSelf ? TrelloNameInputField.text : null;
+            yield return StartCoroutine(sender.Send(trelloName, SubjectInputField.text, BodyInputField.text, BugCheckbox.isOn ? "Bug" : "Feature"));
+
+            if (sender.Error == null)
+            {
+                _cardURL = sender.Card.url;
+                SetStatus("Feedback sent.");
+                SendButtonLabel.text = "Sent";
+                ViewCardButton.interactable = true;
+            }
+            else
+            {
+                SetStatus("Could not send feedback: " + sender.Error, true);
+                SendButtonLabel.text = "Send";
+                SendButton.interactable = true;
+            }
+            CloseButton.interactable = true;
         }
 
         public void ViewCard()
