@@ -4,6 +4,7 @@ using System.Linq;
 using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
+using Handelabra.OneDeckDungeon.View;
 
 namespace OneDeckDungeon.Example
 {
@@ -32,6 +33,14 @@ namespace OneDeckDungeon.Example
 
             string dungeon = names.Count > 0 ? names[0] : "DragonsCave";
             IEnumerable<string> heroes = names.Count > 1 ? names.Skip(1) : new[] { "Warrior" };
+
+            // Only what the store has paid out may be played, as on the front end's new-game screen.
+            string unpaid = DLCHelper.IsDungeonPlayable(dungeon) ? heroes.FirstOrDefault(h => !DLCHelper.IsHeroPlayable(h)) : dungeon;
+            if (unpaid != null)
+            {
+                Console.WriteLine(unpaid + " needs a purchase.");
+                return 1;
+            }
 
             var game = new Game(dungeon, heroes, new[] { "Healing" }, seed);
             EndingResult? ending = Play(new GameController(game), Console.WriteLine);
@@ -67,7 +76,7 @@ namespace OneDeckDungeon.Example
             return gameController.Game.GameOverEndingResult;
         }
 
-        private static int Priority(Activation activation)
+        public static int Priority(Activation activation)
         {
             if (activation is RollDiceActivation) return 0;
             if (activation is DescendActivation) return 1;
@@ -85,7 +94,7 @@ namespace OneDeckDungeon.Example
         /// Gives the activation its simple choice: the first one offered, entering rooms, placing any die that fits.
         /// Like the view's physical dice, rolls are decided here (from the game's seeded random numbers).
         /// </summary>
-        private static bool Answer(GameController gameController, Activation activation)
+        public static bool Answer(GameController gameController, Activation activation)
         {
             switch (activation)
             {

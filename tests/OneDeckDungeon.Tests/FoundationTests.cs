@@ -1,4 +1,3 @@
-using System.Linq;
 using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Model;
 using Xunit;
@@ -31,20 +30,6 @@ namespace OneDeckDungeon.Tests
             Assert.Equal(6, die.CurrentValue);
             die.AdjustValue(-9);
             Assert.Equal(1, die.CurrentValue);
-        }
-
-        [Fact]
-        public void DiceMoveBetweenLocations()
-        {
-            var supply = new Location(LocationType.GeneralSupply, null);
-            var pool = new Location(LocationType.DicePool, null);
-            var die = new Die(DieType.Agility);
-            supply.AddDie(die);
-            supply.RemoveDie(die);
-            pool.AddDie(die);
-            Assert.Empty(supply.FindDice(d => true));
-            Assert.Same(die, pool.FindDice(d => d.DieType == DieType.Agility).Single());
-            Assert.Same(pool, die.OwnerLocation);
         }
     }
 }

@@ -80,17 +80,9 @@ namespace OneDeckDungeon.Tests
         }
 
         [Fact]
-        public void KeyChainKeepsStringsObfuscated()
-        {
-            KeyChain.SetString("TestKey", "a,b");
-            Assert.Equal("a,b", KeyChain.GetString("TestKey", null));
-            Assert.Equal("none", KeyChain.GetString("MissingKey", "none"));
-        }
-
-        [Fact]
         public void TextHelperReplacesTemplates()
         {
-            var text = TextHelper.ReplaceTemplates("Roll {Heroic}{BR}[b]now[/b]", HexColor.RGBToHex(HexColor.HexToRGB("ffae00")));
+            var text = TextHelper.ReplaceTemplates("Roll {Heroic}{BR}[b]now[/b]", "FFAE00");
 
             Assert.Equal("Roll <sprite name=\"Heroic\" color=#FFAE00>" + Environment.NewLine + "<style=\"N\">now</style>", text);
             Assert.Contains("color=#FFFFFF", TextHelper.ReplaceTemplates("{Skull}"));

@@ -28,31 +28,14 @@ namespace OneDeckDungeon.Tests
             roll.Proceed();
         }
 
-        // One simple step of play as the example plays it, every die rolling `value`; false when nothing is left to do.
+        // One step of play as the example plays it (its priorities and answers), every die rolling `value`; false when nothing is left to do.
         static bool Step(GameController gc, int value, LootType loot = LootType.Experience, bool descend = true)
         {
-            foreach (Activation a in gc.CurrentActivations.Where(a => a.IsEnabled).OrderBy(a => Order(a, descend)).ToList())
+            Activation next = gc.CurrentActivations.Where(a => a.IsEnabled && (descend || !(a is DescendActivation))).OrderBy(Program.Priority)
+                .FirstOrDefault(a => Program.Priority(a) < int.MaxValue && Answer(gc, a, value, loot));
+            if (next != null)
             {
-                switch (a)
-                {
-                    case RollDiceActivation roll: Roll(roll, value); return true;
-                    case ChallengeBoxActivation box:
-                        Die die = gc.DiceInDicePools.FirstOrDefault(box.IsValidDiePlacement);
-                        if (die == null) continue;
-                        box.PlaceDie(die); break;
-                    case SelectCardActivation s: s.GiveInfo(s.CardChoices.First()); break;
-                    case SelectDiceActivation s: s.GiveInfo(s.DiceChoices.Take(s.MinimumNumberOfDice ?? s.MaximumNumberOfDice ?? 1).ToList()); break;
-                    case SelectDieTypeActivation s: s.GiveInfo(s.DieTypeChoices.First()); break;
-                    case SelectEffectActivation s: s.GiveInfo(s.EffectChoices.First()); break;
-                    case SelectNumberActivation s: s.GiveInfo(s.NumberChoices.First()); break;
-                    case SelectSkillActivation s: s.GiveInfo(s.SkillChoices.First()); break;
-                    case SelectChallengeBoxActivation s: s.GiveInfo(s.ChallengeBoxChoices.First()); break;
-                    case PerilOptionsActivation p: p.GiveInfo(0); break;
-                    case EnterRoomOrFleeActivation r: r.GiveInfo(true); break;
-                    case ClaimLootActivation l: l.GiveInfo(l.LootTypeChoices.Contains(loot) ? loot : l.LootTypeChoices.First()); break;
-                    default: if (Order(a, descend) == int.MaxValue) continue; break;
-                }
-                a.Proceed();
+                next.Proceed();
                 return true;
             }
             if (!gc.IsReadyToEnterNextState) return false;
@@ -60,15 +43,14 @@ namespace OneDeckDungeon.Tests
             return true;
         }
 
-        static int Order(Activation a, bool descend)
+        static bool Answer(GameController gc, Activation a, int value, LootType loot)
         {
-            if (a is RollDiceActivation) return 0;
-            if (a is DescendActivation) return descend ? 1 : int.MaxValue;
-            if (a is ChallengeBoxActivation) return 2;
-            if (a is ExploreActivation || a is ConvertExperienceToPotionActivation) return 4;
-            if (a is ContinueActivation) return 5;
-            if (a is SkillActivation || a is PotionActivation || a is HeroicFeatActivation || a is TakeNewLootActivation || a is ConvertDiceToHeroicDieActivation) return int.MaxValue;
-            return 3;
+            switch (a)
+            {
+                case RollDiceActivation roll: roll.GiveInfo(roll.DiceToRoll.ToDictionary(d => d, d => Math.Min(value, d.NumberOfSides))); return true;
+                case ClaimLootActivation l when l.LootTypeChoices.Contains(loot): l.GiveInfo(loot); return true;
+                default: return Program.Answer(gc, a);
+            }
         }
 
         // Plays simply until the condition holds.

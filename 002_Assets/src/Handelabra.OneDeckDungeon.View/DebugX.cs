@@ -10,9 +10,7 @@ namespace Handelabra
     {
         public enum Level
         {
-            Release,
             Beta,
-            Development,
         }
 
         private static readonly Dictionary<string, string> _lastInfrequentMessages = new Dictionary<string, string>();

@@ -4,15 +4,14 @@ using UnityEngine;
 namespace Handelabra.OneDeckDungeon.View
 {
     /// <summary>
-    /// Converts between colors and their hexadecimal "RRGGBB" or "RRGGBBAA" text.
+    /// Converts between colors and their hexadecimal "RRGGBB" text.
     /// </summary>
     public static class HexColor
     {
         public static Color HexToRGB(string hex)
         {
-            hex = hex.TrimStart('#');
             float Channel(int index) => byte.Parse(hex.Substring(index * 2, 2), NumberStyles.HexNumber) / 255f;
-            return new Color(Channel(0), Channel(1), Channel(2), hex.Length >= 8 ? Channel(3) : 1f);
+            return new Color(Channel(0), Channel(1), Channel(2));
         }
 
         public static string RGBToHex(Color color)

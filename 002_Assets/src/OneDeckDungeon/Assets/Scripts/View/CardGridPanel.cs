@@ -19,11 +19,5 @@ namespace Handelabra.OneDeckDungeon.View
             this.gameObject.SetActive(true);
             this.CardGrid.ShowCards(cards, viewType, showEncounter);
         }
-
-        public void CloseClicked()
-        {
-            this.gameObject.SetActive(false);
-            this.CardGrid.Clear();
-        }
     }
 }

@@ -71,8 +71,6 @@ namespace Handelabra.OneDeckDungeon.View
 
         public void ObserveDiceBox(DiceBox diceBox)
         {
-            // Observing twice would hear every drag twice.
-            StopObservingDiceBox(diceBox);
             diceBox.OnDieDragStart.AddListener(OnDieDragStart);
             diceBox.OnDieDragged.AddListener(OnDieDragged);
             diceBox.OnDieDragEnd.AddListener(OnDieDragEnd);
