@@ -174,15 +174,44 @@ namespace OneDeckDungeon.Tests
         }
 
         [Fact]
-        public void StoreAnswersNotPurchased()
+        public void ContentNobodyBoughtIsOfferedOnlyForPurchaseWhichFails()
         {
-            Assert.Empty(DLCManager.PurchasedProducts);
-            Assert.False(DLCHelper.IsProductPurchased("STEAM_DLC_ID_1"));
-            Assert.False(DLCHelper.IsDeckPlayable(DeckType.ForestOfShadows));
+            Assert.Equal(1, OneDeckDungeon.Example.Program.Main(new[] { "TheMudlands", "Warrior" }));
+
+            var newGame = NewGameDataContainer.CreateInstance();
+            newGame.ConfigureRandom();
+            Assert.Contains(newGame.Dungeon, GameConstants.CoreGameDungeons);
+            Assert.All(newGame.Heroes, h => Assert.Contains(h, GameConstants.CoreGameHeroes));
+
+            new GameObject("DLCManager").AddComponent<DLCManager>();
+            var witch = new GameController(new Game("DragonsCave", new[] { "Witch" }, GameConstants.CoreGamePotions)).OnePlayerHero;
+            var purchase = View<PurchasePanel>();
+            purchase.BackgroundAtlas = new UnityEngine.U2D.SpriteAtlas();
+            bool? purchased = null;
+            purchase.Configure(witch, success => purchased = success, null);
+            Assert.Equal("The Witch hero.", purchase.BodyLabel.text);
+            purchase.BuyClicked();
+            Assert.False(purchased);
+            Assert.StartsWith("Purchase failed", purchase.StatusLabel.text);
             Assert.False(DLCHelper.IsHeroPlayable("Witch"));
-            Assert.True(DLCHelper.IsHeroPlayable("Archer"));
-            Assert.Equal(GameConstants.CoreGameDungeons, DLCHelper.AllPlayableDungeonIdentifiers);
-            Assert.Empty(DLCHelper.AllPlayableBasicPotionIdentifiers);
+        }
+
+        // A view as its scene gives it: each public GameObject and component field holds a new part.
+        static T View<T>() where T : Component
+        {
+            var view = new GameObject(typeof(T).Name).AddComponent<T>();
+            foreach (var field in typeof(T).GetFields().Where(f => f.GetValue(view) == null))
+            {
+                if (field.FieldType == typeof(GameObject))
+                {
+                    field.SetValue(view, new GameObject(field.Name));
+                }
+                else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
+                {
+                    field.SetValue(view, new GameObject(field.Name).AddComponent(field.FieldType));
+                }
+            }
+            return view;
         }
 
         [Fact]

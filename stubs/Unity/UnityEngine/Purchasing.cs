@@ -280,15 +280,23 @@ namespace UnityEngine.Purchasing
         public string id { get; set; }
         public ProductType type { get; set; }
         public LocalizedProductDescription defaultDescription { get; set; } = new LocalizedProductDescription();
-        public IList<ProductCatalogPayout> Payouts { get; } = new List<ProductCatalogPayout>();
+        public IList<ProductCatalogPayout> Payouts { get; set; } = new List<ProductCatalogPayout>();
     }
 
-    // No catalog file ships with the stand-in: the default catalog is empty.
+    // The default catalog is the front end's Resources/IAPProductCatalog.json, embedded in its assembly.
     public class ProductCatalog
     {
-        public ICollection<ProductCatalogItem> allProducts { get; } = new List<ProductCatalogItem>();
+        public ICollection<ProductCatalogItem> allProducts { get; set; } = new List<ProductCatalogItem>();
 
-        public static ProductCatalog LoadDefaultCatalog() => new ProductCatalog();
+        public static ProductCatalog LoadDefaultCatalog()
+        {
+            using (var stream = typeof(ProductCatalog).Assembly.GetManifestResourceStream("IAPProductCatalog.json"))
+            {
+                var options = new System.Text.Json.JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+                options.Converters.Add(new System.Text.Json.Serialization.JsonStringEnumConverter());
+                return System.Text.Json.JsonSerializer.Deserialize<ProductCatalog>(stream, options);
+            }
+        }
     }
 
     public static class IAPConfigurationHelper
