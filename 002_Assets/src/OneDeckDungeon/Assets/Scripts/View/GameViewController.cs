@@ -684,11 +684,11 @@ namespace Handelabra.OneDeckDungeon.View
                 if (cc != null)
                 {
                     Debug.Log("Current state: " + cc.State);
-                    if (cc.StateType > StateType.Explore)
+                    if (cc.StateType > StateType.OpenDoor)
                     {
                         panelToShow = this.EncounterPanel.gameObject;
                     }
-                    if (continuingGame && cc.StateType == StateType.Explore)
+                    if (continuingGame && cc.StateType == StateType.OpenDoor)
                     {
                         // Hourglass doesn't render when a hallway... so it looks weird if you show the exploration panel here.
                         panelToShow = this.EncounterPanel.gameObject;
