@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Handelabra;
 using Handelabra.OneDeckDungeon.Engine;
+using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
 using Handelabra.OneDeckDungeon.View;
 using UnityEngine;
@@ -128,6 +129,31 @@ namespace OneDeckDungeon.Tests
 
             tutorial.ReplaceActiveGoal(tutorial.Goals[TutorialDataModel.Goal.OpenDoor], tutorial.Goals[TutorialDataModel.Goal.Descend]);
             Assert.Equal(TutorialDataModel.Goal.Descend, tutorial.ActiveGoals.Single().Identifier);
+        }
+
+        [Fact]
+        public void EncountersSurvivedCountsOnlyTheRoomsWon()
+        {
+            var gameController = new GameController(new Game("DragonsCave", new[] { "Warrior" }, new[] { "Healing" }, 1));
+            int roomsWon = 0;
+            gameController.OnDidPerformActionInvoker += action =>
+            {
+                if (action is ChangeStateAction changeState)
+                {
+                    ODDSocialHelper.CheckChangeStateAction(changeState);
+                }
+                if (action is GainItemAction || action is GainSkillAction
+                    || (action as GainExperiencePointsAction)?.GainExperiencePointsReason == GainExperiencePointsReason.ClaimingLootAsExperience)
+                {
+                    roomsWon++;
+                }
+            };
+            int before = ODDSocialHelper.GetStat(ODDSocialHelper.Stat_EncountersSurvived).Value;
+
+            Assert.Equal(EndingResult.LoseHeroesDefeated, OneDeckDungeon.Example.Program.Play(gameController, text => { }));
+            Assert.True(roomsWon > 0);
+            Assert.Equal(roomsWon, ODDSocialHelper.GetStat(ODDSocialHelper.Stat_EncountersSurvived).Value - before);
+            Assert.False(ODDSocialHelper.HasEncounterBeenDefeated(gameController.CurrentEncounterCardController));
         }
 
         [Fact]

@@ -362,7 +362,7 @@ namespace Handelabra.OneDeckDungeon.View
                 return;
 
             // Check for winning
-            if (action.ToStateController.StateType == StateType.OpenDoor)
+            if (action.ToStateController.StateType == StateType.ClaimLoot)
             {
                 if (_SuperSwarmEarned)
                 {
