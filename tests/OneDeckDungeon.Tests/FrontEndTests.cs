@@ -7,7 +7,9 @@ using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
 using Handelabra.OneDeckDungeon.View;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace OneDeckDungeon.Tests
@@ -154,6 +156,31 @@ namespace OneDeckDungeon.Tests
             Assert.True(roomsWon > 0);
             Assert.Equal(roomsWon, ODDSocialHelper.GetStat(ODDSocialHelper.Stat_EncountersSurvived).Value - before);
             Assert.False(ODDSocialHelper.HasEncounterBeenDefeated(gameController.CurrentEncounterCardController));
+        }
+
+        [Fact]
+        public void TogglePotionButtonStepsThroughThePotionChoices()
+        {
+            var newgame = NewGameDataContainer.CreateInstance();
+            newgame.SetDefaultPotions("DragonsCave");
+            var toggle = new GameObject("TogglePotionButton").AddComponent<TogglePotionButton>();
+            toggle.Label = toggle.gameObject.AddComponent<TextMeshProUGUI>();
+            toggle.Button = toggle.gameObject.AddComponent<Button>();
+            toggle.gameObject.SendMessage("Start");
+
+            var chosen = new List<string>();
+            for (int i = 0; i < 4; i++)
+            {
+                toggle.Button.onClick.Invoke();
+                chosen.Add(newgame.Potions.ToRecursiveString(" & "));
+            }
+            Assert.Equal(new[] { "Cure & Aid", "Cure & Fortune", "Cure & Rewind", "Healing" }, chosen);
+            Assert.EndsWith("Healing", toggle.Label.text);
+
+            newgame.SetDeckTypes(DeckType.ForestOfShadows);
+            toggle.Button.onClick.Invoke();
+            toggle.Button.onClick.Invoke();
+            Assert.EndsWith("Cure & Antidote", toggle.Label.text);
         }
 
         [Fact]
