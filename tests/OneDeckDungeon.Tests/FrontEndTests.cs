@@ -136,8 +136,8 @@ namespace OneDeckDungeon.Tests
         [Fact]
         public void EncountersSurvivedCountsOnlyTheRoomsWon()
         {
-            var gameController = new GameController(new Game("DragonsCave", new[] { "Warrior" }, new[] { "Healing" }, 1));
-            int roomsWon = 0;
+            var gameController = new GameController(new Game("LairOfIndrax", new[] { "Warrior" }, new[] { "Healing" }, 1, deckTypes: new[] { DeckType.ForestOfShadows }));
+            var roomsWon = new List<EncounterCardController>();
             gameController.OnDidPerformActionInvoker += action =>
             {
                 if (action is ChangeStateAction changeState)
@@ -147,14 +147,15 @@ namespace OneDeckDungeon.Tests
                 if (action is GainItemAction || action is GainSkillAction
                     || (action as GainExperiencePointsAction)?.GainExperiencePointsReason == GainExperiencePointsReason.ClaimingLootAsExperience)
                 {
-                    roomsWon++;
+                    roomsWon.Add(gameController.CurrentEncounterCardController);
                 }
             };
             int before = ODDSocialHelper.GetStat(ODDSocialHelper.Stat_EncountersSurvived).Value;
 
             Assert.Equal(EndingResult.LoseHeroesDefeated, OneDeckDungeon.Example.Program.Play(gameController, text => { }));
-            Assert.True(roomsWon > 0);
-            Assert.Equal(roomsWon, ODDSocialHelper.GetStat(ODDSocialHelper.Stat_EncountersSurvived).Value - before);
+            Assert.NotEmpty(roomsWon);
+            Assert.Equal(roomsWon.Count, ODDSocialHelper.GetStat(ODDSocialHelper.Stat_EncountersSurvived).Value - before);
+            Assert.All(roomsWon, room => Assert.True(ODDSocialHelper.HasEncounterBeenDefeated(room)));
             Assert.False(ODDSocialHelper.HasEncounterBeenDefeated(gameController.CurrentEncounterCardController));
         }
 
