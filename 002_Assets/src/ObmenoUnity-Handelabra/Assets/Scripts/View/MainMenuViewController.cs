@@ -132,6 +132,7 @@ namespace Handelabra.OneDeckDungeon.View
 
         public void DebugContinueFromURLPressed()
         {
+            StartCoroutine(DebugDownloadFile(DebugURLInputField.text, DebugURLInputField.text));
         }
 
         private IEnumerator DebugDownloadFile(string url, string name)
