@@ -1,3 +1,4 @@
+using System.Linq;
 using Handelabra.OneDeckDungeon.Engine;
 using UnityEngine;
 
@@ -283,6 +284,7 @@ namespace Handelabra.OneDeckDungeon.View
         private void Awake()
         {
             Instance = this;
+            _setting = Settings?.FirstOrDefault(s => s.UserName == System.Environment.UserName);
         }
     }
 }
