@@ -109,7 +109,17 @@ namespace Handelabra.OneDeckDungeon.View
 
         private void SwitchCard(int offset)
         {
-
+            GameController gameController = new GameController(new Game("LichsTomb", "Archer".ToEnumerable(), GameConstants.CoreGamePotions));
+            var identifiers = GameConstants.AvailableHeroes.Concat(GameConstants.AvailableDungeons)
+                .Concat(Constants.CanonicalEncounterIdentifiersBaseGame).Concat(Constants.CanonicalEncounterIdentifiersForestOfShadows)
+                .Concat(gameController.LevelControllers.Select(l => l.Identifier)).ToList();
+            int index = identifiers.IndexOf(this.IdentifierInputField.text);
+            if (index < 0 && offset < 0)
+            {
+                index = 0;
+            }
+            this.IdentifierInputField.text = identifiers[(index + offset + identifiers.Count) % identifiers.Count];
+            IdentifierSubmitted();
         }
 
         public void NextClicked()
