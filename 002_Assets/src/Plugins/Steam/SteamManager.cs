@@ -28,4 +28,43 @@ public class SteamManager : MonoBehaviour
 			return Instance.m_bInitialized;
 		}
 	}
+
+	void Awake()
+	{
+		// Only one SteamManager at a time.
+		if (s_instance != null)
+		{
+			Destroy(gameObject);
+			return;
+		}
+		s_instance = this;
+
+		if (s_EverInitialized)
+		{
+			// SteamAPI.Init can't be called again after the API has been shut down.
+			throw new System.Exception("Tried to initialize the SteamAPI twice in one session!");
+		}
+
+		DontDestroyOnLoad(gameObject);
+
+		m_bInitialized = SteamAPI.Init();
+		if (!m_bInitialized)
+		{
+			Debug.LogWarning("[Steamworks.NET] SteamAPI.Init() failed: Steam is not running or not signed in.", this);
+			return;
+		}
+
+		s_EverInitialized = true;
+	}
+
+	void Update()
+	{
+		if (!m_bInitialized)
+		{
+			return;
+		}
+
+		// Run the Steam client callbacks.
+		SteamAPI.RunCallbacks();
+	}
 }
