@@ -7,6 +7,7 @@ using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
 using Handelabra.OneDeckDungeon.View;
+using TMPro;
 using Trello;
 using UnityEngine;
 using UnityEngine.UI;
@@ -123,6 +124,57 @@ namespace OneDeckDungeon.Tests
 
             tutorial.ReplaceActiveGoal(tutorial.Goals[TutorialDataModel.Goal.OpenDoor], tutorial.Goals[TutorialDataModel.Goal.Descend]);
             Assert.Equal(TutorialDataModel.Goal.Descend, tutorial.ActiveGoals.Single().Identifier);
+        }
+
+        [Fact]
+        public void EncountersSurvivedCountsOnlyTheRoomsWon()
+        {
+            var gameController = new GameController(new Game("DragonsCave", new[] { "Warrior" }, new[] { "Healing" }, 1));
+            var roomsWon = new List<EncounterCardController>();
+            gameController.OnDidPerformActionInvoker += action =>
+            {
+                if (action is ChangeStateAction changeState)
+                {
+                    ODDSocialHelper.CheckChangeStateAction(changeState);
+                }
+                if (action is GainItemAction || action is GainSkillAction
+                    || (action as GainExperiencePointsAction)?.GainExperiencePointsReason == GainExperiencePointsReason.ClaimingLootAsExperience)
+                {
+                    roomsWon.Add(gameController.CurrentEncounterCardController);
+                }
+            };
+            int before = ODDSocialHelper.GetStat(ODDSocialHelper.Stat_EncountersSurvived).Value;
+
+            Assert.Equal(EndingResult.LoseHeroesDefeated, OneDeckDungeon.Example.Program.Play(gameController, text => { }));
+            Assert.NotEmpty(roomsWon);
+            Assert.Equal(roomsWon.Count, ODDSocialHelper.GetStat(ODDSocialHelper.Stat_EncountersSurvived).Value - before);
+            Assert.All(roomsWon, room => Assert.True(ODDSocialHelper.HasEncounterBeenDefeated(room)));
+            Assert.False(ODDSocialHelper.HasEncounterBeenDefeated(gameController.CurrentEncounterCardController));
+        }
+
+        [Fact]
+        public void TogglePotionButtonStepsThroughThePotionChoices()
+        {
+            var newgame = NewGameDataContainer.CreateInstance();
+            newgame.SetDefaultPotions("DragonsCave");
+            var toggle = new GameObject("TogglePotionButton").AddComponent<TogglePotionButton>();
+            toggle.Label = toggle.gameObject.AddComponent<TextMeshProUGUI>();
+            toggle.Button = toggle.gameObject.AddComponent<Button>();
+            toggle.gameObject.SendMessage("Start");
+
+            var chosen = new List<string>();
+            for (int i = 0; i < 4; i++)
+            {
+                toggle.Button.onClick.Invoke();
+                chosen.Add(newgame.Potions.ToRecursiveString(" & "));
+            }
+            Assert.Equal(new[] { "Cure & Aid", "Cure & Fortune", "Cure & Rewind", "Healing" }, chosen);
+            Assert.EndsWith("Healing", toggle.Label.text);
+
+            newgame.SetDeckTypes(DeckType.ForestOfShadows);
+            toggle.Button.onClick.Invoke();
+            toggle.Button.onClick.Invoke();
+            Assert.EndsWith("Cure & Antidote", toggle.Label.text);
         }
 
         [Fact]
