@@ -9,7 +9,6 @@ public class AudioSubItem
 
 public class AudioItem
 {
-    public string Name;
     public AudioSubItem[] subItems = new AudioSubItem[0];
 }
 
@@ -21,10 +20,6 @@ public class AudioObject : MonoBehaviour
     public bool IsPlaying() => false;
 
     public void FadeOut(float fadeOutLength, float startToFadeTime = 0f)
-    {
-    }
-
-    public void Stop()
     {
     }
 }

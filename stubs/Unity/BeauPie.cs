@@ -1,9 +1,4 @@
-// Stand-in for BeauPie.OrderedDictionary (imported by the front end, no member used).
-using System.Collections.Generic;
-
+// Stand-in for BeauPie.OrderedDictionary: the front end imports the namespace and uses nothing of it, so the namespace is declared empty.
 namespace BeauPie.OrderedDictionary
 {
-    public class OrderedDictionary<TKey, TValue> : Dictionary<TKey, TValue>
-    {
-    }
 }

@@ -9,32 +9,20 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset,
         Linear,
-        InSine,
-        OutSine,
-        InOutSine,
-        InQuad,
-        OutQuad,
-        InOutQuad,
-        OutBack,
-        InBack,
-        OutBounce
+        InSine
     }
 
     public enum LoopType
     {
         Restart,
-        Yoyo,
-        Incremental
+        Yoyo
     }
 
     public enum RotateMode
     {
         Fast,
-        FastBeyond360,
-        WorldAxisAdd,
-        LocalAxisAdd
+        FastBeyond360
     }
 
     public class Tween
@@ -48,23 +36,6 @@ namespace DG.Tweening
             this.target = target;
             this.apply = apply;
             apply?.Invoke(1f);
-        }
-
-        internal object Target => target;
-
-        public bool IsActive() => endless;
-
-        public bool IsPlaying() => endless;
-
-        public YieldInstruction WaitForCompletion() => null;
-
-        public void Kill(bool complete = false)
-        {
-            endless = false;
-        }
-
-        public void Complete()
-        {
         }
 
         internal void Loop(int loops, LoopType loopType)
@@ -93,13 +64,6 @@ namespace DG.Tweening
         }
     }
 
-    public static class DOTween
-    {
-        public static int Kill(object targetOrId, bool complete = false) => 0;
-
-        public static int KillAll(bool complete = false) => 0;
-    }
-
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween => t;
@@ -118,10 +82,6 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween => t;
-
-        public static T SetId<T>(this T t, object id) where T : Tween => t;
-
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween
         {
             t.Fire(action, false);
@@ -129,12 +89,6 @@ namespace DG.Tweening
         }
 
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.Fire(action, true);
-            return t;
-        }
-
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
         {
             t.Fire(action, true);
             return t;

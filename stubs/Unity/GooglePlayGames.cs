@@ -1,4 +1,4 @@
-// Stand-in for Google Play Games (GooglePlayGames, .BasicApi): activating it makes a platform that never signs in.
+// Stand-in for Google Play Games: activating it makes a platform that never signs in; GooglePlayGames.BasicApi is imported with nothing used, so its namespace is declared empty.
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -18,10 +18,4 @@ namespace GooglePlayGames
 
 namespace GooglePlayGames.BasicApi
 {
-    public enum SignInStatus
-    {
-        Success,
-        InternalError,
-        Canceled
-    }
 }

@@ -10,7 +10,6 @@ namespace Parse
     {
         public enum ErrorCode
         {
-            OtherCause = -1,
             ConnectionFailed = 100
         }
 
@@ -38,22 +37,12 @@ namespace Parse
         readonly Dictionary<string, object> fields = new Dictionary<string, object>();
 
         public string ObjectId { get; set; }
-        public DateTime? CreatedAt { get; set; }
-        public DateTime? UpdatedAt { get; set; }
-
-        public object this[string key]
-        {
-            get { return fields[key]; }
-            set { fields[key] = value; }
-        }
 
         public static void RegisterSubclass<T>() where T : ParseObject, new()
         {
         }
 
         public bool ContainsKey(string key) => fields.ContainsKey(key);
-
-        public T Get<T>(string key) => (T)fields[key];
 
         public bool TryGetValue<T>(string key, out T result)
         {
@@ -69,13 +58,6 @@ namespace Parse
 
     public class ParseFile
     {
-        public ParseFile(string name, Uri url)
-        {
-            Name = name;
-            Url = url;
-        }
-
-        public string Name { get; }
         public Uri Url { get; }
     }
 
@@ -87,16 +69,12 @@ namespace Parse
 
         public ParseQuery<T> WhereGreaterThan(string key, object value) => this;
 
-        public ParseQuery<T> WhereEqualTo(string key, object value) => this;
-
         public Task<IEnumerable<T>> FindAsync() => Task.FromException<IEnumerable<T>>(new ParseException(ParseException.ErrorCode.ConnectionFailed, "No Parse server is reachable."));
     }
 
     public static class ParseExtensions
     {
         public static Task<T> OnMainThread<T>(this Task<T> task) => task;
-
-        public static Task OnMainThread(this Task task) => task;
     }
 
     public class ParseInitializeBehaviour : MonoBehaviour

@@ -10,7 +10,6 @@ namespace Rotorz.Extras.Collections
 
     public abstract class EditableEntry<T>
     {
-        public T dictionary;
     }
 
     [AttributeUsage(AttributeTargets.Class)]

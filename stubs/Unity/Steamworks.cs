@@ -5,9 +5,7 @@ namespace Steamworks
 {
     public enum EResult
     {
-        k_EResultOK = 1,
-        k_EResultFail = 2,
-        k_EResultNoConnection = 3
+        k_EResultOK = 1
     }
 
     public enum EPersonaState
@@ -18,8 +16,7 @@ namespace Steamworks
         k_EPersonaStateAway = 3,
         k_EPersonaStateSnooze = 4,
         k_EPersonaStateLookingToTrade = 5,
-        k_EPersonaStateLookingToPlay = 6,
-        k_EPersonaStateInvisible = 7
+        k_EPersonaStateLookingToPlay = 6
     }
 
     public enum EFriendRelationship
@@ -31,36 +28,28 @@ namespace Steamworks
     [Flags]
     public enum EFriendFlags
     {
-        k_EFriendFlagNone = 0,
-        k_EFriendFlagImmediate = 4,
-        k_EFriendFlagAll = 0xFFFF
+        k_EFriendFlagImmediate = 4
     }
 
     public enum EUniverse
     {
-        k_EUniverseInvalid = 0,
         k_EUniversePublic = 1
     }
 
     public enum EAccountType
     {
-        k_EAccountTypeInvalid = 0,
         k_EAccountTypeIndividual = 1
     }
 
     public enum ELeaderboardDataRequest
     {
         k_ELeaderboardDataRequestGlobal = 0,
-        k_ELeaderboardDataRequestGlobalAroundUser = 1,
-        k_ELeaderboardDataRequestFriends = 2,
-        k_ELeaderboardDataRequestUsers = 3
+        k_ELeaderboardDataRequestFriends = 2
     }
 
     public enum ELeaderboardUploadScoreMethod
     {
-        k_ELeaderboardUploadScoreMethodNone = 0,
-        k_ELeaderboardUploadScoreMethodKeepBest = 1,
-        k_ELeaderboardUploadScoreMethodForceUpdate = 2
+        k_ELeaderboardUploadScoreMethodKeepBest = 1
     }
 
     public struct AppId_t
@@ -85,19 +74,15 @@ namespace Steamworks
 
     public struct SteamAPICall_t
     {
-        public ulong m_SteamAPICall;
-
         public static readonly SteamAPICall_t Invalid = new SteamAPICall_t();
     }
 
     public struct SteamLeaderboard_t
     {
-        public ulong m_SteamLeaderboard;
     }
 
     public struct SteamLeaderboardEntries_t
     {
-        public ulong m_SteamLeaderboardEntries;
     }
 
     public struct CSteamID
@@ -118,14 +103,11 @@ namespace Steamworks
 
     public struct UserStatsReceived_t
     {
-        public ulong m_nGameID;
         public EResult m_eResult;
-        public CSteamID m_steamIDUser;
     }
 
     public struct GlobalStatsReceived_t
     {
-        public ulong m_nGameID;
         public EResult m_eResult;
     }
 
@@ -142,7 +124,6 @@ namespace Steamworks
 
     public struct LeaderboardScoresDownloaded_t
     {
-        public SteamLeaderboard_t m_hSteamLeaderboard;
         public SteamLeaderboardEntries_t m_hSteamLeaderboardEntries;
         public int m_cEntryCount;
     }
@@ -150,11 +131,8 @@ namespace Steamworks
     public struct LeaderboardScoreUploaded_t
     {
         public byte m_bSuccess;
-        public SteamLeaderboard_t m_hSteamLeaderboard;
         public int m_nScore;
-        public byte m_bScoreChanged;
         public int m_nGlobalRankNew;
-        public int m_nGlobalRankPrevious;
     }
 
     public struct LeaderboardEntry_t
@@ -186,23 +164,13 @@ namespace Steamworks
         public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func = null)
         {
         }
-
-        public void Cancel()
-        {
-        }
     }
 
     public static class SteamAPI
     {
         public static bool Init() => false;
 
-        public static bool RestartAppIfNecessary(AppId_t unOwnAppID) => false;
-
         public static void RunCallbacks()
-        {
-        }
-
-        public static void Shutdown()
         {
         }
     }
@@ -280,22 +248,9 @@ namespace Steamworks
             return false;
         }
 
-        public static bool GetStat(string pchName, out float pData)
-        {
-            pData = 0;
-            return false;
-        }
-
         public static bool SetStat(string pchName, int nData) => false;
-        public static bool SetStat(string pchName, float fData) => false;
 
         public static bool GetGlobalStat(string pchStatName, out long pData)
-        {
-            pData = 0;
-            return false;
-        }
-
-        public static bool GetGlobalStat(string pchStatName, out double pData)
         {
             pData = 0;
             return false;

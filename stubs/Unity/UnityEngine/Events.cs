@@ -9,14 +9,10 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        public abstract void RemoveAllListeners();
-
         // Persistent listeners are those set in the Unity editor; none are set here.
         public int GetPersistentEventCount() => 0;
 
         public Object GetPersistentTarget(int index) => null;
-
-        public string GetPersistentMethodName(int index) => null;
     }
 
     public class UnityEvent : UnityEventBase
@@ -25,7 +21,7 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public override void RemoveAllListeners() => listeners.Clear();
+        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
         {
@@ -41,8 +37,7 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public override void RemoveAllListeners() => listeners.Clear();
+        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke(T0 arg0)
         {
@@ -59,7 +54,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0, T1> call) => listeners.Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => listeners.Remove(call);
-        public override void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke(T0 arg0, T1 arg1)
         {

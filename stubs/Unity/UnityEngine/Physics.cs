@@ -9,9 +9,7 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Impulse = 1
     }
 
     public class Collider : Component
@@ -22,8 +20,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool isKinematic { get; set; }
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -42,8 +38,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Transform transform { get; set; }
-        public Collider collider { get; set; }
-        public Vector3 point { get; set; }
     }
 
     public static class Physics

@@ -9,17 +9,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
-    }
-
-    public enum PayoutType
-    {
-        Other,
-        Currency,
-        Item,
-        Resource
+        NonConsumable
     }
 
     public enum InitializationFailureReason
@@ -43,8 +33,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public class PayoutDefinition
@@ -74,16 +63,11 @@ namespace UnityEngine.Purchasing
             this.payouts = (payouts ?? new PayoutDefinition[0]).ToList();
         }
 
-        public ProductDefinition(string id, ProductType type) : this(id, id, type)
-        {
-        }
-
         public string id { get; }
         public string storeSpecificId { get; }
         public ProductType type { get; }
         public bool enabled { get; }
         public IEnumerable<PayoutDefinition> payouts { get; }
-        public PayoutDefinition payout => payouts.FirstOrDefault();
     }
 
     public class ProductMetadata
@@ -114,8 +98,6 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool availableToPurchase => false;
-        public string transactionID => null;
         public string receipt => null;
         public bool hasReceipt => false;
     }
@@ -130,20 +112,10 @@ namespace UnityEngine.Purchasing
         }
 
         public Product[] all => products;
-        public HashSet<Product> set => new HashSet<Product>(products);
-
-        public Product WithID(string id) => products.FirstOrDefault(p => p.definition.id == id);
-
-        public Product WithStoreSpecificID(string id) => products.FirstOrDefault(p => p.definition.storeSpecificId == id);
     }
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product product)
-        {
-            purchasedProduct = product;
-        }
-
         public Product purchasedProduct { get; }
     }
 
@@ -151,8 +123,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IExtensionProvider
@@ -193,19 +163,6 @@ namespace UnityEngine.Purchasing
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
 
-        public HashSet<ProductDefinition> products => definitions;
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            definitions.Add(new ProductDefinition(id, type));
-            return this;
-        }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
-        {
-            return AddProduct(id, type);
-        }
-
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs, IEnumerable<PayoutDefinition> payouts)
         {
             definitions.Add(new ProductDefinition(id, id, type, true, payouts));
@@ -215,15 +172,6 @@ namespace UnityEngine.Purchasing
 
     public class IDs
     {
-        readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-
-        public void Add(string id, params string[] stores)
-        {
-            foreach (string store in stores)
-            {
-                ids[store] = id;
-            }
-        }
     }
 
     public static class UnityPurchasing
@@ -247,12 +195,6 @@ namespace UnityEngine.Purchasing
             public ProductCollection products { get; }
 
             public void InitiatePurchase(Product product) => listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable);
-
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
-
-            public void ConfirmPendingPurchase(Product product)
-            {
-            }
         }
 
         class NoExtensions : IExtensionProvider
@@ -345,7 +287,6 @@ namespace UnityEngine.Purchasing.Extension
 
     public interface IStoreCallback
     {
-        void OnSetupFailed(InitializationFailureReason reason);
         void OnProductsRetrieved(List<ProductDescription> products);
         void OnPurchaseSucceeded(string storeSpecificId, string receipt, string transactionIdentifier);
         void OnPurchaseFailed(PurchaseFailureDescription desc);

@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild => false;
-
         public static void Log(object message) => Console.WriteLine(message);
         public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
@@ -16,19 +14,11 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => LogError(exception);
-        public static void LogException(Exception exception, Object context) => LogError(exception);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void Break()
         {
-        }
-        public static void Assert(bool condition, object message = null)
-        {
-            if (!condition)
-            {
-                LogError("Assertion failed: " + message);
-            }
         }
     }
 
@@ -37,31 +27,20 @@ namespace UnityEngine
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 
         public static float time => (float)clock.Elapsed.TotalSeconds;
-        public static float realtimeSinceStartup => time;
-        public static float unscaledTime => time;
         public static float deltaTime => 0f;
-        public static float unscaledDeltaTime => 0f;
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount => 0;
     }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
         Switch = 32
     }
 
     public enum SystemLanguage
     {
-        English = 10,
-        Unknown = 42
+        English = 10
     }
 
     public static class Application
@@ -69,16 +48,12 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isMobilePlatform => false;
-        public static bool isPlaying => true;
         public static string identifier => "com.handelabra.onedeckdungeon";
-        public static string version => "1.0";
         public static string productName => "One Deck Dungeon";
         public static string persistentDataPath => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OneDeckDungeon");
         public static string temporaryCachePath => System.IO.Path.GetTempPath();
         public static string streamingAssetsPath => "StreamingAssets";
-        public static string dataPath => ".";
         public static SystemLanguage systemLanguage => SystemLanguage.English;
-        public static int targetFrameRate { get; set; } = -1;
 
         public static void OpenURL(string url)
         {
@@ -94,46 +69,20 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi => 96f;
-        public static bool fullScreen { get; set; }
-
-        public static void SetResolution(int w, int h, bool fullscreen)
-        {
-            width = w;
-            height = h;
-            fullScreen = fullscreen;
-        }
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
         Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
         RightShift = 303,
         LeftShift = 304,
-        LeftControl = 306,
-        Menu = 319,
-        Mouse0 = 323
-    }
-
-    public enum TouchPhase
-    {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Menu = 319
     }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input
@@ -141,16 +90,11 @@ namespace UnityEngine
         public static Vector3 mousePosition => Vector3.zero;
         public static int touchCount => 0;
         public static Touch[] touches => new Touch[0];
-        public static bool anyKeyDown => false;
 
-        public static Touch GetTouch(int index) => touches[index];
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKeyDown(KeyCode key) => false;
-        public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
-        public static bool GetButtonDown(string name) => false;
     }
 
     public static class PlayerPrefs
@@ -176,8 +120,6 @@ namespace UnityEngine
     {
         public static Object Load(string path) => null;
         public static T Load<T>(string path) where T : Object => null;
-        public static Object Load(string path, Type type) => null;
-        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
         public static void UnloadAsset(Object asset)
         {
         }
@@ -231,18 +173,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        public WaitForSecondsRealtime(float seconds)
-        {
-        }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -259,42 +190,8 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
-        public float progress => 1f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add { value(this); }
-            remove { }
-        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -302,59 +199,10 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HideInInspector : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class SpaceAttribute : Attribute
-    {
-        public SpaceAttribute(float height = 8f)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TextAreaAttribute : Attribute
-    {
-        public TextAreaAttribute(int minLines = 3, int maxLines = 3)
-        {
-        }
-    }
-
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
         public RequireComponent(Type type)
-        {
-        }
-
-        public RequireComponent(Type type, Type type2)
         {
         }
     }
@@ -367,29 +215,5 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute
     {
-        public string fileName { get; set; }
-        public string menuName { get; set; }
-        public int order { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
-    {
-        public AddComponentMenu(string menuName)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ContextMenu : Attribute
-    {
-        public ContextMenu(string itemName)
-        {
-        }
     }
 }

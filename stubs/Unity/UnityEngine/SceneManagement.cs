@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
         public bool isLoaded => name != null && SceneManager.loaded.Contains(name);
         public bool IsValid() => name != null;
 
@@ -32,13 +31,9 @@ namespace UnityEngine.SceneManagement
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
 
-        public static int sceneCount => loaded.Count;
-
         public static Scene GetActiveScene() => new Scene { name = active };
 
         public static Scene GetSceneByName(string name) => loaded.Contains(name) ? new Scene { name = name } : new Scene();
-
-        public static Scene GetSceneAt(int index) => new Scene { name = loaded[index] };
 
         public static bool SetActiveScene(Scene scene)
         {
@@ -64,11 +59,6 @@ namespace UnityEngine.SceneManagement
             sceneLoaded?.Invoke(new Scene { name = name }, mode);
         }
 
-        public static void LoadScene(int buildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(buildIndex.ToString(), mode);
-        }
-
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single)
         {
             LoadScene(name, mode);
@@ -86,11 +76,6 @@ namespace UnityEngine.SceneManagement
                 active = loaded.FirstOrDefault();
             }
             return new AsyncOperation();
-        }
-
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            return UnloadSceneAsync(scene.name);
         }
     }
 }

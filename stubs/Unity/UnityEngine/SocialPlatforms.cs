@@ -8,8 +8,7 @@ namespace UnityEngine.SocialPlatforms
         Online,
         OnlineAndAway,
         OnlineAndBusy,
-        Offline,
-        Playing
+        Offline
     }
 
     public enum UserScope
@@ -20,8 +19,6 @@ namespace UnityEngine.SocialPlatforms
 
     public enum TimeScope
     {
-        Today,
-        Week,
         AllTime
     }
 
@@ -29,12 +26,6 @@ namespace UnityEngine.SocialPlatforms
     {
         public int from;
         public int count;
-
-        public Range(int fromValue, int valueCount)
-        {
-            from = fromValue;
-            count = valueCount;
-        }
     }
 
     public interface IUserProfile
@@ -199,14 +190,9 @@ namespace UnityEngine
 
         public static ILocalUser localUser => Active.localUser;
 
-        public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback) => Active.LoadUsers(userIDs, callback);
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => Active.ReportProgress(achievementID, progress, callback);
-        public static void LoadAchievementDescriptions(Action<IAchievementDescription[]> callback) => Active.LoadAchievementDescriptions(callback);
-        public static void LoadAchievements(Action<IAchievement[]> callback) => Active.LoadAchievements(callback);
         public static void ReportScore(long score, string board, Action<bool> callback) => Active.ReportScore(score, board, callback);
-        public static void LoadScores(string leaderboardID, Action<IScore[]> callback) => Active.LoadScores(leaderboardID, callback);
         public static ILeaderboard CreateLeaderboard() => Active.CreateLeaderboard();
-        public static IAchievement CreateAchievement() => Active.CreateAchievement();
         public static void ShowAchievementsUI() => Active.ShowAchievementsUI();
         public static void ShowLeaderboardUI() => Active.ShowLeaderboardUI();
     }
