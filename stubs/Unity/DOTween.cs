@@ -28,12 +28,10 @@ namespace DG.Tweening
     public class Tween
     {
         readonly Action<float> apply;
-        object target;
         bool endless;
 
-        internal Tween(object target, Action<float> apply)
+        internal Tween(Action<float> apply)
         {
-            this.target = target;
             this.apply = apply;
             apply?.Invoke(1f);
         }
@@ -59,7 +57,7 @@ namespace DG.Tweening
 
     public class Tweener : Tween
     {
-        internal Tweener(object target, Action<float> apply) : base(target, apply)
+        internal Tweener(Action<float> apply) : base(apply)
         {
         }
     }
@@ -97,9 +95,9 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        static Tweener To<T>(object target, T from, T to, Func<T, T, float, T> lerp, Action<T> set)
+        static Tweener To<T>(T from, T to, Func<T, T, float, T> lerp, Action<T> set)
         {
-            return new Tweener(target, f => set(lerp(from, to, f)));
+            return new Tweener(f => set(lerp(from, to, f)));
         }
 
         static Vector3 Lerp3(Vector3 a, Vector3 b, float f) => f >= 1f ? b : f <= 0f ? a : Vector3.Lerp(a, b, f);
@@ -108,27 +106,27 @@ namespace DG.Tweening
         static Color LerpC(Color a, Color b, float f) => f >= 1f ? b : f <= 0f ? a : Color.Lerp(a, b, f);
         static Rect LerpR(Rect a, Rect b, float f) => f >= 1f ? b : a;
 
-        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => To(t, t.position, endValue, Lerp3, v => t.position = v);
+        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => To(t.position, endValue, Lerp3, v => t.position = v);
 
-        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => To(t, t.localPosition, endValue, Lerp3, v => t.localPosition = v);
+        public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) => To(t.localPosition, endValue, Lerp3, v => t.localPosition = v);
 
-        public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) => To(t, t.localScale, endValue, Lerp3, v => t.localScale = v);
+        public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) => To(t.localScale, endValue, Lerp3, v => t.localScale = v);
 
         public static Tweener DOScale(this Transform t, float endValue, float duration) => t.DOScale(new Vector3(endValue, endValue, endValue), duration);
 
-        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) => To(t, t.eulerAngles, endValue, Lerp3, v => t.eulerAngles = v);
+        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) => To(t.eulerAngles, endValue, Lerp3, v => t.eulerAngles = v);
 
-        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) => To(t, t.localEulerAngles, endValue, Lerp3, v => t.localEulerAngles = v);
+        public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) => To(t.localEulerAngles, endValue, Lerp3, v => t.localEulerAngles = v);
 
-        public static Tweener DOBlendableRotateBy(this Transform t, Vector3 byValue, float duration, RotateMode mode = RotateMode.Fast) => To(t, t.eulerAngles, t.eulerAngles + byValue, Lerp3, v => t.eulerAngles = v);
+        public static Tweener DOBlendableRotateBy(this Transform t, Vector3 byValue, float duration, RotateMode mode = RotateMode.Fast) => To(t.eulerAngles, t.eulerAngles + byValue, Lerp3, v => t.eulerAngles = v);
 
-        public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) => To(t, t.anchoredPosition, endValue, Lerp2, v => t.anchoredPosition = v);
+        public static Tweener DOAnchorPos(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) => To(t.anchoredPosition, endValue, Lerp2, v => t.anchoredPosition = v);
 
-        public static Tweener DOAnchorPosY(this RectTransform t, float endValue, float duration, bool snapping = false) => To(t, t.anchoredPosition, new Vector2(t.anchoredPosition.x, endValue), Lerp2, v => t.anchoredPosition = v);
+        public static Tweener DOAnchorPosY(this RectTransform t, float endValue, float duration, bool snapping = false) => To(t.anchoredPosition, new Vector2(t.anchoredPosition.x, endValue), Lerp2, v => t.anchoredPosition = v);
 
-        public static Tweener DOSizeDelta(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) => To(t, t.sizeDelta, endValue, Lerp2, v => t.sizeDelta = v);
+        public static Tweener DOSizeDelta(this RectTransform t, Vector2 endValue, float duration, bool snapping = false) => To(t.sizeDelta, endValue, Lerp2, v => t.sizeDelta = v);
 
-        public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) => To(g, g.alpha, endValue, Lerp1, v => g.alpha = v);
+        public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) => To(g.alpha, endValue, Lerp1, v => g.alpha = v);
 
         public static Tweener DOFade(this Graphic g, float endValue, float duration)
         {
@@ -137,11 +135,11 @@ namespace DG.Tweening
             return g.DOColor(end, duration);
         }
 
-        public static Tweener DOColor(this Graphic g, Color endValue, float duration) => To(g, g.color, endValue, LerpC, v => g.color = v);
+        public static Tweener DOColor(this Graphic g, Color endValue, float duration) => To(g.color, endValue, LerpC, v => g.color = v);
 
-        public static Tweener DOColor(this Material m, Color endValue, float duration) => To(m, m.color, endValue, LerpC, v => m.color = v);
+        public static Tweener DOColor(this Material m, Color endValue, float duration) => To(m.color, endValue, LerpC, v => m.color = v);
 
-        public static Tweener DOPixelRect(this Camera c, Rect endValue, float duration) => To(c, c.pixelRect, endValue, LerpR, v => c.pixelRect = v);
+        public static Tweener DOPixelRect(this Camera c, Rect endValue, float duration) => To(c.pixelRect, endValue, LerpR, v => c.pixelRect = v);
 
         public static int DOKill(this Component target, bool complete = false) => 0;
     }

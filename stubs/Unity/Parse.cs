@@ -1,4 +1,4 @@
-// Stand-in for the Parse SDK for Unity: objects keep their fields in memory; no server is called, so a query fails.
+// Stand-in for the Parse SDK for Unity: no server is called, so a query fails and an object has no fields.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -15,10 +15,7 @@ namespace Parse
 
         public ParseException(ErrorCode code, string message) : base(message)
         {
-            Code = code;
         }
-
-        public ErrorCode Code { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -26,31 +23,21 @@ namespace Parse
     {
         public ParseClassNameAttribute(string className)
         {
-            ClassName = className;
         }
-
-        public string ClassName { get; }
     }
 
     public class ParseObject
     {
-        readonly Dictionary<string, object> fields = new Dictionary<string, object>();
-
         public string ObjectId { get; set; }
 
         public static void RegisterSubclass<T>() where T : ParseObject, new()
         {
         }
 
-        public bool ContainsKey(string key) => fields.ContainsKey(key);
+        public bool ContainsKey(string key) => false;
 
         public bool TryGetValue<T>(string key, out T result)
         {
-            if (fields.TryGetValue(key, out object value) && value is T typed)
-            {
-                result = typed;
-                return true;
-            }
             result = default(T);
             return false;
         }

@@ -17,9 +17,6 @@ namespace Rotorz.Extras.Collections
     {
         public EditableEntryAttribute(Type editableEntryType)
         {
-            EditableEntryType = editableEntryType;
         }
-
-        public Type EditableEntryType { get; }
     }
 }

@@ -4,24 +4,16 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public int width { get; set; }
-        public int height { get; set; }
-    }
-
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
 
         public bool LoadImage(byte[] data) => false;
     }
 
-    public class RenderTexture : Texture
+    public class RenderTexture : Object
     {
     }
 
@@ -29,22 +21,14 @@ namespace UnityEngine
     {
     }
 
-    public class Shader : Object
-    {
-    }
-
     public class Material : Object
     {
         public Material(Material source)
         {
-            shader = source.shader;
             color = source.color;
-            mainTexture = source.mainTexture;
         }
 
-        public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
     }
 
     public class TextAsset : Object
@@ -127,7 +111,7 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 position) => position;
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-        public Ray ScreenPointToRay(Vector3 position) => new Ray(position, Vector3.forward);
+        public Ray ScreenPointToRay(Vector3 position) => new Ray();
 
         public void Render()
         {

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.EventSystems: the event system, pointer event data and the handler interfaces.
-using System.Collections.Generic;
-
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
@@ -42,10 +40,10 @@ namespace UnityEngine.EventSystems
         }
 
         public InputButton button { get; set; }
-        public Vector2 delta { get; set; }
         public int clickCount { get; set; }
 
-        public bool IsPointerMoving() => delta != Vector2.zero;
+        // No pointer input reaches the stand-in: the pointer never moves.
+        public bool IsPointerMoving() => false;
     }
 
     public interface IEventSystemHandler

@@ -74,7 +74,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             try
             {
                 if (url.StartsWith("file://"))
@@ -97,7 +96,6 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; }
         public bool isDone => true;
         public string error { get; }
         public int bytesDownloaded => bytes.Length;

@@ -40,15 +40,11 @@ namespace UnityEngine.Purchasing
     {
         public PayoutDefinition(string typeString, string subtype, double quantity, string data)
         {
-            this.typeString = typeString;
             this.subtype = subtype;
-            this.quantity = quantity;
             this.data = data;
         }
 
-        public string typeString { get; }
         public string subtype { get; }
-        public double quantity { get; }
         public string data { get; }
     }
 
@@ -58,15 +54,11 @@ namespace UnityEngine.Purchasing
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
-            this.enabled = enabled;
             this.payouts = (payouts ?? new PayoutDefinition[0]).ToList();
         }
 
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
-        public bool enabled { get; }
         public IEnumerable<PayoutDefinition> payouts { get; }
     }
 
@@ -77,15 +69,11 @@ namespace UnityEngine.Purchasing
             localizedPriceString = priceString;
             localizedTitle = title;
             localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
         }
 
         public string localizedPriceString { get; }
         public string localizedTitle { get; }
         public string localizedDescription { get; }
-        public string isoCurrencyCode { get; }
-        public decimal localizedPrice { get; }
     }
 
     public class Product
@@ -163,15 +151,11 @@ namespace UnityEngine.Purchasing
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs, IEnumerable<PayoutDefinition> payouts)
+        public ConfigurationBuilder AddProduct(string id, ProductType type, IEnumerable<PayoutDefinition> payouts)
         {
             definitions.Add(new ProductDefinition(id, id, type, true, payouts));
             return this;
         }
-    }
-
-    public class IDs
-    {
     }
 
     public static class UnityPurchasing
@@ -247,7 +231,7 @@ namespace UnityEngine.Purchasing
         {
             foreach (ProductCatalogItem item in catalog.allProducts)
             {
-                builder.AddProduct(item.id, item.type, null, item.Payouts.Select(p => new PayoutDefinition(p.typeString, p.subtype, p.quantity, p.data)));
+                builder.AddProduct(item.id, item.type, item.Payouts.Select(p => new PayoutDefinition(p.typeString, p.subtype, p.quantity, p.data)));
             }
         }
     }
@@ -259,30 +243,14 @@ namespace UnityEngine.Purchasing.Extension
     {
         public ProductDescription(string id, ProductMetadata metadata, string receipt, string transactionId)
         {
-            storeSpecificId = id;
-            this.metadata = metadata;
-            this.receipt = receipt;
-            transactionID = transactionId;
         }
-
-        public string storeSpecificId { get; }
-        public ProductMetadata metadata { get; }
-        public string receipt { get; }
-        public string transactionID { get; }
     }
 
     public class PurchaseFailureDescription
     {
         public PurchaseFailureDescription(string productId, PurchaseFailureReason reason, string message)
         {
-            this.productId = productId;
-            this.reason = reason;
-            this.message = message;
         }
-
-        public string productId { get; }
-        public PurchaseFailureReason reason { get; }
-        public string message { get; }
     }
 
     public interface IStoreCallback

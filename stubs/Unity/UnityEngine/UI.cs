@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.UI: graphics, selectables (Button.onClick invokes its listeners when clicked), toggles, text, scroll rects, layout groups.
-using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -93,7 +91,6 @@ namespace UnityEngine.UI
         }
 
         bool on;
-        ToggleGroup toggleGroup;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
         public Graphic graphic { get; set; }
@@ -111,10 +108,6 @@ namespace UnityEngine.UI
                 return;
             }
             on = value;
-            if (on && toggleGroup != null)
-            {
-                toggleGroup.NotifyToggleOn(this);
-            }
             if (notify)
             {
                 onValueChanged.Invoke(on);
@@ -126,22 +119,6 @@ namespace UnityEngine.UI
             if (IsInteractable())
             {
                 isOn = !isOn;
-            }
-        }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        internal readonly List<Toggle> toggles = new List<Toggle>();
-
-        public void NotifyToggleOn(Toggle toggle)
-        {
-            foreach (Toggle t in toggles.ToArray())
-            {
-                if (t != toggle)
-                {
-                    t.isOn = false;
-                }
             }
         }
     }
