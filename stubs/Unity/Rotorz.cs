@@ -10,7 +10,6 @@ namespace Rotorz.Extras.Collections
 
     public abstract class EditableEntry<T>
     {
-        public T dictionary;
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -18,9 +17,6 @@ namespace Rotorz.Extras.Collections
     {
         public EditableEntryAttribute(Type editableEntryType)
         {
-            EditableEntryType = editableEntryType;
         }
-
-        public Type EditableEntryType { get; }
     }
 }

@@ -9,17 +9,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
-    }
-
-    public enum PayoutType
-    {
-        Other,
-        Currency,
-        Item,
-        Resource
+        NonConsumable
     }
 
     public enum InitializationFailureReason
@@ -43,23 +33,18 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public class PayoutDefinition
     {
         public PayoutDefinition(string typeString, string subtype, double quantity, string data)
         {
-            this.typeString = typeString;
             this.subtype = subtype;
-            this.quantity = quantity;
             this.data = data;
         }
 
-        public string typeString { get; }
         public string subtype { get; }
-        public double quantity { get; }
         public string data { get; }
     }
 
@@ -69,21 +54,12 @@ namespace UnityEngine.Purchasing
         {
             this.id = id;
             this.storeSpecificId = storeSpecificId;
-            this.type = type;
-            this.enabled = enabled;
             this.payouts = (payouts ?? new PayoutDefinition[0]).ToList();
-        }
-
-        public ProductDefinition(string id, ProductType type) : this(id, id, type)
-        {
         }
 
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
-        public bool enabled { get; }
         public IEnumerable<PayoutDefinition> payouts { get; }
-        public PayoutDefinition payout => payouts.FirstOrDefault();
     }
 
     public class ProductMetadata
@@ -93,15 +69,11 @@ namespace UnityEngine.Purchasing
             localizedPriceString = priceString;
             localizedTitle = title;
             localizedDescription = description;
-            isoCurrencyCode = currencyCode;
-            this.localizedPrice = localizedPrice;
         }
 
         public string localizedPriceString { get; }
         public string localizedTitle { get; }
         public string localizedDescription { get; }
-        public string isoCurrencyCode { get; }
-        public decimal localizedPrice { get; }
     }
 
     public class Product
@@ -114,8 +86,6 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool availableToPurchase => false;
-        public string transactionID => null;
         public string receipt => null;
         public bool hasReceipt => false;
     }
@@ -130,20 +100,10 @@ namespace UnityEngine.Purchasing
         }
 
         public Product[] all => products;
-        public HashSet<Product> set => new HashSet<Product>(products);
-
-        public Product WithID(string id) => products.FirstOrDefault(p => p.definition.id == id);
-
-        public Product WithStoreSpecificID(string id) => products.FirstOrDefault(p => p.definition.storeSpecificId == id);
     }
 
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product product)
-        {
-            purchasedProduct = product;
-        }
-
         public Product purchasedProduct { get; }
     }
 
@@ -151,8 +111,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IExtensionProvider
@@ -193,36 +151,10 @@ namespace UnityEngine.Purchasing
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
 
-        public HashSet<ProductDefinition> products => definitions;
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            definitions.Add(new ProductDefinition(id, type));
-            return this;
-        }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
-        {
-            return AddProduct(id, type);
-        }
-
-        public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs, IEnumerable<PayoutDefinition> payouts)
+        public ConfigurationBuilder AddProduct(string id, ProductType type, IEnumerable<PayoutDefinition> payouts)
         {
             definitions.Add(new ProductDefinition(id, id, type, true, payouts));
             return this;
-        }
-    }
-
-    public class IDs
-    {
-        readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-
-        public void Add(string id, params string[] stores)
-        {
-            foreach (string store in stores)
-            {
-                ids[store] = id;
-            }
         }
     }
 
@@ -247,12 +179,6 @@ namespace UnityEngine.Purchasing
             public ProductCollection products { get; }
 
             public void InitiatePurchase(Product product) => listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable);
-
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
-
-            public void ConfirmPendingPurchase(Product product)
-            {
-            }
         }
 
         class NoExtensions : IExtensionProvider
@@ -305,7 +231,7 @@ namespace UnityEngine.Purchasing
         {
             foreach (ProductCatalogItem item in catalog.allProducts)
             {
-                builder.AddProduct(item.id, item.type, null, item.Payouts.Select(p => new PayoutDefinition(p.typeString, p.subtype, p.quantity, p.data)));
+                builder.AddProduct(item.id, item.type, item.Payouts.Select(p => new PayoutDefinition(p.typeString, p.subtype, p.quantity, p.data)));
             }
         }
     }
@@ -317,35 +243,18 @@ namespace UnityEngine.Purchasing.Extension
     {
         public ProductDescription(string id, ProductMetadata metadata, string receipt, string transactionId)
         {
-            storeSpecificId = id;
-            this.metadata = metadata;
-            this.receipt = receipt;
-            transactionID = transactionId;
         }
-
-        public string storeSpecificId { get; }
-        public ProductMetadata metadata { get; }
-        public string receipt { get; }
-        public string transactionID { get; }
     }
 
     public class PurchaseFailureDescription
     {
         public PurchaseFailureDescription(string productId, PurchaseFailureReason reason, string message)
         {
-            this.productId = productId;
-            this.reason = reason;
-            this.message = message;
         }
-
-        public string productId { get; }
-        public PurchaseFailureReason reason { get; }
-        public string message { get; }
     }
 
     public interface IStoreCallback
     {
-        void OnSetupFailed(InitializationFailureReason reason);
         void OnProductsRetrieved(List<ProductDescription> products);
         void OnPurchaseSucceeded(string storeSpecificId, string receipt, string transactionIdentifier);
         void OnPurchaseFailed(PurchaseFailureDescription desc);
