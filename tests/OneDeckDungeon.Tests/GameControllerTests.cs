@@ -218,20 +218,37 @@ namespace OneDeckDungeon.Tests
             Assert.Equal(0, hero.Wounds);
         }
 
+        // Two heroes play as the example plays, using their heroic feats one at a time; at each point where the game waits
+        // after the engine suggested a save, the game continued from that save is the one that was left.
         [Fact]
-        public void ContinuingASavedGameOffersItsChoicesAndPotionsAgain()
+        public void ContinuingFromTheSuggestedSaveGivesTheGameThatWasLeft()
         {
-            var gc = Start(1);
-            PlayUntil(gc, () => gc.IsCurrentState(StateType.ChooseDungeonOption) && gc.IsActivated<PotionActivation>(a => a.IsEnabled), 3);
             Directory.CreateDirectory(GameSerializer.GetSaveFolder());
-            Assert.True(GameSerializer.SaveForContinue(gc.Game));
-            var continued = new GameController(GameSerializer.LoadContinueGame());
-            continued.StartGame(true, true);
-            GameSerializer.DeleteSaveFilename(GameSerializer.GetContinueGameFileName());
+            var gc = new GameController(new Game("DragonsCave", new[] { "Archer", "Warrior" }, new[] { "Healing" }, 1));
+            bool saved = false;
+            gc.OnSuggestSaveInvoker += () => saved = GameSerializer.SaveForContinue(gc.Game);
+            gc.StartGame(false, true);
+            Func<GameController, string> state = c => string.Join("|", c.CurrentStateController.StateType, c.TimeRemaining, c.NumberOfOpenDoorsInDoorArea,
+                string.Join(",", c.HeroCardControllers.Select(h => h.Wounds + ":" + string.Join(" ", h.DicePool.Dice.Select(d => d.ToFriendlyString()).OrderBy(d => d)))),
+                string.Join(",", c.CurrentActivations.Select(a => a.GetType().Name + a.IsEnabled).OrderBy(a => a)));
 
-            Func<GameController, IEnumerable<string>> offered = c => c.CurrentActivations.Select(a => a.GetType().Name + a.IsEnabled).OrderBy(n => n);
-            Assert.Contains(nameof(PotionActivation) + true, offered(continued));
-            Assert.Equal(offered(gc), offered(continued));
+            for (int step = 0; step < 20000 && !gc.IsGameOver; step++)
+            {
+                if (saved && !gc.IsReadyToEnterNextState)
+                {
+                    saved = false;
+                    var continued = new GameController(GameSerializer.LoadContinueGame());
+                    continued.StartGame(true, true);
+                    Assert.Equal(state(gc), state(continued));
+                }
+                bool featOnly = gc.CurrentActivations.All(a => a is HeroicFeatActivation || a is ContinueActivation || a is PotionActivation);
+                Activation next = gc.FindActivations<HeroicFeatActivation>(a => a.IsEnabled && featOnly).FirstOrDefault()
+                    ?? gc.CurrentActivations.Where(a => a.IsEnabled).OrderBy(Program.Priority).FirstOrDefault(a => Program.Priority(a) < int.MaxValue && Program.Answer(gc, a));
+                if (next != null) next.Proceed();
+                else gc.EnterNextState();
+            }
+            Assert.True(gc.IsGameOver);
+            GameSerializer.DeleteSaveFilename(GameSerializer.GetContinueGameFileName());
         }
 
         [Fact]

@@ -413,7 +413,21 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 if (continuingGame && CurrentStateController != null)
                 {
-                    CurrentStateController.BaseRunState(true);
+                    FlowInfo flow = Game.RootFlowInfo;
+                    if (flow != null && flow.IsChangeState)
+                    {
+                        // The state was entered and has not run yet.
+                        Game.RemoveFlowInfo(flow);
+                        CurrentStateController.BaseRunState(false);
+                    }
+                    else
+                    {
+                        CurrentStateController.BaseRunState(true);
+                        if (flow != null)
+                        {
+                            ContinueFlow(flow);
+                        }
+                    }
                     CheckForResolvedActions();
                     ActivatePotions(CurrentStateController);
                 }
@@ -421,6 +435,28 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 {
                     EnterState(FindStateController(StateType.StartOfFloor));
                 }
+            }
+        }
+
+        /// <summary>
+        /// Resumes the action in progress when the game was saved; the activation that started it was already used.
+        /// </summary>
+        private void ContinueFlow(FlowInfo flow)
+        {
+            GameAction action = flow.IsRollDice ? new RollDiceAction(this, Game, flow)
+                : flow.IsUseHeroicFeat ? new UseHeroicFeatAction(this, Game, flow)
+                : flow.IsUseSkill ? new UseSkillAction(this, Game, flow)
+                : (GameAction)new UsePotionAction(this, Game, flow);
+            Deactivate(a => flow.IsRollDice && a is RollDiceActivation roll && roll.DiceToRoll.All(flow.Dice.Contains)
+                || a is HeroicFeatActivation feat && feat.HeroicFeatController == (action as UseHeroicFeatAction)?.HeroicFeatBeingUsed);
+            action.DoAction(flow);
+            if (action.IsResolved())
+            {
+                AfterAction(action);
+            }
+            else
+            {
+                _unresolvedActions.Add(new KeyValuePair<GameAction, bool>(action, true));
             }
         }
 
@@ -546,12 +582,13 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 OnDidPerformActionInvoker?.Invoke(action);
             }
 
-            action.BaseAfterAction();
-
+            // Saved while the action's flow is still in progress, so that continuing can resume it.
             if (action.ShouldSaveAfterAction())
             {
                 OnSuggestSaveInvoker?.Invoke();
             }
+
+            action.BaseAfterAction();
         }
 
         public void AfterActions(IEnumerable<GameAction> actions, bool raiseEvents)
