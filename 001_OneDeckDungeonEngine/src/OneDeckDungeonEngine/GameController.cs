@@ -450,14 +450,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             Deactivate(a => flow.IsRollDice && a is RollDiceActivation roll && roll.DiceToRoll.All(flow.Dice.Contains)
                 || a is HeroicFeatActivation feat && feat.HeroicFeatController == (action as UseHeroicFeatAction)?.HeroicFeatBeingUsed);
             action.DoAction(flow);
-            if (action.IsResolved())
-            {
-                AfterAction(action);
-            }
-            else
-            {
-                _unresolvedActions.Add(new KeyValuePair<GameAction, bool>(action, true));
-            }
+            ConcludeAction(action, true);
         }
 
         /// <summary>
@@ -555,6 +548,15 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 action.BaseDoAction();
             }
 
+            ConcludeAction(action, notifyEffects);
+            return action;
+        }
+
+        /// <summary>
+        /// A resolved action is concluded now; one that left activations behind waits for CheckForResolvedActions.
+        /// </summary>
+        private void ConcludeAction(GameAction action, bool notifyEffects)
+        {
             if (action.IsResolved())
             {
                 AfterAction(action, notifyEffects);
@@ -563,8 +565,6 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 _unresolvedActions.Add(new KeyValuePair<GameAction, bool>(action, notifyEffects));
             }
-
-            return action;
         }
 
         /// <summary>
