@@ -150,11 +150,11 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
         /// </summary>
         public void GiveDynamicValue(int dynamicValue)
         {
-            if (this.DivideDynamicValue != null)
+            int divisor = this.DivideDynamicValue ?? 1;
             {
-                if (this.DivideDynamicValue.Value != 0)
+                if (divisor != 0)
                 {
-                    int divisionResult = dynamicValue / this.DivideDynamicValue.Value;
+                    int divisionResult = dynamicValue / divisor;
                     this.MinimumNumber = divisionResult;
                     this.MaximumNumber = divisionResult;
 
