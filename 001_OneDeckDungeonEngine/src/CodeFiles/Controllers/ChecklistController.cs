@@ -129,6 +129,8 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             {
                 chosenFocusIndex = 0;
             }
+            if (chosenFocusIndex == null)
+                return false;
             var nextFocus = allowedFocuses.ElementAt(chosenFocusIndex.Value);
             return ChooseFocus(nextFocus);
         }
