@@ -76,6 +76,10 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                                                    ? this.GameController.FindPartner(this.SkillBeingUsed.OwnerHeroCardController)
                                                    : this.SkillBeingUsed.OwnerHeroCardController;
 
+                this.SkillBeingUsed.SetSourceUseSkillAction(this);
+                this.SkillBeingUsed.EffectController.SetPaymentDice(this.PaymentDieCombos);
+                this.SkillBeingUsed.EffectController.ChildEffectController.SetPaymentDice(this.PaymentDieCombos);
+
                 List<EffectChoice> choices = new List<EffectChoice>();
                 choices.Add(new EffectChoice(this.SkillBeingUsed.EffectController.ToOutputString(), () => this.SkillBeingUsed.EffectController.DoEffect(), 0));
                 choices.Add(new EffectChoice(this.SkillBeingUsed.EffectController.ChildEffectController.ToOutputString(), () => this.SkillBeingUsed.EffectController.ChildEffectController.DoEffect(), 1));
