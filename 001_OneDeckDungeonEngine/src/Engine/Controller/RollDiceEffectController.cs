@@ -243,20 +243,22 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             // Intercept Dice Rolls
             if (flowInfo.IsRollDice && flowInfo.Source == Effect)
             {
+                bool intercepted = false;
                 foreach (HeroCardController hero in HeroCardControllers)
                 {
                     IEnumerable<Die> dice = LoadHeroDice(hero);
                     if (dice != null)
                     {
+                        intercepted = true;
                         // We can stop intercepting if we see that the dice match what we expect them to be
                         if (dice.ContainsOnly(flowInfo.Dice))
                             GameController.RollDice(flowInfo, true);
                         else
                             ActivateRollDice(dice, RollDiceReason.Effect, hero);
                     }
-                    else
-                        GameController.RollDice(flowInfo, true);
                 }
+                if (!intercepted)
+                    GameController.RollDice(flowInfo, true);
             }
         }
 
