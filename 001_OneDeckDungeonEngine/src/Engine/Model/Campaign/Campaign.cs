@@ -180,10 +180,12 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
             catch (System.Runtime.Serialization.SerializationException serializationException)
             {
                 Log.Error("Failed to serialize. Reason: " + serializationException.Message);
+                throw;
             }
             catch (System.IO.IOException iOException)
             {
                 Log.Error("Failed to create file. Reason: " + iOException.Message);
+                throw;
             }
             finally
             {
