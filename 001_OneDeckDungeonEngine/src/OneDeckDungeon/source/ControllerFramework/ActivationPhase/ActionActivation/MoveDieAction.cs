@@ -223,7 +223,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
         public override string ToFriendlyString()
         {
             string fromString = (FromLocationController != null ? "from " + FromLocationController.Title + " " : "");
-            return "Moved die (" + DieBeingMoved.ToFriendlyString() + ") " + fromString + "to " + ToLocationController.Title + ".";
+            return "Moved die (" + DieBeingMoved.ToFriendlyString() + ") " + fromString + (ToLocationController != null ? "to " + ToLocationController.Title : "") + ".";
         }
 
 
@@ -240,7 +240,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public override string ToString()
         {
-            return $"[MoveDieAction: {DieBeingMoved} from {FromLocationController.LocationType} to {ToLocationController.LocationType} for {MoveDieReason}]";
+            return $"[MoveDieAction: {DieBeingMoved} from {FromLocationController?.LocationType} to {ToLocationController?.LocationType} for {MoveDieReason}]";
         }
     }
 }
