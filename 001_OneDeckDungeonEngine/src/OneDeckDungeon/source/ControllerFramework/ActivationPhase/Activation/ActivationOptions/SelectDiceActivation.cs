@@ -75,6 +75,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             DiceChoices = diceToActivate;
             QuantityOfDice = quantityOfDice;
             SelectDiceReason = reason;
+            Response = response;
             DeactivateOnProceed = deactivateOnProceed;
             SuggestedSelection = suggestedSelection;
         }
