@@ -800,9 +800,18 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 				{
 					IEnumerable<Die> discardableDice = FindDiscardableDice(d => dieCombo.DoesMatchDieType(d));
 
+                    if (!discardableDice.Any() && actionWithGainedDie != null) {
+                        actionWithGainedDie.Invoke(null);
+                    }
+
                     DiscardDiceThenDoAction(discardableDice, discardedDice =>
                     {
-                        GainDie(hero, discardedDice.FirstOrDefault(), value, actionWithGainedDie);
+                        Die discardedDie = discardedDice.FirstOrDefault();
+                        if (discardedDie != null) {
+                            GainDie(hero, discardedDie, value, actionWithGainedDie);
+                        } else if (actionWithGainedDie != null) {
+                            actionWithGainedDie.Invoke(null);
+                        }
 
                     }, minimumNumberOfDice: 0, maximumNumberOfDice: 1);
 
@@ -860,7 +869,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 						diceGained.Add(die);
 					}
 
-                    if (mustCoverArmorBox) {
+                    if (mustCoverArmorBox && die != null) {
                         SetDieMustCoverArmorBox(die, true);
                     }
 
@@ -948,7 +957,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 		}
 		protected void DeactivateAll(bool exceptPersistent = true)
 		{
-			Func<Activation, bool> criteria = (Activation a) => { return false; };
+			Func<Activation, bool> criteria = (Activation a) => { return true; };
 			if (exceptPersistent)
             {
 				criteria = (Activation a) => { return !a.IsPersistent; };
