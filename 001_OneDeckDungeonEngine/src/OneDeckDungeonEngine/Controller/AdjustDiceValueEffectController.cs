@@ -109,10 +109,14 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 {
                     Log.Error("AdjustDiceValuesEffectController.AdjustDiceValues() could not adjust dice because the AdjustmentToMake was null!");
                 }
-                if (SetToDieValue != null || HasDynamicAdjustment)
+                if (SetToDieValue != null)
                 {
                     AdjustmentToMake = null;
                 }
+            }
+            if (HasDynamicAdjustment)
+            {
+                AdjustmentToMake = null;
             }
         }
 
