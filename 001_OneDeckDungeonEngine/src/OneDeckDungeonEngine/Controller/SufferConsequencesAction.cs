@@ -81,13 +81,13 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 				var timeConsequencesResult = SpendTime(TimeConsequences, SpendTimeReason.SufferingConsequences, null);
 				SpendTimeAction = timeConsequencesResult.Where((ga) => ga is SpendTimeAction).Select((ga) => ga as SpendTimeAction).FirstOrDefault();
 				if (actions != null) {
-					_woundsConsequences = actions.Select((a) => a.AmountOfDamage).Sum();
+					_woundsConsequences = actions.Select((a) => a.AmountOfDamage).Sum() - WoundAdjustments;
 				}
 
 				if (SpendTimeAction != null) {
-					_timeConsequences = SpendTimeAction.AmountOfTimeBeingSpent;
+					_timeConsequences = SpendTimeAction.AmountOfTimeBeingSpent - TimeAdjustments;
 				} else {
-					_timeConsequences = 0;
+					_timeConsequences = -TimeAdjustments;
 				}
 
 				// Only suffer poison consequences if party is in the forest of shadows.
