@@ -18,6 +18,8 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public bool ExcludeParentDice => Effect.EffectDefinition.ExcludeParentDice;
 
+        private HeroCardController _changingHero;
+
         public ChangeDiceEffectController(GameController gameController, Effect effect, Quantity quantity, IEnumerable<DieCombo> fromDieCombos, IEnumerable<DieCombo> toDieCombos, bool mustSpendOnSkill, bool pickFromDieValue) : base(gameController, effect)
         {
             Quantity = quantity;
@@ -52,7 +54,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
                 if (dieTypes != null)
                 {
-                    if (!OwnerHeroCardController.SkillControllers.Any(sc => sc.CostDieType.HasValue && dieTypes.Contains(sc.CostDieType.Value)))
+                    if (OwnerHeroCardController != null && !OwnerHeroCardController.SkillControllers.Any(sc => sc.CostDieType.HasValue && dieTypes.Contains(sc.CostDieType.Value)))
                     {
                         return false;
                     }
@@ -110,6 +112,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         protected void ChangeTheDice(HeroCardController hero)
         {
+            _changingHero = hero;
             IEnumerable<Die> fromDice = GetMatchingDiceToChange(hero.ToEnumerable());
 
             if (PickFromDieValue)
@@ -226,12 +229,14 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
             if (MustUseOnSkill)
             {
-                diceToChange.ForEach(d => SetDieMustSpendOnSkill(d, true));
+                EffectDice.ForEach(d => SetDieMustSpendOnSkill(d, true));
             }
         }
 
         protected void ChangeDice(IEnumerable<Die> diceToChange, IEnumerable<DieCombo> toDieCombos)
         {
+            var diceList = new List<Die>();
+
             foreach (Die die in diceToChange.ToList())
             {
                 int? newDieValue = null;
@@ -243,7 +248,6 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 }
 
                 var matchingHeroicDie = GeneralSupply.FindDieAtLocation(d => ToDieCombos.Any(dc => dc.DoesMatchDie(d)));
-                var diceList = new List<Die>();
 
                 if (matchingHeroicDie != null)
                 {
@@ -258,7 +262,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 var value = die.CurrentValue.Value;
                 MoveDie(die, GeneralSupply, MoveDieReason.ReturningToGeneralSupply);
                 SetDieValue(matchingHeroicDie, value);
-                MoveDie(matchingHeroicDie, OwnerHeroCardController.DicePool, MoveDieReason.ChangingDie);
+                MoveDie(matchingHeroicDie, (_changingHero ?? OwnerHeroCardController).DicePool, MoveDieReason.ChangingDie);
             }
         }
 
