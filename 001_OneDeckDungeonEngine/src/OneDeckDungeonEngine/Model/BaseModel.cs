@@ -200,6 +200,16 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
 			{
 				this._propertiesBool.Remove(propertyBool);
 			}
+			ModelProperty propertyString = this._propertiesString.Where(p => p.Key == key).FirstOrDefault();
+			if (propertyString != null)
+			{
+				this._propertiesString.Remove(propertyString);
+			}
+			ModelProperty propertyDieType = this._propertiesDieType.Where(p => p.Key == key).FirstOrDefault();
+			if (propertyDieType != null)
+			{
+				this._propertiesDieType.Remove(propertyDieType);
+			}
 		}
 
 		public void IncrementProperty(string key)
