@@ -147,7 +147,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
 		/// </summary>
         protected override void Deserialize()
 		{
-			SetDefinition("BaseGameChecklist");
+			SetDefinition(Identifier ?? "BaseGameChecklist");
 
 			//Fix old Checklist data
 			if (Focuses.Count() != ChecklistDefinition.FocusDefinitions.Count())
