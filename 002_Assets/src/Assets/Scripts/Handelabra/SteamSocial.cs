@@ -349,8 +349,10 @@ public class SteamSocial : ISocialPlatform
 			return;
 		}
 
-		_loadAchievementsSteamCallback = Callback<UserStatsReceived_t>.Create(HandleUserStatsReceivedForLoadAchievements);
-		_loadAchievementsCallback = callback;
+		if(_loadAchievementsSteamCallback == null) {
+			_loadAchievementsSteamCallback = Callback<UserStatsReceived_t>.Create(HandleUserStatsReceivedForLoadAchievements);
+		}
+		_loadAchievementsCallback += callback;
 		if( !SteamUserStats.RequestCurrentStats() ) {
 			Debug.LogWarning("SteamUserStats.RequestCurrentStats returned false.");
 		}
