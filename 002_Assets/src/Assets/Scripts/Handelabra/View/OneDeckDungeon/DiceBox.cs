@@ -391,6 +391,7 @@ namespace Handelabra.OneDeckDungeon.View
 					if (dice != null)
 					{
 						RollingDice.Add(dice);
+						dice.onShowNumber.RemoveListener(HandleDieRolled);
 						dice.onShowNumber.AddListener(HandleDieRolled);
 						dice.rb.isKinematic = false;
 						dice.Collider.enabled = true;
