@@ -193,6 +193,7 @@ namespace Handelabra {
         {
             PushedViewControllerStack.Clear();
             PushedViewControllerStack.Push(levelName);
+            RootViewControllerName = levelName;
         }
 
         public static string GetActualLevelName(string levelName) {
@@ -233,6 +234,11 @@ namespace Handelabra {
 
         private void _PopViewController()
         {
+            if (PushedViewControllerStack.Count <= 1)
+            {
+                Debug.LogWarning("PopViewController called with only the root view controller on the stack.");
+                return;
+            }
             PushedViewControllerStack.Pop();
             string top = PushedViewControllerStack.Peek();
             AnalyticsHelper.LogScreenVisit(top);
