@@ -51,6 +51,8 @@ namespace Handelabra.OneDeckDungeon.View
 		private CardView _fullCardView;
 		private bool _showingFront;
 		private ChecklistView _checklistView;
+		private Coroutine _flipCoroutine;
+		private CardView _flipOldCardView;
 
 		private IEnumerable<CardController> _contextCards;
 
@@ -180,6 +182,22 @@ namespace Handelabra.OneDeckDungeon.View
 
 		public void RemoveCard()
 		{
+			if (_flipCoroutine != null)
+			{
+				StopCoroutine(_flipCoroutine);
+				_flipCoroutine = null;
+			}
+
+			if (_flipOldCardView != null)
+			{
+				_flipOldCardView.transform.SetParent(null);
+
+				Destroy(_flipOldCardView.gameObject);
+				_flipOldCardView = null;
+			}
+
+			FlipButton.interactable = true;
+
 			if (_fullCardView != null)
 			{
 				// Remove cardview from parent so it doesn't block the raycast
@@ -220,7 +238,7 @@ namespace Handelabra.OneDeckDungeon.View
 		{
 			if (_fullCardView != null)
 			{
-				StartCoroutine(AnimateFlipCard());
+				_flipCoroutine = StartCoroutine(AnimateFlipCard());
 			}
 		}
 
@@ -235,6 +253,7 @@ namespace Handelabra.OneDeckDungeon.View
 
 			CardViewFactory.CardViewType type = _showingFront ? CardViewFactory.CardViewType.FullCardBack : CardViewFactory.CardViewType.FullCardFront;
 			CardView oldCardView = _fullCardView;
+			_flipOldCardView = oldCardView;
 			CardView newCardView = CreateCardView(_fullCardView.Card, type);
 			_fullCardView = newCardView;
 			_showingFront = !_showingFront;
@@ -260,6 +279,7 @@ namespace Handelabra.OneDeckDungeon.View
 			newCardView.gameObject.SetActive(true);
 			oldCardView.gameObject.SetActive(false);
 			Destroy(oldCardView.gameObject);
+			_flipOldCardView = null;
 
 			var outEase = Ease.InSine;
 			var finalScale = 1f;
@@ -270,6 +290,7 @@ namespace Handelabra.OneDeckDungeon.View
 			yield return new WaitForSeconds(halfDuration);
 
 			FlipButton.interactable = true;
+			_flipCoroutine = null;
 		}
 
 		public void ShowHelp()
