@@ -207,7 +207,17 @@ namespace Handelabra.OneDeckDungeon.View
 
                 AnalyticsHelper.LogTutorialSkip();
 
-                if (originalAction != null)
+                if (ContinueButton.activeSelf)
+                {
+                    AbandonContinuePanel.SetActive(true);
+
+                    while (AbandonContinuePanel.activeSelf)
+                    {
+                        yield return null;
+                    }
+                }
+
+                if (originalAction != null && (!GameSerializer.HasContinue()))
                 {
                     originalAction();
                 }
