@@ -93,15 +93,20 @@ namespace DG.Tweening
         }
     }
 
+    public static class DOTween
+    {
+        public static Tweener To(Func<Vector2> getter, Action<Vector2> setter, Vector2 endValue, float duration) => ShortcutExtensions.To(getter(), endValue, ShortcutExtensions.Lerp2, setter);
+    }
+
     public static class ShortcutExtensions
     {
-        static Tweener To<T>(T from, T to, Func<T, T, float, T> lerp, Action<T> set)
+        internal static Tweener To<T>(T from, T to, Func<T, T, float, T> lerp, Action<T> set)
         {
             return new Tweener(f => set(lerp(from, to, f)));
         }
 
         static Vector3 Lerp3(Vector3 a, Vector3 b, float f) => f >= 1f ? b : f <= 0f ? a : Vector3.Lerp(a, b, f);
-        static Vector2 Lerp2(Vector2 a, Vector2 b, float f) => f >= 1f ? b : f <= 0f ? a : Vector2.Lerp(a, b, f);
+        internal static Vector2 Lerp2(Vector2 a, Vector2 b, float f) => f >= 1f ? b : f <= 0f ? a : Vector2.Lerp(a, b, f);
         static float Lerp1(float a, float b, float f) => f >= 1f ? b : f <= 0f ? a : Mathf.Lerp(a, b, f);
         static Color LerpC(Color a, Color b, float f) => f >= 1f ? b : f <= 0f ? a : Color.Lerp(a, b, f);
         static Rect LerpR(Rect a, Rect b, float f) => f >= 1f ? b : a;

@@ -36,7 +36,7 @@ namespace Handelabra.OneDeckDungeon.View
 			offsetMax.y = hasTwoHeroes ? this.EnemyPanel2POffset : this.EnemyPanel1POffset;
 			if (animated)
 			{
-				this.EnemyPanel.DOAnchorPosY(offsetMax.y, GameConstants.PanelSizeChangeDuration);
+				DOTween.To(() => this.EnemyPanel.offsetMax, x => this.EnemyPanel.offsetMax = x, offsetMax, GameConstants.PanelSizeChangeDuration);
 			}
 			else
 			{
