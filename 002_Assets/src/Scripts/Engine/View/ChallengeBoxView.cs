@@ -365,7 +365,7 @@ namespace Handelabra.OneDeckDungeon.View
                     // Move the die down onto a droppable target
                     Vector3 pos = GetPlacedDieLocation(die, diceBox);
                     var scale = GetPlacedDieScale();
-                    diceMasterDie.transform.DOMove(pos, GameConstants.DiceMoveDuration);
+                    diceMasterDie.transform.DOLocalMove(pos, GameConstants.DiceMoveDuration);
                     diceMasterDie.transform.DOScale(scale, GameConstants.DiceMoveDuration);
                 }
                 else
