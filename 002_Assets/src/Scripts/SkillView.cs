@@ -742,7 +742,7 @@ namespace Handelabra.OneDeckDungeon.View
                     EffectsHelper.PlayEffect("RemoveDie");
                 }
 
-                if (this._activation != null)
+                if (this._activation is SkillActivation)
                 {
                     SkillActivation skillActivation = this._activation as SkillActivation;
                     if (skillActivation.DieToPlace == die.Die)
