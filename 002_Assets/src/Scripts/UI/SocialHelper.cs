@@ -121,13 +121,14 @@ namespace Handelabra
 			Debug.LogFormat("SocialHelper.HandleAuthenticate: Authenticate result: {0} {1}", success, error);
 
 			Debug.LogFormat("SocialHelper.HandleAuthenticate: Number of callbacks: {0}", _authCallbacks.Count);
-			while (_authCallbacks.Count > 0) {
-				Action<bool, string> callback = _authCallbacks.Dequeue();
+			Action<bool, string>[] callbacks = _authCallbacks.ToArray();
+			_authCallbacks.Clear();
+			_authenticating = false;
+			foreach (Action<bool, string> callback in callbacks) {
 				callback(success, error);
 			}
 
 			Debug.Log("SocialHelper.HandleAuthenticate: Authentication callbacks finished.");
-			_authenticating = false;
 		}
 
 		// ---------- ACHIEVEMENTS ----------
@@ -241,11 +242,10 @@ namespace Handelabra
             leaderboard.SetUserFilter(new string[] { Social.localUser.id });
             leaderboard.timeScope = TimeScope.AllTime;
 
-            // get the current score from playerPrefs so an error in LoadScores doesn't reset the player's score
-        	int prefsScore = PlayerPrefsX.GetProtectedInt(prefsKey, 0);
-
             leaderboard.LoadScores((bool loadSuccess) =>
             {
+                // get the current score from playerPrefs so an error in LoadScores doesn't reset the player's score
+                int prefsScore = PlayerPrefsX.GetProtectedInt(prefsKey, 0);
                 long oldScore;
                 if (loadSuccess) {
                     // if there was a reported leaderboard score note which is higher
