@@ -142,7 +142,7 @@ namespace Handelabra.OneDeckDungeon.View
 
         public void LoadSaveState(string state)
         {
-            string[] components = state.Split(',');
+            string[] components = state.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var part in components)
             {
                 int popupIndex;
