@@ -10,6 +10,7 @@ using Handelabra.OneDeckDungeon.View;
 using TMPro;
 using Trello;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -113,6 +114,7 @@ namespace OneDeckDungeon.Tests
                 ""initialGoals"":[""Explore""],
                 ""popups"":[{""text"":""Explore!"",""state"":""Explore""},{""text"":""Open!"",""action"":""OpenDoor"",""goal"":""OpenDoor""}]}");
 
+            tutorial.LoadSaveState(tutorial.GetSaveState());
             Assert.Equal(TutorialDataModel.Goal.Explore, tutorial.ActiveGoals.Single().Identifier);
             Assert.Equal("Explore!", tutorial.GetPopup(StateType.Explore).Text);
             Assert.Equal("Open!", tutorial.GetPopup(action: "OpenDoor").Text);
@@ -124,6 +126,21 @@ namespace OneDeckDungeon.Tests
 
             tutorial.ReplaceActiveGoal(tutorial.Goals[TutorialDataModel.Goal.OpenDoor], tutorial.Goals[TutorialDataModel.Goal.Descend]);
             Assert.Equal(TutorialDataModel.Goal.Descend, tutorial.ActiveGoals.Single().Identifier);
+        }
+
+        [Fact]
+        public void GoingBackReturnsToTheRootScreenAndStopsThere()
+        {
+            var menu = new GameObject("MenuController").AddComponent<MenuController>();
+            string root = MenuController.TopViewController;
+            MenuController.PushViewController("Options");
+            Assert.Equal("Options", MenuController.TopViewController);
+
+            MenuController.GoBack();
+            MenuController.GoBack();
+            Assert.Equal(root, MenuController.TopViewController);
+            Assert.Equal(root, SceneManager.GetActiveScene().name);
+            UnityEngine.Object.Destroy(menu.gameObject);
         }
 
         [Fact]
