@@ -108,8 +108,8 @@ public class SteamSocialLeaderboard : ILeaderboard
 				globalStatsRequest = ELeaderboardDataRequest.k_ELeaderboardDataRequestFriends;
 			}
 			
-			int rangeFrom = (int)range.from;
-			int rangeTo = (int)(range.from+range.count);
+			int rangeFrom = range.from;
+			int rangeTo = range.from+range.count;
 			
 			SteamAPICall_t handle = SteamUserStats.DownloadLeaderboardEntries(_handle.Value,globalStatsRequest,rangeFrom,rangeTo);
 			_scoresDownloadedSteamCallResult.Set(handle);
@@ -131,7 +131,7 @@ public class SteamSocialLeaderboard : ILeaderboard
 		    SteamUserStats.GetDownloadedLeaderboardEntry(callback.m_hSteamLeaderboardEntries,i,out entry,svd,svdLength);
 			if(entry.m_cDetails == svdLength && entry.m_steamIDUser.IsValid()) {
 			    string userID = entry.m_steamIDUser.GetAccountID().m_AccountID.ToString();
-				SteamSocialScore s = new SteamSocialScore(this.id,userID,(int)entry.m_nGlobalRank,(long)entry.m_nScore);
+				SteamSocialScore s = new SteamSocialScore(this.id,userID,entry.m_nGlobalRank,entry.m_nScore);
 				scores[i] = s;
 				Debug.Log("Created score: " + s);
 				if(userID == SteamSocial.Instance.localUser.id) {
@@ -212,7 +212,7 @@ public class SteamSocialLeaderboard : ILeaderboard
 		Debug.Log("SteamSocialLeaderboard.HandleScoreUploaded: " + callback.m_nScore);
 		bool success = (callback.m_bSuccess == 1);
 		if(success) {
-		    _localUserScore = new SteamSocialScore(this.id,SteamSocial.Instance.localUser.id,callback.m_nGlobalRankNew,(long)callback.m_nScore);
+		    _localUserScore = new SteamSocialScore(this.id,SteamSocial.Instance.localUser.id,callback.m_nGlobalRankNew,callback.m_nScore);
 		}
 		FinishUploading(success);		
 	}

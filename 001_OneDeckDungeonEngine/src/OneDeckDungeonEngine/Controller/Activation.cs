@@ -260,7 +260,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 {
                     criteria = delegate (object o)
                     {
-                        return (o != (object)this.GameController);
+                        return (o != this.GameController);
                     };
                 }
 

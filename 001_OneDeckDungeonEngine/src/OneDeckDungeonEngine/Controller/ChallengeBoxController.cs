@@ -179,7 +179,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller {
             }
 
             if (includePlacedDice) {
-                friendlyString += "with dice: [" + Dice.ToCommaList((false), (false), (null), (d => d.ToFriendlyString())) + "]";
+                friendlyString += "with dice: [" + Dice.ToCommaList(false, false, null, d => d.ToFriendlyString()) + "]";
             }
             return friendlyString;
         }

@@ -159,8 +159,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 						var moveDieAction = gameAction as MoveDieAction;
 						if (moveDieAction.IsPlacingDieInChallengeBox && moveDieAction.ToLocationController is ChallengeBoxController challengeBox && challengeBox.HasSkulls)
 						{
-							var boxController = challengeBox as ChallengeBoxController;
-							doesGameActionMeetCondition = GameController.GetNumberOfTimesDieHasBeenPlacedInChallengeBoxThisTurnOrRound(boxController) <= 1;
+							doesGameActionMeetCondition = GameController.GetNumberOfTimesDieHasBeenPlacedInChallengeBoxThisTurnOrRound(challengeBox) <= 1;
 						}
 					}
 					break;

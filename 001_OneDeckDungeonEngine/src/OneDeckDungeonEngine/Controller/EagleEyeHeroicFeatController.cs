@@ -69,7 +69,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             if (childFlowInfo != null && childFlowInfo.IsRollDice)
             {
                 List<GameAction> actions = new List<GameAction>();
-                actions.Add((GameAction)RollDice(childFlowInfo, false));
+                actions.Add(RollDice(childFlowInfo, false));
 
                 IEnumerable<Die> dieToDiscard = childFlowInfo.Dice.OrderBy((Die d) => d.CurrentValue.Value).Take(1);
 

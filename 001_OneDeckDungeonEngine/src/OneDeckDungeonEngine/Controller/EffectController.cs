@@ -25,7 +25,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public virtual string ShortBody => Effect.ShortBody;
 
-        public UsePotionAction SourceUsePotionAction => (UsePotionAction) FindSourcesRecursive(this).Where(c => c is UsePotionAction).Select(c => c as UsePotionAction).FirstOrDefault();
+        public UsePotionAction SourceUsePotionAction => FindSourcesRecursive(this).Where(c => c is UsePotionAction).Select(c => c as UsePotionAction).FirstOrDefault();
 
         private CardController _ownerCardController = null;
         public CardController OwnerCardController

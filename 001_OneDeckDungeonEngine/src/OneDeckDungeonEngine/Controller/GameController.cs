@@ -446,7 +446,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
             GameAction action = flow.IsRollDice ? new RollDiceAction(this, Game, flow)
                 : flow.IsUseHeroicFeat ? new UseHeroicFeatAction(this, Game, flow)
                 : flow.IsUseSkill ? new UseSkillAction(this, Game, flow)
-                : (GameAction)new UsePotionAction(this, Game, flow);
+                : new UsePotionAction(this, Game, flow);
             Deactivate(a => flow.IsRollDice && a is RollDiceActivation roll && roll.DiceToRoll.All(flow.Dice.Contains)
                 || a is HeroicFeatActivation feat && feat.HeroicFeatController == (action as UseHeroicFeatAction)?.HeroicFeatBeingUsed);
             action.DoAction(flow);

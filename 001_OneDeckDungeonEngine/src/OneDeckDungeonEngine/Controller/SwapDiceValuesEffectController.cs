@@ -26,7 +26,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 }
                 else
                 {
-                    ActivateSelectDice(dice, new Quantity(NumberType.Exactly, 2, 2), SwapDiceValuesResponse, (OwnerHeroCardController).ToEnumerable(), SelectDiceReason.SwapDiceValues, true);
+                    ActivateSelectDice(dice, new Quantity(NumberType.Exactly, 2, 2), SwapDiceValuesResponse, OwnerHeroCardController.ToEnumerable(), SelectDiceReason.SwapDiceValues, true);
                 }
             }
         }

@@ -111,7 +111,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
 
         public IEnumerable<T> FindJournalEntries<T>(Func<T, bool> criteria) where T : JournalEntry
         {
-            IEnumerable<T> journalEntriesOfType = (IEnumerable<T>)JournalEntries.OfType<T>();
+            IEnumerable<T> journalEntriesOfType = JournalEntries.OfType<T>();
             if (criteria != null)
             {
                 return journalEntriesOfType.Where(criteria);

@@ -44,7 +44,7 @@ namespace Handelabra.OneDeckDungeon.View
 
         public int? RandomSeed
         {
-            get => _setting == null || _setting.RandomSeed == 0 ? (int?)null : (int)_setting.RandomSeed;
+            get => _setting == null || _setting.RandomSeed == 0 ? (int?)null : _setting.RandomSeed;
         }
 
         public string Dungeon

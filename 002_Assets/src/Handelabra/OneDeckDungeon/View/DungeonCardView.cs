@@ -82,7 +82,7 @@ namespace Handelabra.OneDeckDungeon.View
                 for (int i = 0; i < DifficultyIndicators.Length; i++)
                 {
                     DifficultyIndicators[i].gameObject.SetActive((int)dungeon.DungeonDifficulty >= i);
-                    (DifficultyIndicators[i] as Graphic).color = difficultyColor;
+                    DifficultyIndicators[i].color = difficultyColor;
                 }
             }
             // Color the Title text to reflect the Dungeon Difficulty, this should be consistently applied throughout

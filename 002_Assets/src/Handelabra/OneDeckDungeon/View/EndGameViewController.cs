@@ -76,8 +76,8 @@ namespace Handelabra.OneDeckDungeon.View {
 					|| endingResult == EndingResult.WinBossDefeated)
 				{
 					spriteAtlas = BossSpriteAtlas;
-					identifier = ((ChallengeController)gameController.DungeonCardController.BossController).Identifier;
-					enemyName = ((ChallengeController)gameController.DungeonCardController.BossController).Title;
+					identifier = gameController.DungeonCardController.BossController.Identifier;
+					enemyName = gameController.DungeonCardController.BossController.Title;
 				}
 				else
 				{

@@ -53,7 +53,7 @@ namespace Handelabra.OneDeckDungeon.View
 				canvas.overrideSorting = true;
 				canvas.sortingOrder = 100;
 
-				view.transform.DOScale(1.2f, GameConstants.ControlBounceDuration).SetLoops(2, LoopType.Yoyo).OnComplete((TweenCallback)delegate
+				view.transform.DOScale(1.2f, GameConstants.ControlBounceDuration).SetLoops(2, LoopType.Yoyo).OnComplete(delegate
 				{
 					Destroy(canvas);
 				});

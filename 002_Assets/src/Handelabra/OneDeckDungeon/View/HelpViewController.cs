@@ -55,7 +55,7 @@ namespace Handelabra.OneDeckDungeon.View
             {
                 foreach (HelpSection section in _dataModel.Sections)
                 {
-                    HelpIndexButton button = Instantiate(IndexButtonPrefab, indexParent) as HelpIndexButton;
+                    HelpIndexButton button = Instantiate(IndexButtonPrefab, indexParent);
                     button.gameObject.SetActive(true);
                     button.ConfigureWithSection(section, () =>
                     {

@@ -52,7 +52,7 @@ namespace Handelabra.OneDeckDungeon.View
 				if (perilOption.LootType.Value == Engine.LootType.SkillOrPotion)
 				{
 					this.SplitLootArrowImage.transform.localRotation = Quaternion.Euler(0, 0, 90.0f);
-					this.SplitLootLabel.text = ((ChallengeController)perilOption.OwnerPerilController).OwnerEncounterCardController.HasPotionReward ? "POTION" : "SKILL";
+					this.SplitLootLabel.text = perilOption.OwnerPerilController.OwnerEncounterCardController.HasPotionReward ? "POTION" : "SKILL";
 				}
 				else
 				{
