@@ -151,17 +151,15 @@ namespace Handelabra.OneDeckDungeon.Engine.Model
         public void GiveDynamicValue(int dynamicValue)
         {
             int divisor = this.DivideDynamicValue ?? 1;
+            if (divisor != 0)
             {
-                if (divisor != 0)
-                {
-                    int divisionResult = dynamicValue / divisor;
-                    this.MinimumNumber = divisionResult;
-                    this.MaximumNumber = divisionResult;
+                int divisionResult = dynamicValue / divisor;
+                this.MinimumNumber = divisionResult;
+                this.MaximumNumber = divisionResult;
 
-                    if (this.HardMaximumNumber != null)
-                    {
-                        this.MaximumNumber = Math.Min(this.MaximumNumber.Value, this.HardMaximumNumber.Value);
-                    }
+                if (this.HardMaximumNumber != null)
+                {
+                    this.MaximumNumber = Math.Min(this.MaximumNumber.Value, this.HardMaximumNumber.Value);
                 }
             }
         }

@@ -206,23 +206,9 @@ namespace Handelabra.OneDeckDungeon.View
                 }
 
                 AnalyticsHelper.LogTutorialSkip();
-
-                if (ContinueButton.activeSelf)
-                {
-                    AbandonContinuePanel.SetActive(true);
-
-                    while (AbandonContinuePanel.activeSelf)
-                    {
-                        yield return null;
-                    }
-                }
-
-                if (originalAction != null && (!GameSerializer.HasContinue()))
-                {
-                    originalAction();
-                }
             }
-            else if (ContinueButton.activeSelf)
+
+            if (ContinueButton.activeSelf)
             {
                 AbandonContinuePanel.SetActive(true);
 				
