@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Boomlagoon.JSON;
 using Handelabra.OneDeckDungeon.Engine;
 using Handelabra.OneDeckDungeon.Engine.Controller;
 using Handelabra.OneDeckDungeon.Engine.Model;
@@ -86,6 +87,12 @@ namespace OneDeckDungeon.Tests
         static bool PlacingDiceOn(GameController gc, Func<ChallengeController, bool> challenge)
         {
             return gc.IsCurrentState(StateType.UseSkillsPlaceDice) && challenge(gc.CurrentChallengeController);
+        }
+
+        // A card's effect as the factory makes it, owned by the hero.
+        static EffectController EffectOf(GameController gc, HeroCardController hero, string json)
+        {
+            return EffectControllerFactory.CreateInstance(gc, new Effect(new EffectDefinition(JSONObject.Parse(json), "Test", false), hero.BaseModel));
         }
 
         [Fact]
@@ -188,6 +195,40 @@ namespace OneDeckDungeon.Tests
             Assert.DoesNotContain(hero.DicePool.Dice, d => d.DieType == DieType.Agility);
             Assert.Equal(strength + 1, hero.DicePool.Dice.Count(d => d.DieType == DieType.Strength && d.HasCurrentValue));
             Assert.False(gc.IsActivated<SkillActivation>(a => a.SkillController == hero.InnateSkillController));
+        }
+
+        [Fact]
+        public void AdjustingDiceDownOrToAValueChangesTheChosenDie()
+        {
+            var gc = Start(1);
+            PlayUntil(gc, () => PlacingDiceOn(gc, c => c.IsFoe), 4);
+            HeroCardController hero = gc.OnePlayerHero;
+            foreach (var (json, value) in new[] { ("\"dieValue\":6", 6), ("\"adjustment\":-1", 3) })
+            {
+                EffectOf(gc, hero, "{\"effectClassType\":\"AdjustDiceValue\",\"quantityOfDice\":\"1\"," + json + ",\"body\":\"\"}").DoEffect();
+                var adjust = Only<AdjustDiceValueActivation>(gc);
+                Die die = adjust.DiceChoices.First(d => d.CurrentValue == 4);
+                adjust.GiveInfo(new[] { die });
+                adjust.Proceed();
+                Assert.Equal(value, die.CurrentValue);
+                // A decrease is still made when no die may be increased.
+                EffectOf(gc, hero, "{\"effectClassType\":\"CannotIncreaseDice\",\"body\":\"\"}");
+            }
+        }
+
+        [Fact]
+        public void GainingWoundValuedDiceTakesTheHerosWounds()
+        {
+            var gc = Start(1);
+            HeroCardController hero = gc.OnePlayerHero;
+            PlayUntil(gc, () => hero.Wounds > 0 && PlacingDiceOn(gc, c => c.IsFoe), 3);
+            int value = Math.Min(6, hero.Wounds), magic = hero.DicePool.Dice.Count(d => d.DieType == DieType.Magic && d.CurrentValue == value);
+            EffectOf(gc, hero, "{\"effectClassType\":\"GainDice\",\"dieCombos\":[\"magicwounds\"],\"body\":\"\"}").DoEffect();
+            Assert.Equal(magic + 1, hero.DicePool.Dice.Count(d => d.DieType == DieType.Magic && d.CurrentValue == value));
+
+            // One die of any type: the hero picks its type.
+            EffectOf(gc, hero, "{\"effectClassType\":\"GainDice\",\"dieCombos\":[\"wounds\"],\"quantityOfDice\":\"1\",\"body\":\"\"}").DoEffect();
+            Assert.NotEmpty(Only<SelectEffectActivation>(gc).EffectChoices);
         }
 
         [Fact]

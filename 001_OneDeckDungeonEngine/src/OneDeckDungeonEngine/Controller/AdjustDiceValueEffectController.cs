@@ -122,7 +122,7 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
         public override void DoEffect()
         {
-            if (CanDieValuesBeIncreased())
+            if (AdjustmentToMake < 0 || CanDieValuesBeIncreased())
             {
                 //If this effect has a dynamic adjustment value, set the dynamic value appropriately.
                 if (HasDynamicAdjustment)
@@ -166,28 +166,28 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 if (AdjustmentToMake > 0)
                 {
                     adjustableDice = adjustableDice.Where((d) => !d.IsCurrentValue(6));
-                    if (adjustableDice.Count() > 0)
+                }
+                if (adjustableDice.Count() > 0)
+                {
+                    //Shortcut to finish the effect early when the dice are all of the allowed dice.
+                    if (QuantityOfDiceToAdjust.MinimumNumber != null && QuantityOfDiceToAdjust.MinimumNumber.Value >= adjustableDice.Count())
                     {
-                        //Shortcut to finish the effect early when the dice are all of the allowed dice.
-                        if (QuantityOfDiceToAdjust.MinimumNumber != null && QuantityOfDiceToAdjust.MinimumNumber.Value >= adjustableDice.Count())
-                        {
-                            EffectDice = adjustableDice;
-                            AdjustDiceValues();
-                        }
-                        else if (AdjustmentToMake != null)
-                        {
-                            ActivateAdjustDiceValue(QuantityOfDiceToAdjust, adjustableDice, AdjustmentToMake.Value,
-                                selectDiceResponse, adjustableDice.Select((d) => FindHeroCardController(d.OwnerHeroCard)).Distinct(), SelectDiceReason.IncreaseDice);
-                        }
-                        else
-                        {
-                            Log.Error("AdjustDiceValuesEffectController.DoEffect() could not create an AdjustDiceValueActivation because AdjustmentToMake value was null!");
-                        }
+                        EffectDice = adjustableDice;
+                        AdjustDiceValues();
+                    }
+                    else if (AdjustmentToMake != null || SetToDieValue != null)
+                    {
+                        ActivateAdjustDiceValue(QuantityOfDiceToAdjust, adjustableDice, AdjustmentToMake ?? 0,
+                            selectDiceResponse, adjustableDice.Select((d) => FindHeroCardController(d.OwnerHeroCard)).Distinct(), SelectDiceReason.IncreaseDice);
                     }
                     else
                     {
-                        Log.Warning(Identifier + " could not find any valid dice to select for adjustment.");
+                        Log.Error("AdjustDiceValuesEffectController.DoEffect() could not create an AdjustDiceValueActivation because AdjustmentToMake value was null!");
                     }
+                }
+                else
+                {
+                    Log.Warning(Identifier + " could not find any valid dice to select for adjustment.");
                 }
             }
         }

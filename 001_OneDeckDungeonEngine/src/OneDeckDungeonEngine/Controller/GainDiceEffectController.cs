@@ -107,6 +107,31 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
                 _dieCombosToGain.Where(dc => dc.PaymentValue).ForEach(dc => dc.SetDieValue(paymentValue));
             }
 
+            // See if we are gaining {Wounds} and have any to gain.
+            if (ownerHero != null)
+            {
+                IEnumerable<DieCombo> dieCombosToUse = _dieCombosToGain.Where(dc => dc.WoundsValue);
+
+                if (dieCombosToUse.Count() > 0)
+                {
+                    int woundValue = ownerHero.Wounds;
+                    if (woundValue > 0)
+                    {
+                        woundValue = Math.Max(1, woundValue);
+                        woundValue = Math.Min(6, woundValue);
+                        foreach (DieCombo dc in dieCombosToUse)
+                        {
+                            dc.SetDieValue(woundValue);
+                        }
+                    }
+                    // No wounds, do the child effect instead
+                    else if (ChildEffectPolicy == ChildEffectPolicy.ParentCallsChild && ChildEffectController != null)
+                    {
+                        DoChildEffect();
+                    }
+                }
+            }
+
             // Gain all DieCombos
             if (Quantity.IsAll)
             {
@@ -189,31 +214,6 @@ namespace Handelabra.OneDeckDungeon.Engine.Controller
 
                                     dieCombosDict.Add(foundDieCombo, foundDie);
                                 }
-                            }
-                        }
-                    }
-
-                    // See if we are gaining {Wounds} and have any to gain.
-                    if (ownerHero != null)
-                    {
-                        IEnumerable<DieCombo> dieCombosToUse = _dieCombosToGain.Where(dc => dc.WoundsValue);
-
-                        if (dieCombosToUse.Count() > 0)
-                        {
-                            int woundValue = ownerHero.Wounds;
-                            if (woundValue > 0)
-                            {
-                                woundValue = Math.Max(1, woundValue);
-                                woundValue = Math.Min(6, woundValue);
-                                foreach (DieCombo dc in dieCombosToUse)
-                                {
-                                    dc.SetDieValue(woundValue);
-                                }
-                            }
-                            // No wounds, do the child effect instead
-                            else if (ChildEffectPolicy == ChildEffectPolicy.ParentCallsChild && ChildEffectController != null)
-                            {
-                                DoChildEffect();
                             }
                         }
                     }
